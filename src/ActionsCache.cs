@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// Resolves public parameterless methods on the source by name and caches them as bound delegates.
+/// Names that resolve to nothing are remembered too, so each name is looked up by reflection at
+/// most once.
+/// </summary>
+public class ActionsCache
+{
+    private Object source;
+    private System.Type sourceClass;
+    private System.Reflection.MethodInfo method;
+
+    Dictionary<string, System.Action> parentMethodInfos;
+    List<string> emptyMethodInfos;
+
+    public ActionsCache(Object source)
+    {
+        this.source = source;
+        this.sourceClass = source.GetType();
+        parentMethodInfos = new Dictionary<string, System.Action>();
+        emptyMethodInfos = new List<string>();
+    }
+
+    public void Invoke(string methodName)
+    {
+        if (parentMethodInfos.ContainsKey(methodName))
+        {
+            parentMethodInfos[methodName]();
+        }
+        else
+        {
+            // A name recorded as missing is skipped silently on every later call, with no error.
+            if(!emptyMethodInfos.Contains(methodName))
+            {
+                method = sourceClass.GetMethod(methodName);
+                if (method != null)
+                {
+                    // Binding to the instance fails if the method has parameters or a non-void
+                    // return, because the delegate type is a parameterless Action.
+                    System.Action methodInfo = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), source, methodName);
+                    parentMethodInfos.Add(methodName, methodInfo);
+                    parentMethodInfos[methodName]();
+                }
+                else
+                {
+                    emptyMethodInfos.Add(methodName);
+                }
+            }
+        }
+    }
+}

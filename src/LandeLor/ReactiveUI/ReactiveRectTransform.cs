@@ -1,0 +1,46 @@
+#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
+using UniRx;
+using System;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+#endif
+
+
+namespace LandeLor.ReactiveUI
+{
+	[RequireComponent(typeof(RectTransform))]
+	public class ReactiveRectTransform : ReactiveGUIElement
+	{
+		RectTransform component;
+		
+		public string localScale;
+		Vector3ReactiveProperty localScaleProperty;
+		
+		public string pivot;
+		Vector2ReactiveProperty pivotProperty;
+
+		protected override void Init()
+		{			
+			component = GetComponent<RectTransform>();
+
+
+			if(VarIsValid(localScale)){
+				localScaleProperty = GetContextProperty(localScale) as Vector3ReactiveProperty;
+
+				AddToDisposables(localScaleProperty.Subscribe(x=>{
+					component.localScale = localScaleProperty.Value;
+				}));
+			}
+
+			if(VarIsValid(pivot)){
+				pivotProperty = GetContextProperty(pivot) as Vector2ReactiveProperty;
+
+				AddToDisposables(pivotProperty.Subscribe(x=>{
+					component.pivot = pivotProperty.Value;
+				}));
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Match3Framework;
+using Match3Framework.MVVM;
+using LandeLor;
+using LandeLor.ReactiveUI;
+using UnityEngine;
+using UniRx;
+
+[CreateAssetMenu(menuName = "Game/MVVM/VM_FileSelection")]
+public class VM_FileSelection: ViewModel
+{
+    public StringReactiveProperty filename;
+
+    public ButtonEvent onClick;
+}
