@@ -3,7 +3,6 @@ using UniRx;
 using System.Linq;
 using System.Collections.Generic;
 using LandeLor;
-using MEC;
 using Match3Framework;
 using Match3Framework.Core;
 using DG.Tweening;

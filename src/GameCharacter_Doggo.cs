@@ -3,7 +3,6 @@ using Match3Framework;
 using LandeLor;
 using DG.Tweening;
 using System.Collections.Generic;
-using MEC;
 using Match3Framework.Core;
 
 /// <summary>

@@ -4,10 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Match3Framework;
 using Match3Framework.Core;
-using Match3Framework.Core.Tokens;
 using Config = Match3Framework.Config;
 using FieldController = Match3Framework.FieldController;
-using LocaliationLibrary;
 using DG.Tweening;
 using LandeLor;
 

@@ -5,7 +5,6 @@ using LandeLor.ReactiveUI;
 using System.Collections.Generic;
 using Match3Framework;
 using UniRx;
-using UnityStandardAssets.CrossPlatformInput;
 using System;
 using Match3Framework.Components;
 

@@ -1,5 +1,4 @@
 using LandeLor;
-using LandeLor.ReactiveUI.View;
 using LandeLor.ReactiveUI;
 using UniRx;
 using UnityEngine;

@@ -8,7 +8,6 @@ using System.Linq;
 using System;
 using UnityEngine.UI;
 using DG.Tweening;
-using Match3Framework.MVVM;
 
 [CreateAssetMenu(menuName = "Game/MVVM/VM_Episode")]
 public class VM_Episode : ViewModel

@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using Match3Framework.Audio;
-using Match3Framework.MVVM;
 
 [CreateAssetMenu(menuName = "Game/MVVM/VM_GameCheats")]
 public class VM_GameCheats : ViewModel

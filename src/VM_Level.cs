@@ -1,5 +1,4 @@
 using Match3Framework;
-using Match3Framework.MVVM;
 using LandeLor;
 using LandeLor.ReactiveUI;
 using System;

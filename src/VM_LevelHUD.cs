@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System;
 using Match3Framework;
 using Match3Framework.Core;
-using Match3Framework.Elements;
 using DG.Tweening;
 
 /// <summary>

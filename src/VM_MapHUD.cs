@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using LandeLor;
+using EventType = LandeLor.EventType;
 using LandeLor.ReactiveUI;
 using UniRx;
 using UnityEngine.Advertisements;

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using LandeLor.ReactiveUI;
 using LandeLor;
+using EventType = LandeLor.EventType;
 
 /// <summary>
 /// ScriptableObject view model for the shop GUI; the panels live in an additively loaded scene and

@@ -2,7 +2,6 @@ using LandeLor.ReactiveUI;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Stores;
 using UnityEngine.Advertisements;
 
 [CreateAssetMenu(menuName="Game/MVVM/VM_ShopItem_Coins")]

@@ -5,7 +5,6 @@ namespace Match3Framework
 {
 	using Match3Framework.Components;
     using Match3Framework.Core;
-	using Match3Framework.Mission;
 	using Match3Framework.Processess;
 	using Match3Framework.Systems;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using LandeLor;
 using System;
-using UnityEngine.Assertions;
 
 namespace TutorialHelpers
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Match3Framework;
-using Match3Framework.CoreCollections;
 using Match3Framework.Processess;
 using LandeLor;
 using UnityEngine;

@@ -3,7 +3,6 @@ using UnityEngine;
 namespace Match3Framework.Core
 {
 	using Match3Framework.Components;
-	using Match3Framework.Mission;
 	using Match3Framework.Processess;
 	using Match3Framework.Systems;
 

@@ -4,7 +4,6 @@ using Match3Framework.Processess;
 using LandeLor;
 using Spine;
 using UnityEngine;
-using Event = LandeLor.Event;
 using EventType = LandeLor.EventType;
 
 namespace Match3Framework.Systems

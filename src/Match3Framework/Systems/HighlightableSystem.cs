@@ -7,7 +7,6 @@ using Match3Framework.Processess;
 using LandeLor;
 using UnityEngine;
 using UnityEngine.Events;
-using Event = LandeLor.Event;
 using Object = System.Object;
 
 namespace Match3Framework.Systems

@@ -5,7 +5,6 @@ using Match3Framework.Core;
 using LandeLor;
 using UnityEngine;
 using UnityEngine.Events;
-using Event = LandeLor.Event;
 
 namespace Match3Framework.Systems
 {

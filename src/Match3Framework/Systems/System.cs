@@ -5,14 +5,6 @@ using Match3Framework.Core;
 
 namespace Match3Framework.Systems
 {
-  public interface ISystem
-  {    
-    bool IsBusy { get; }
-
-    void Clear();
-    void Init(M3Field field);
-  }
-
   /// <summary>
   /// Base for board systems. It holds the active components, and IsBusy tells whether work is still
   /// pending.

@@ -1,0 +1,123 @@
+// Stand-in for Unity's renderers, audio source and 2D colliders: the state the code reads and sets;
+// nothing is drawn or played.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        public Material material;
+        public Material sharedMaterial { get { return material; } set { material = value; } }
+        public int sortingLayerID;
+        public string sortingLayerName = "Default";
+        public int sortingOrder;
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+        public override Bounds bounds
+        {
+            get
+            {
+                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
+                var b = sprite.bounds;
+                var s = transform.lossyScale;
+                return new Bounds(transform.TransformPoint(b.center), new Vector3(Mathf.Abs(b.size.x * s.x), Mathf.Abs(b.size.y * s.y), b.size.z));
+            }
+        }
+    }
+
+    public class LineRenderer : Renderer
+    {
+        public Vector3[] positions = new Vector3[2];
+        public Color startColor = Color.white, endColor = Color.white;
+        public float startWidth = 1f, endWidth = 1f;
+        public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public Vector3 GetPosition(int index) { return positions[index]; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f;
+        public bool loop, playOnAwake = true, mute;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public Vector2 offset;
+        public virtual bool OverlapPoint(Vector2 point) { return false; }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        public override bool OverlapPoint(Vector2 point)
+        {
+            var local = transform.InverseTransformPoint(point);
+            return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
+        }
+    }
+
+    public static class Physics2D
+    {
+        public static Collider2D OverlapPoint(Vector2 point)
+        {
+            return Object.s_Live.OfType<Collider2D>().FirstOrDefault(c => !c.m_Destroyed && c.gameObject.IsInScene
+                && c.isActiveAndEnabled && c.OverlapPoint(point));
+        }
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask)
+        {
+            return Object.s_Live.OfType<Collider2D>().FirstOrDefault(c => !c.m_Destroyed && c.gameObject.IsInScene
+                && c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapPoint(point));
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    // Terrain settings are stored only; there is no terrain to draw.
+    public class Terrain : Behaviour
+    {
+        public enum MaterialType { BuiltInStandard = 0, BuiltInLegacyDiffuse = 1, BuiltInLegacySpecular = 2, Custom = 3 }
+        public bool drawTreesAndFoliage = true, castShadows = true;
+        public float detailObjectDistance, detailObjectDensity, treeDistance, treeBillboardDistance, heightmapPixelError, basemapDistance;
+        public int treeMaximumFullLODCount;
+    }
+
+    [System.Serializable]
+    public sealed class GUIStyle
+    {
+        public string name = "";
+    }
+
+    public sealed class GUISkin : ScriptableObject
+    {
+        public GUIStyle[] customStyles = new GUIStyle[0];
+        public GUIStyle FindStyle(string styleName) { return System.Array.Find(customStyles, s => s.name == styleName); }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public sealed class SortingGroup : Behaviour
+    {
+        public int sortingLayerID;
+        public int sortingOrder;
+    }
+}

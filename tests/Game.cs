@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts the game afresh, as the example does, in its own save folder.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "match3-tests", Guid.NewGuid().ToString("N"));
+    protected readonly StringWriter output = new StringWriter();
+
+    protected GameTest()
+    {
+        PlayerLoop.Reset();
+        Debug.output = null;
+        Debug.errors.Clear();
+        Host.Out = output;
+        Host.Start(saveFolder);
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
+    }
+}
