@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Canvas and UnityEngine.CanvasGroup (UI module): the settings the game reads and writes; no drawing.
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         [SerializeField] private Camera m_Camera;

@@ -4,10 +4,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 

@@ -23,7 +23,11 @@ namespace UnityEngine.EventSystems
             Middle = 2
         }
 
+        public PointerEventData() { }
+        public PointerEventData(EventSystem eventSystem) { }
+
         public InputButton button { get; set; }
+        public Vector2 position { get; set; }
     }
 
     public interface IPointerClickHandler
