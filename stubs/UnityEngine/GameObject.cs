@@ -70,6 +70,7 @@ namespace UnityEngine
                 var rt = (RectTransform)SerializedData.New(typeof(RectTransform));
                 rt.m_GameObject = this;
                 rt.CopyFrom(m_Transform);
+                rt.m_Parent = m_Transform.m_Parent;
                 m_Components[0] = rt;
                 foreach (Transform child in m_Transform.m_Children.ToList()) child.m_Parent = rt;
                 rt.m_Children.AddRange(m_Transform.m_Children);
