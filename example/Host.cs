@@ -11,7 +11,7 @@ using LandeLor.ReactiveUI;
 namespace Example
 {
     // What Unity does for the game: frames, input, scene building; and the commands of the example.
-    public static class Host
+    public static partial class Host
     {
         public static TextWriter Out = Console.Out;
 
@@ -34,7 +34,11 @@ namespace Example
                 case "press": Press(a[1]); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
                 case "show": Show(); return;
-                default: Out.WriteLine("unknown command: " + a[0]); return;
+                default:
+                    bool handled = false;
+                    BoardCommand(a, ref handled);
+                    if (!handled) { Out.WriteLine("unknown command: " + a[0]); return; }
+                    break;
             }
             Settle();
         }
@@ -51,7 +55,17 @@ namespace Example
             for (int i = 10; i < 600 && Busy(); i++) PlayerLoop.Frame();
         }
 
-        static bool Busy() { return false; }
+        static bool Busy()
+        {
+            bool busy = false;
+            BoardBusy(ref busy);
+            return busy;
+        }
+
+        // The board's part of the host (example/Board.cs), there once the board builds.
+        static partial void BoardCommand(string[] a, ref bool handled);
+        static partial void BoardBusy(ref bool busy);
+        static partial void ShowBoard();
 
         public static void Press(string name)
         {
@@ -75,6 +89,7 @@ namespace Example
                 var s = SceneManager.GetSceneAt(i);
                 Out.WriteLine("scene " + s.path + (s == SceneManager.GetActiveScene() ? " (active)" : ""));
             }
+            ShowBoard();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

@@ -78,4 +78,10 @@ public static class UnityExtensionMethods
             }
         }
     }
+
+    //GameObject Extensions
+    public static GameObject Instantiate(this GameObject prefab, bool bForcePooling)
+    {
+        return LandeLor.GameObjectFactory.Instantiate(prefab, bForcePooling);
+    }
 }

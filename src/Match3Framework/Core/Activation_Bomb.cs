@@ -128,7 +128,7 @@ namespace Match3Framework.Core
                 delay = blastDir.magnitude / targetCell.pField.WorldCellSize * delayPerCell;
                 DOTween.Sequence().AppendInterval(delay).OnComplete(() =>
                 {
-                    targetCell.pField.onActiveCellDamaged(targetCell);
+                    targetCell.pField.onActiveCellDamaged.Invoke(targetCell);
                 });
             }
             else if (targetCell.pTopElement != null)
@@ -165,7 +165,7 @@ namespace Match3Framework.Core
                 // reported cleared.
                 DOTween.Sequence().AppendInterval(delay + tweenTime).AppendCallback(() => {
                     targetCell.IsBusy = false;
-                    targetCell.pField.onActiveCellCleared(targetCell);
+                    targetCell.pField.onActiveCellCleared.Invoke(targetCell);
                 });   
             }
         }

@@ -82,7 +82,7 @@ namespace Match3Framework.Core
                 {
                     if (distinctNeighbours[i].pTopElement != null)
                     {
-                        distinctNeighbours[i].pTopElement.OnNeighbourDamage(1);
+                        distinctNeighbours[i].pTopElement.OnNeighbourDamage.Invoke(1);
                     }
                 }
 
@@ -92,7 +92,7 @@ namespace Match3Framework.Core
                 {
                     if (distinctBorders[i].pBorderElement != null)
                     {
-                        distinctBorders[i].pBorderElement.OnDamage(1);
+                        distinctBorders[i].pBorderElement.OnDamage.Invoke(1);
                     }
                 }
             });
@@ -198,7 +198,7 @@ namespace Match3Framework.Core
                         targetCell.pToken.Transform.DOKill();
                     }
                     targetCell.pTopElement.OnDamage.Invoke(1);
-                    targetCell.pField.onActiveCellCleared(targetCell);
+                    targetCell.pField.onActiveCellCleared.Invoke(targetCell);
                 });   
             }
         }

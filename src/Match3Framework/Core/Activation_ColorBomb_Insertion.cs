@@ -194,7 +194,7 @@ namespace Match3Framework.Core
                     targetCell.pToken.Transform.localScale = initialScale;
                     targetCell.pToken.Transform.DOKill();
                     targetCell.pTopElement.OnDamage.Invoke(1);
-                    targetCell.pField.onActiveCellCleared(targetCell);
+                    targetCell.pField.onActiveCellCleared.Invoke(targetCell);
                 });   
             }
         }

@@ -15,7 +15,7 @@ namespace Match3Framework.Systems
     /// Spreads the highlight element to cells touched by matches, swaps and activations that
     /// involve an already highlighted cell.
     /// </summary>
-    public class HighlightableSystem : Core.System<Components.Highlightable>
+    public class HighlightableSystem : System<Components.Highlightable>
     {
         #region ISystemLogic
         public static HighlightableSystem Instance { get; private set; }
@@ -260,7 +260,7 @@ namespace Match3Framework.Systems
                                         }
                                         else
                                         {
-                                            currentCell = (ActiveCell)field.GetActiveCellInDirection(currentCell, direction.y > 0 ? CellDirection.Up : CellDirection.Down);
+                                            currentCell = (ActiveCell)field.GetActiveCellInDirection(currentCell, direction.y > 0 ? CellDirection.Top : CellDirection.Bottom);
                                         }
                                     }
                                 }

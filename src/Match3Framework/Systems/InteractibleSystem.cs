@@ -12,7 +12,7 @@ namespace Match3Framework.Systems
     /// Reads mouse or touch input to select a tile, then swap it with a neighbour by tap or drag,
     /// and runs the active Interactible components each frame.
     /// </summary>
-    public class InteractibleSystem : Core.System<Interactible>
+    public class InteractibleSystem : System<Interactible>
     {
         public static InteractibleSystem Instance { get; private set; }
 

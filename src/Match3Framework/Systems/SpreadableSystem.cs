@@ -173,7 +173,7 @@ namespace Match3Framework.Systems
     void InsertElementObject( GameObject go, ActiveCell cell )
     {
       // This insertion type kills the cell's current token before inserting.
-      if ( go.GetComponent<Element>().InsertionType == ElementInsertionType.kSwallowOldElement )
+      if ( go.GetComponent<Element>().InsertionType == CellInsertion.Default )
       {
         if ( cell.pToken != null )
         {
