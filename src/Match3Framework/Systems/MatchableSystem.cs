@@ -882,11 +882,12 @@ namespace Match3Framework.Systems
 		{
 			cellTriple[0] = startCell;
 			cellTriple[1] = field.GetActiveCellInDirection(startCell, direction);
-			cellTriple[2] = field.GetActiveCellInDirection(cellTriple[1], direction);
+			// A wall ends the line (no cell beyond it).
+			cellTriple[2] = cellTriple[1] != null ? field.GetActiveCellInDirection(cellTriple[1], direction) : null;
 
 			for (int i = 0; i < cellTriple.Length; i++)
 			{
-				if (cellTriple[i].IsBlocked || cellTriple[i].pToken == null ||
+				if (cellTriple[i] == null || cellTriple[i].IsBlocked || cellTriple[i].pToken == null ||
 				    !cellTriple[i].pTopElement.IsMatchable)
 				{
 					return;

@@ -137,7 +137,9 @@ namespace Match3Framework.Systems
       // instead.
       if ( cell != null && cell.IsOccupied )
       {
-        cell.pBorderElement.OnPassElementThrough.Invoke( startCell.pToken as IActiveElement );
+        // Only into a free cell: passing onto a token would leave two in one cell.
+        if ( !IsCellOccupied( field.GetActiveCellInDirection( startCell, CellDirection.Bottom, true ) ) )
+          cell.pBorderElement.OnPassElementThrough.Invoke( startCell.pToken as IActiveElement );
         return;
       }
 
