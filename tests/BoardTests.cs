@@ -1,0 +1,165 @@
+using System.Linq;
+using Example;
+using LandeLor;
+using Match3Framework;
+using Match3Framework.Core;
+using UnityEngine;
+using Xunit;
+
+// The board in the example's level scene, driven by the host's commands.
+public class BoardTests : GameTest
+{
+    static M3Field Field { get { return FieldController.Instance.GetField(); } }
+
+    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+
+    static IElement At(string rc) { var p = rc.Split(','); return Field.GetActiveCell(int.Parse(p[0]), int.Parse(p[1])).pToken; }
+
+    // Rows 9 to 1, one character a cell as `show` prints it.
+    static string Board()
+    {
+        return string.Join("\n", Enumerable.Range(1, 9).Reverse().Select(r =>
+            string.Concat(Enumerable.Range(1, 9).Select(c => Host.Cell(Field.GetActiveCell(r, c))[0]))));
+    }
+
+    static int Count(char c) { return Board().Count(x => x == c); }
+
+    // Every turn ends: the controller is back in Idle with a full board.
+    static void AssertTurnEnded()
+    {
+        Assert.Equal("Idle", FieldController.Instance.State);
+        Assert.DoesNotContain('.', Board());
+    }
+
+    [Fact]
+    public void LevelLoadsWithoutReadyMatch()
+    {
+        Run("level level_1");
+        var rows = Board().Split('\n');
+        for (int i = 0; i < 9; i++)
+            for (int j = 0; j + 2 < 9; j++)
+            {
+                Assert.False(rows[i][j] == rows[i][j + 1] && rows[i][j] == rows[i][j + 2], "row " + (9 - i));
+                Assert.False(rows[j][i] == rows[j + 1][i] && rows[j][i] == rows[j + 2][i], "column " + (i + 1));
+            }
+        AssertTurnEnded();
+    }
+
+    [Fact]
+    public void SwipeMakingThreeRemovesFallsRefillsAndScores()
+    {
+        Run("level level_2");
+        var matched = new[] { "1,1", "1,2", "2,3" }.Select(At).ToList();
+        Run("swipe 2 3 down");
+        Assert.True(Host.Score > 0);
+        Assert.DoesNotContain(Field.GetValidInnerActiveCells(), c => matched.Contains(c.pToken));
+        AssertTurnEnded();
+    }
+
+    [Fact]
+    public void SwipeWithoutMatchSwapsBack()
+    {
+        Run("level level_2");
+        string before = Board();
+        Run("swipe 1 9 left");
+        Assert.Equal(before, Board());
+        Assert.Equal(0, Host.Score);
+        Assert.False(Field.bTurnCounts);
+        AssertTurnEnded();
+    }
+
+    [Theory]
+    [InlineData("5 3 down", '|')] // four in a row
+    [InlineData("8 3 down", '@')] // five
+    [InlineData("1 7 up", '+')]   // T
+    [InlineData("5 6 up", '*')]   // L
+    public void ShapesMakeTheirBonus(string swipe, char bonus)
+    {
+        Run("level level_2");
+        int before = Count(bonus);
+        Run("swipe " + swipe);
+        Assert.True(Count(bonus) > before);
+        AssertTurnEnded();
+    }
+
+    [Theory]
+    [InlineData("9 1 right", "9,1 9,2 9,4 9,7 9,9")]   // line: its row
+    [InlineData("9 3 down", "9,2 9,4 8,2 8,3 8,4")]    // bomb: around it
+    [InlineData("9 8 down", "9,7 9,9 8,7 8,9 7,8")]    // cross
+    [InlineData("5 9 left", null)]                      // colour bomb: the swiped colour
+    [InlineData("3 9 left", null)]                      // colour bomb inserting bonuses
+    public void SwipedBonusFiresAndClearsItsCells(string swipe, string cleared)
+    {
+        Run("level level_2");
+        var p = swipe.Split(' ');
+        var bonus = At(p[0] + "," + p[1]);
+        var cells = cleared == null ? new string[0] : cleared.Split(' ');
+        var elements = cells.Select(At).ToList();
+        var partner = p[2] == "left" ? At(p[0] + "," + (int.Parse(p[1]) - 1)) : null;
+        var sameColour = partner == null ? new IElement[0] : Field.GetValidInnerActiveCells().Select(c => c.pToken).Where(t => t != null && t.ColorType == partner.ColorType).ToArray();
+        Run("swipe " + swipe);
+        var now = Field.GetValidInnerActiveCells().Select(c => c.pToken).ToList();
+        Assert.DoesNotContain(bonus, now);
+        Assert.DoesNotContain(now, t => elements.Contains(t) || sameColour.Contains(t));
+        AssertTurnEnded();
+    }
+
+    [Fact]
+    public void TwoBonusesCombine()
+    {
+        Run("level level_2");
+        int crosses = Count('+');
+        Run("swipe 9 5 right");
+        Assert.Equal(crosses + 1, Count('+'));
+        Assert.Equal('+', Board()[4]);
+        AssertTurnEnded();
+    }
+
+    [Fact]
+    public void BlockersGoSpreadersSpreadWallsStopPassableEdgesPass()
+    {
+        Run("level level_3");
+        Run("swipe 2 3 down");
+        Assert.Equal(0, Count('C'));
+        Assert.DoesNotContain(Field.GetValidInnerActiveCells(), c => Host.Cell(c)[1] == 'i' || Host.Cell(c)[1] == 'j');
+        Assert.Equal(2, Count('S'));
+        AssertTurnEnded();
+
+        var aboveWall = At("3,8");
+        var abovePassable = At("3,6");
+        Run("swipe 2 8 down");
+        Assert.Same(aboveWall, At("3,8"));
+        Assert.NotSame(abovePassable, At("3,6"));
+        AssertTurnEnded();
+    }
+
+    [Fact]
+    public void HintShowsAfterIdleTime()
+    {
+        Run("level level_2", "frames 240");
+        Assert.Contains(Field.GetValidInnerActiveCells(), c => c.pToken != null && c.pToken.Transform.localPosition != c.LocalWorldPosition);
+    }
+
+    [Fact]
+    public void BoardWithoutMoveShuffles()
+    {
+        Run("level level_4");
+        string pattern = string.Join("\n", Enumerable.Range(1, 9).Reverse().Select(r =>
+            string.Concat(Enumerable.Range(1, 9).Select(c => "RGBYP"[(r + 2 * c) % 5]))));
+        Assert.NotEqual(pattern, Board());
+        AssertTurnEnded();
+    }
+
+    [Theory]
+    [InlineData("OnRotateFieldLeft", "1,1", "1,9")]
+    [InlineData("OnRotateFieldRight", "1,1", "9,1")]
+    public void RotateEventsTurnTheFieldAQuarter(string name, string from, string to)
+    {
+        Run("level level_2");
+        var token = At(from);
+        EventManager.TriggerEvent(name);
+        Host.Settle();
+        Assert.Same(token, At(to));
+        AssertTurnEnded();
+    }
+}
