@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -61,5 +62,35 @@ public static class MathOps
 		var results = new List<RaycastResult>();
 		EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = screenPos }, results);
 		return results.Any(r => sortingLayers.Contains(r.sortingLayer));
+	}
+
+	/// <summary>
+	/// Names of the target's void methods that the flags select, for a method picker.
+	/// </summary>
+	public static List<string> CompileMethods(object target, BindingFlags flags)
+	{
+		return target.GetType().GetMethods(flags).Where(m => !m.IsSpecialName && m.ReturnType == typeof(void)).Select(m => m.Name).ToList();
+	}
+
+	/// <summary>
+	/// Names of the target's methods returning T that the flags select.
+	/// </summary>
+	public static List<string> CompileMethods<T>(object target, BindingFlags flags)
+	{
+		return target.GetType().GetMethods(flags).Where(m => !m.IsSpecialName && m.ReturnType == typeof(T)).Select(m => m.Name).ToList();
+	}
+
+	/// <summary>
+	/// The first method of that name that the flags select, or null.
+	/// </summary>
+	public static MethodInfo GetMethodInfo(string method, object target, BindingFlags flags)
+	{
+		return target.GetType().GetMethods(flags).FirstOrDefault(m => m.Name == method);
+	}
+
+	public static ParameterInfo[] GetMethodParameters(string method, object target, BindingFlags flags)
+	{
+		MethodInfo methodInfo = GetMethodInfo(method, target, flags);
+		return methodInfo != null ? methodInfo.GetParameters() : null;
 	}
 }
