@@ -384,6 +384,8 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Resources.s_Cache.Clear();
             SceneManager.Reset();
+            UnityEngine.Purchasing.UnityPurchasing.Reset(); UnityEngine.Advertisements.Advertisement.Reset();
+            UnityEngine.Analytics.Analytics.Reset(); GoogleAnalyticsV4.Reset();
         }
     }
 }
