@@ -135,8 +135,8 @@ namespace UnityEngine
             }
         }
 
-        // A reference in asset data: {"$local": "Child/Path"} inside a prefab, else a Resources path,
-        // else a named blank of an art type.
+        // A reference in asset data: {"$local": "Child/Path"} inside a prefab, an inline sub-asset
+        // {"$type": ..., fields}, else a Resources path, else a named blank of an art type.
         static Object Reference(JToken token, Type type, GameObject root)
         {
             if (token is JObject o && o["$local"] != null)
@@ -145,6 +145,15 @@ namespace UnityEngine
                 var t = p == "" ? root.transform : root.transform.Find(p);
                 if (t == null) throw new FormatException("No child '" + p + "' in prefab " + root.name);
                 return As(t.gameObject, type) ?? (type == typeof(Transform) ? t : null);
+            }
+            // An inline {"$type": ...} object is a sub-asset kept inside its asset (as a node canvas keeps its nodes).
+            if (token is JObject sub && sub["$type"] != null)
+            {
+                var so = (ScriptableObject)SerializedData.New(SerializedData.FindType((string)sub["$type"]));
+                so.name = so.GetType().Name;
+                SerializedData.Populate(so, sub, (t, ty) => Reference(t, ty, root));
+                so.RunCreated();
+                return As(so, type);
             }
             string path = (string)token;
             var file = FindFile(path);
