@@ -20,6 +20,7 @@ namespace Match3Framework.Components
         private ActiveCell c2;
         private float timer;
         private bool bMatched;
+        private bool bTurnPending;
 
         protected override void Awake()
         {
@@ -54,7 +55,7 @@ namespace Match3Framework.Components
             if (c2.IsBlocked || c2.IsBusy || c2.pTopElement == null || !c2.pTopElement.IsInteractible || (border != null && border.IsOccupied))
             {
                 field.bTurnCounts = false;
-                field.onTurnStarted.Invoke();
+                bTurnPending = true;
                 PlaySound(data.swapFailedSoundType);
                 Vector3 nudge = (c2.LocalWorldPosition - c1.LocalWorldPosition) * 0.25f;
                 pElement.Transform.DOLocalMove(c1.LocalWorldPosition + nudge, data.tokenSwapTime * 0.5f).SetLoops(2, LoopType.Yoyo);
@@ -65,7 +66,7 @@ namespace Match3Framework.Components
             }
 
             field.bTurnCounts = true;
-            field.onTurnStarted.Invoke();
+            bTurnPending = true;
             pElement.OnSwipe.Invoke(c1, c2);
             PlaySound(data.swapSoundType);
             phase = SwapPhase.Swap;
@@ -74,6 +75,13 @@ namespace Match3Framework.Components
 
         public override bool UpdateMethod()
         {
+            // The turn starts on the first update, once the input system is done with the swipe.
+            if (bTurnPending)
+            {
+                bTurnPending = false;
+                c1.pField.onTurnStarted.Invoke();
+            }
+
             timer -= Time.deltaTime;
             if (timer > 0f)
             {
