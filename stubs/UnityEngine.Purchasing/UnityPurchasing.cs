@@ -1,8 +1,8 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): products, the configuration builder and a store
-// that initialises with the configured products and answers every purchase as failed (unpaid).
-// There is no store here, so no store price either: metadata.localizedPriceString is empty. Only a
-// test's own call (UnityPurchasing.ApproveNextPurchase) makes the next purchase be paid (ProcessPurchase).
-// Initialize and purchases answer at once, inside the call.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): products, the configuration builder and a store.
+// There is no store on this machine: Initialize answers OnInitializeFailed(PurchasingUnavailable), so
+// nothing is ever paid. Only a test's own call (UnityPurchasing.ApproveNextPurchase, made before the
+// store is initialised) opens a store with the configured products (no prices) whose next purchase is
+// paid (ProcessPurchase); its other purchases answer failed. Everything answers at once, inside the call.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,10 +103,13 @@ namespace UnityEngine.Purchasing
     {
         static int s_ApprovedPurchases;
 
-        // The store answers at once: OnInitialized with the configured products, or
-        // OnInitializeFailed(NoProductsAvailable) when none were added.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            if (s_ApprovedPurchases == 0)
+            {
+                listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
+                return;
+            }
             if (builder.m_Products.Count == 0)
             {
                 listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);

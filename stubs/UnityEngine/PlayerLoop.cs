@@ -373,9 +373,15 @@ namespace UnityEngine
             }
         }
 
-        // Host: forget everything between runs (tests).
+        // Host: forget everything between runs (tests), as a new play session would; static
+        // references to engine objects are cleared as a domain reload would clear them.
         public static void Reset()
         {
+            foreach (var t in typeof(PlayerLoop).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                for (var b = t; b != null; b = b.BaseType)
+                    if (!b.ContainsGenericParameters)
+                        foreach (var f in b.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
             foreach (var o in Object.s_Live.ToList()) o.m_Destroyed = true;
             Object.s_Live.Clear();
             s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear(); s_Timers.Clear(); s_Deferred.Clear();
