@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using LandeLor;
 using LandeLor.ReactiveUI;
 
 namespace Example
@@ -21,7 +22,9 @@ namespace Example
             Application.persistentDataPath = persistentDataPath;
             UnityEngine.Random.InitState(1);
             Scenes.Register();
-            SceneManager.LoadScene(Scenes.First);
+            // The assets that the player settings preload before the first scene.
+            Resources.Load("SaveGameManager");
+            Manager<SceneLoader>.Instance.LoadScene(Manager<SceneLoader>.Instance.firstScene.scenePath);
             Settle();
         }
 

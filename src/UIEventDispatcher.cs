@@ -7,7 +7,7 @@ public class UIEventDispatcher : MonoBehaviour
 {
 	public float timeout;
 
-	public ButtonEvent[] events;
+	public UI.ButtonEvent[] events;
 
 	private void OnEnable()
 	{

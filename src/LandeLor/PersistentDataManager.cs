@@ -72,7 +72,7 @@ namespace LandeLor {
 			if (bBlockUI) { BlockUI(); }
 
 			if(saveTarget == SaveTarget.LOCAL) {
-				DeserializeLocal(id, saveFormat, (x) => {
+				DeserializeLocal<T>(id, saveFormat, (x) => {
 					if (bBlockUI) { UnblockUI(); }
 					callback(x);
 				});

@@ -183,10 +183,11 @@ namespace UnityEngine
             if (m_Destroyed) return;
             if (activeInHierarchy && IsInScene) PlayerLoop.ActivationChanged(this, false);
             foreach (var child in m_Transform.m_Children.ToList()) child.gameObject.DestroyNow();
-            foreach (var c in m_Components.ToList()) c.DestroyNow();
+            foreach (var c in m_Components.ToList()) if (c != m_Transform) c.DestroyNow();
             if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
             if (m_Scene != null) m_Scene.roots.Remove(this);
             base.DestroyNow();
+            m_Transform.DestroyNow();
         }
 
         // Copies a GameObject tree with its components' serialized fields; references inside the tree

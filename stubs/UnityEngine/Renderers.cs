@@ -47,7 +47,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
+        public float volume = 1f, pitch = 1f, spatialBlend;
         public bool loop, playOnAwake = true, mute;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
