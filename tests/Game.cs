@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using LandeLor;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -18,7 +20,18 @@ public abstract class GameTest : IDisposable
         Debug.output = null;
         Debug.errors.Clear();
         Host.Out = output;
+        Application.systemLanguage = SystemLanguage.English;
+        ClearSingletons();
         Host.Start(saveFolder);
+    }
+
+    // A new start, as Unity's domain reload gives it: the framework's singletons are cleared.
+    protected static void ClearSingletons()
+    {
+        foreach (var t in typeof(EventManager).Assembly.GetTypes())
+            for (var b = t.BaseType; b != null && !b.ContainsGenericParameters; b = b.BaseType)
+                if (b.IsGenericType && (b.GetGenericTypeDefinition() == typeof(Manager<>) || b.GetGenericTypeDefinition() == typeof(GenericCollectionSigleton<>)))
+                    b.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
