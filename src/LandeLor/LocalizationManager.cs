@@ -79,7 +79,7 @@ namespace LandeLor {
 
 		public void SetDeviceDefaultLanguage() {
 			var deviceLanguage = LanguageManager.GetDeviceCultureIfSupported();
-			LanguageManager.ChangeLanguage(deviceLanguage.languageCode);
+			LanguageManager.ChangeLanguage(deviceLanguage != null ? deviceLanguage.languageCode : LanguageManager.defaultLanguage);
 		}
 
 

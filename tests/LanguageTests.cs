@@ -1,0 +1,49 @@
+using Example;
+using LandeLor;
+using SmartLocalization;
+using SmartLocalizationExtension;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LanguageTests : GameTest
+{
+    void StartOn(SystemLanguage language)
+    {
+        PlayerLoop.Reset();
+        ClearSingletons();
+        Application.systemLanguage = language;
+        Host.Start(saveFolder);
+        Assert.NotNull(Manager<LocalizationManager>.Instance);
+    }
+
+    static string Label { get { return GameObject.Find("PlayLabel").GetComponent<Text>().text; } }
+
+    [Fact]
+    public void DeviceLanguageIsPickedAndCyclingSwitchesEveryText()
+    {
+        StartOn(SystemLanguage.German);
+        Assert.Equal("de", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        Assert.Equal("Spielen", Label);
+
+        Manager<LocalizationManager>.Instance.CycleLanguages();
+        var named = JsonUtility.FromJson<LocalizedString>("{\"defaultString\":\"x\",\"localizationKey\":\"SETTINGS_MUSIC\"}");
+        var unknown = JsonUtility.FromJson<LocalizedString>("{\"defaultString\":\"Fallback\",\"localizationKey\":\"NO_SUCH_KEY\"}");
+        Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        Assert.Equal("Play", Label);
+        Assert.Equal("Music", (string)named);
+        Assert.Equal("Fallback", (string)unknown);
+        Assert.Equal("Sound", "SETTINGS_SOUND".Localize());
+
+        Manager<LocalizationManager>.Instance.CycleLanguages();
+        Assert.Equal("Musik", (string)named);
+    }
+
+    [Fact]
+    public void AnUnsupportedDeviceLanguageKeepsTheDefault()
+    {
+        StartOn(SystemLanguage.Unknown);
+        Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        Assert.Equal("Play", Label);
+    }
+}
