@@ -299,6 +299,11 @@ namespace LandeLor
             // The helper is destroyed inside its own LateUpdate callback, after the step has been
             // set to the empty method.
             DestroyImmediate(helper.gameObject);
+            if (loadingData.mode == LoadSceneMode.Single)
+            {
+                EventManager.TriggerEvent("OnMainSceneLoad");
+                EventManager.TriggerEvent("OnMainSceneLoad", SceneManager.GetSceneByPath(loadingData.scene));
+            }
             EventManager.TriggerEvent("OnSceneLoad");
             EventManager.TriggerEvent("OnSceneLoad", SceneManager.GetSceneByPath(loadingData.scene));
             loadOrder.RemoveAt(0);
