@@ -26,3 +26,66 @@ public class ReactiveUITests : GameTest
         Assert.Equal("level_2", label.GetComponent<Text>().text);
     }
 }
+
+public class VM_Panel : ViewModel
+{
+    public UniRx.FloatReactiveProperty volume = new UniRx.FloatReactiveProperty(0.5f);
+    public UniRx.BoolReactiveProperty on = new UniRx.BoolReactiveProperty(true);
+    public UniRx.StringReactiveProperty label = new UniRx.StringReactiveProperty("a");
+    public UniRx.IntReactiveProperty count = new UniRx.IntReactiveProperty(2);
+    public int presents;
+
+    public override void OnPresent() { base.OnPresent(); presents++; }
+}
+
+public class ReactiveBindingTests : GameTest
+{
+    static T View<T>(GameObject panel, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(panel.transform);
+        return go.AddComponent<T>();
+    }
+
+    [Fact]
+    public void ViewsShowTheirFieldsAndTwoWayControlsWriteBack()
+    {
+        var vm = ScriptableObject.CreateInstance<VM_Panel>();
+        var panel = new GameObject("Panel");
+        panel.AddComponent<Canvas>();
+        panel.SetActive(false);
+        View<ReactiveSlider>(panel, "Slider").normalizedValue = "volume";
+        View<ReactiveToggle>(panel, "Toggle").bToggleVar = "on";
+        View<ReactiveInputFieldString>(panel, "Name").stringValue = "label";
+        View<ReactiveInputFieldInt>(panel, "Count").intValue = "count";
+        View<ReactiveTextfieldInt>(panel, "CountText").intValue = "count";
+        View<ReactiveCanvasGroup>(panel, "Fade").alpha = "volume";
+        var shown = new GameObject("Shown");
+        var setActive = View<ReactiveSetActive>(panel, "SetActive");
+        setActive.booleanValue = "on";
+        setActive.objects = new[] { shown };
+        panel.AddComponent<ContextProvider>().context = vm;
+        panel.SetActive(true);
+        Host.Frames(2);
+        Assert.Equal(1, vm.presents);
+        Assert.Equal(0.5f, panel.GetComponentInChildren<Slider>().normalizedValue);
+        Assert.True(panel.GetComponentInChildren<Toggle>().isOn);
+        Assert.Equal("2", GameObject.Find("CountText").GetComponent<Text>().text);
+        Assert.Equal(0.5f, panel.GetComponentInChildren<CanvasGroup>().alpha);
+
+        vm.volume.Value = 0.75f;
+        vm.count.Value = 5;
+        Assert.Equal(0.75f, panel.GetComponentInChildren<Slider>().normalizedValue);
+        Assert.Equal("5", GameObject.Find("Count").GetComponent<InputField>().text);
+
+        panel.GetComponentInChildren<Slider>().normalizedValue = 0.25f;
+        panel.GetComponentInChildren<Toggle>().isOn = false;
+        GameObject.Find("Name").GetComponent<InputField>().text = "b";
+        GameObject.Find("Count").GetComponent<InputField>().text = "9";
+        Assert.Equal(0.25f, vm.volume.Value);
+        Assert.False(vm.on.Value);
+        Assert.False(shown.activeSelf);
+        Assert.Equal("b", vm.label.Value);
+        Assert.Equal(9, vm.count.Value);
+    }
+}
