@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Debug.output = null;
         Debug.errors.Clear();
         Host.Out = output;
+        Application.systemLanguage = SystemLanguage.English;
         Host.Start(saveFolder);
     }
 
