@@ -143,12 +143,12 @@ public class FieldEditorController : FieldController
     {
         drawOperation = DrawOperation.NONE;
 
-        if (Input.GetMouseButtonDown(0)) drawOperation = DrawOperation.PAINT;
+        if (Input.GetMouseButtonDown(0)) drawOperation = DrawOperation.INSERT;
         if (Input.GetMouseButtonDown(1)) drawOperation = DrawOperation.DELETE;
 
         switch (drawOperation)
         {
-            case DrawOperation.PAINT:
+            case DrawOperation.INSERT:
                 if (guiVM.elementPrefabSelection.Value == null)
                 {
                     // With no prefab chosen, a left click only recolours the token under the
@@ -227,7 +227,7 @@ public class FieldEditorController : FieldController
                                         }
                                         // The old token is killed before the new one goes in, so a
                                         // cell never holds two tokens.
-                                        if (insertionType == CellInsertion.Token && selection.pToken != null)
+                                        if (insertionType == CellInsertion.Default && selection.pToken != null)
                                         {
                                             selection.pToken.Kill();
                                         }

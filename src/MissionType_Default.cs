@@ -109,7 +109,7 @@ public class MissionType_Default : MissionType
             VM_Level.current.highscore.Value = guiVM.scoreMax.Value;
             // Pays 25 coins per star for all three stars, doubled off Normal difficulty. Example:
             // Normal gives 25 * 1 * 3 = 75 and harder gives 150.
-            guiVM.levelCoins.Value = 25 * ((VM_Level.current.difficulty == VM_Level.Difficulty.Normal) ? 1 : 2) * 3;
+            guiVM.levelCoins.Value = 25 * ((VM_Level.current.difficulty == LevelDifficulty.NORMAL) ? 1 : 2) * 3;
             MyGameSettings.Instance.coins.Value += guiVM.levelCoins.Value;
             // BeatLevel uses GetRating and the highscore set above, and the coins are credited
             // before the save so that they are stored with it.
@@ -1352,7 +1352,7 @@ public class MissionType_Default : MissionType
         // which stars are new.
         levelPrevRating = VM_Level.current.rating.Value;
 
-        int starReward = MyGameSettings.Instance.ratingStarReward * ((VM_Level.current.difficulty == VM_Level.Difficulty.Normal) ? 1 : 2);
+        int starReward = MyGameSettings.Instance.ratingStarReward * ((VM_Level.current.difficulty == LevelDifficulty.NORMAL) ? 1 : 2);
         // newStars counts only ratings above the stored one, so replaying a level pays star coins
         // just for stars not earned before. Example: stored rating 2, new rating 4 gives 2 stars
         // of reward; a lower new rating gives 0, never a negative amount.

@@ -80,7 +80,7 @@ public static class UnityExtensionMethods
     }
 
     //GameObject Extensions
-    public static GameObject Instantiate(this GameObject prefab, bool bForcePooling)
+    public static GameObject Instantiate(this GameObject prefab, bool bForcePooling = false)
     {
         return LandeLor.GameObjectFactory.Instantiate(prefab, bForcePooling);
     }

@@ -7,6 +7,7 @@ using LandeLor.ReactiveUI;
 using UniRx;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
+using Match3Framework;
 
 [CreateAssetMenu(menuName = "Game/MVVM/VM_MapHUD")]
 public class VM_MapHUD : ViewModel

@@ -1,4 +1,5 @@
 using LandeLor.ReactiveUI;
+using LandeLor;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

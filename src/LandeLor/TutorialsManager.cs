@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using DG.Tweening;
 using LandeLor;
 using NodeEditorFramework;
 using NodeBasedTutorial;

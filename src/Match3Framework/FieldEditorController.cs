@@ -138,7 +138,7 @@ namespace Match3Framework {
 										{
 											selection.InsertElementFromGameObject(LandeLor.GameObjectFactory.Instantiate(Config.Instance.match3Data.backgroundPrefab, false));
 										}
-										if (insertionType == CellInsertion.Token)
+										if (insertionType == CellInsertion.Default)
 										{
 											// A cell holds a single token, so the old token is
 											// killed before the new one goes in.
