@@ -54,28 +54,7 @@ namespace Example
             go.AddComponent<SpreadableSystem>();
             go.AddComponent<RotationSystem>();
             go.AddComponent<HighlightableSystem>().highlightElementPrefab = Resources.Load<GameObject>("Prefabs/Elements/Paint");
-            go.AddComponent<LevelHUDLoader>().canvas = canvas.GetComponent<Canvas>();
-        }
-    }
-
-    // Does what the level HUD's loading does for the board: the factory is ready, the mission has
-    // its HUD canvas, and the field controller is told the HUD is loaded.
-    public class LevelHUDLoader : MonoBehaviour
-    {
-        public Canvas canvas;
-
-        void Start()
-        {
-            var factory = Manager<GameObjectFactory>.Instance;
-            GetComponent<Match3Framework.FieldLevelController>().OnHUDLoaded();
-            // The HUD shows the score from the reward event.
-            Host.Score = 0;
-            FieldController.Instance.GetField().OnRewardAwarded.AddListener(reward => Host.Score += reward);
-            if (MissionType.Instance != null)
-            {
-                if (MissionType.Instance.guiVM == null) MissionType.Instance.guiVM = ScriptableObject.CreateInstance<VM_LevelHUD>();
-                MissionType.Instance.guiVM.canvas = canvas;
-            }
+            LevelHUD(canvas, controller);
         }
     }
 
@@ -98,7 +77,7 @@ namespace Example
         // As a level button on the map does: the level's data is loaded, then the level scene.
         public static void Level(string name)
         {
-            Match3Framework.Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>(name);
+            SelectLevel(name);
             SceneManager.LoadScene(Scenes.Level);
         }
 
@@ -136,7 +115,7 @@ namespace Example
         {
             var controller = FieldController.Instance;
             if (controller == null || Field == null) return;
-            busy = controller.State != "Idle" || controller.GetComponents<ISystem>().Any(s => s.IsBusy);
+            busy = controller.State != "Idle" || controller.GetComponents<ISystem>().Any(s => s.IsBusy) || MissionBusy();
         }
 
         // One cell a column: the token's colour (R G B Y P), a bonus (- | * + @ %), a crate C, a
@@ -154,7 +133,7 @@ namespace Example
             }
         }
 
-        public static int Score;
+        public static int Score { get { return VM_LevelHUD.Instance != null ? VM_LevelHUD.Instance.score.Value : 0; } }
 
         public static string Cell(ActiveCell cell)
         {

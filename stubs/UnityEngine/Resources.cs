@@ -149,10 +149,10 @@ namespace UnityEngine
             // An inline {"$type": ...} object is a sub-asset kept inside its asset (as a node canvas keeps its nodes).
             if (token is JObject sub && sub["$type"] != null)
             {
-                var so = (ScriptableObject)SerializedData.New(SerializedData.FindType((string)sub["$type"]));
+                var so = (Object)SerializedData.New(SerializedData.FindType((string)sub["$type"]));
                 so.name = so.GetType().Name;
                 SerializedData.Populate(so, sub, (t, ty) => Reference(t, ty, root));
-                so.RunCreated();
+                (so as ScriptableObject)?.RunCreated();
                 return As(so, type);
             }
             string path = (string)token;

@@ -7,9 +7,9 @@ using Match3Framework.Systems;
 namespace Match3Framework.Components
 {
     /// <summary>
-    /// Lets the player swap its element with a neighbour: the swap starts a counted turn, the two
-    /// elements trade places over tokenSwapTime and their cells are checked for a match pair or
-    /// shape; when nothing matched they trade back and the turn does not count.
+    /// Lets the player swap its element with a neighbour: the two elements trade places over
+    /// tokenSwapTime and their cells are checked for a match pair or shape; then the turn starts,
+    /// counted when they matched; when nothing matched they trade back.
     /// </summary>
     public class Interactible : ElementComponent<IActiveElement>
     {
@@ -65,8 +65,6 @@ namespace Match3Framework.Components
                 return;
             }
 
-            field.bTurnCounts = true;
-            bTurnPending = true;
             pElement.OnSwipe.Invoke(c1, c2);
             PlaySound(data.swapSoundType);
             phase = SwapPhase.Swap;
@@ -104,12 +102,14 @@ namespace Match3Framework.Components
                 case SwapPhase.Check:
                     c1.pField.onMatchShapeProcess.RemoveListener(OnMatchShapeProcessListener);
                     c1.pField.onMatchPairProcess.RemoveListener(OnMatchPairProcessListener);
+                    // The turn starts once the swap is known to match or not: only a matching one counts.
+                    c1.pField.bTurnCounts = bMatched;
+                    c1.pField.onTurnStarted.Invoke();
                     if (bMatched)
                     {
                         phase = SwapPhase.None;
                         return true;
                     }
-                    c1.pField.bTurnCounts = false;
                     PlaySound(Config.Instance.match3Data.swapFailedSoundType);
                     phase = SwapPhase.SwapBack;
                     TweenSwap();

@@ -1,0 +1,42 @@
+using System.Linq;
+using LandeLor;
+using Match3Framework;
+using UnityEngine;
+
+namespace Example
+{
+    // The level scene's HUD: the HUD prefab (its views, the Animator whose animation events drive the
+    // mission, the event dispatcher) under the scene's canvas; once it is loaded (on the scene's first
+    // Start, before the HUD's views present their view models) the level starts.
+    public static partial class Scenes
+    {
+        static void LevelHUD(GameObject canvas, FieldLevelController controller)
+        {
+            var factory = Manager<GameObjectFactory>.Instance;
+            new GameObject("LevelHUDLoaded").AddComponent<MonoBehaviourInvoker>().onStart.AddListener(controller.OnHUDLoaded);
+            Object.Instantiate(Resources.Load<GameObject>("UI/LevelHUD"), canvas.transform, false);
+        }
+    }
+
+    public static partial class Host
+    {
+        // As a level button on the map does (VM_Level.onButton): the level becomes the current one
+        // and its data is loaded.
+        static void SelectLevel(string name)
+        {
+            var level = VM_Episode.List.Count > 0 ? Resources.FindObjectsOfTypeAll<VM_Level>().FirstOrDefault(l => l.levelFilename == name) : null;
+            if (level != null) level.onButton.Invoke(null);
+            else Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>(name);
+        }
+
+        // The mission is busy while input is off and the HUD's Animator plays a state that is not a
+        // resting (looping) one: the intro, a dialogue coming or going, the bonus stage.
+        static bool MissionBusy()
+        {
+            var hud = VM_LevelHUD.Instance;
+
+            if (hud == null || hud.menuStateAnimator == null || hud.bInputEnabled.Value) return false;
+            return !hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).loop;
+        }
+    }
+}
