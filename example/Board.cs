@@ -133,7 +133,7 @@ namespace Example
             }
         }
 
-        public static int Score { get { return VM_LevelHUD.Instance != null ? VM_LevelHUD.Instance.score.Value : 0; } }
+        public static int Score;
 
         public static string Cell(ActiveCell cell)
         {

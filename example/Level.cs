@@ -13,7 +13,10 @@ namespace Example
         static void LevelHUD(GameObject canvas, FieldLevelController controller)
         {
             var factory = Manager<GameObjectFactory>.Instance;
-            new GameObject("LevelHUDLoaded").AddComponent<MonoBehaviourInvoker>().onStart.AddListener(controller.OnHUDLoaded);
+            var loaded = new GameObject("LevelHUDLoaded").AddComponent<MonoBehaviourInvoker>();
+            loaded.onStart.AddListener(controller.OnHUDLoaded);
+            // The board's score as `show` prints it, whatever the level's mission.
+            loaded.onStart.AddListener(() => { Host.Score = 0; controller.GetField().OnRewardAwarded.AddListener(reward => Host.Score += reward); });
             Object.Instantiate(Resources.Load<GameObject>("UI/LevelHUD"), canvas.transform, false);
         }
     }
@@ -35,7 +38,7 @@ namespace Example
         {
             var hud = VM_LevelHUD.Instance;
 
-            if (hud == null || hud.menuStateAnimator == null || hud.bInputEnabled.Value) return false;
+            if (!(MissionType.Instance is MissionType_Default) || hud == null || hud.menuStateAnimator == null || hud.bInputEnabled.Value) return false;
             return !hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).loop;
         }
     }

@@ -375,13 +375,21 @@ namespace UnityEngine
 
         // Host: forget everything between runs (tests), as a new play session would; static
         // references to engine objects are cleared as a domain reload would clear them.
+        // An engine object, or a collection or property of them (a static cache of a past session).
+        static bool HoldsObjects(Type t)
+        {
+            if (typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return HoldsObjects(t.GetElementType());
+            return t.IsGenericType && t.GetGenericArguments().Any(HoldsObjects);
+        }
+
         public static void Reset()
         {
             foreach (var t in typeof(PlayerLoop).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
                 for (var b = t; b != null; b = b.BaseType)
                     if (!b.ContainsGenericParameters)
                         foreach (var f in b.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
+                            if (HoldsObjects(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
             foreach (var o in Object.s_Live.ToList()) o.m_Destroyed = true;
             Object.s_Live.Clear();
             s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear(); s_Timers.Clear(); s_Deferred.Clear();
