@@ -32,14 +32,15 @@ namespace Example
             else Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>(name);
         }
 
-        // The mission is busy while input is off and the HUD's Animator plays a state that is not a
-        // resting (looping) one: the intro, a dialogue coming or going, the bonus stage.
+        // The mission is busy while the HUD's Animator plays a state that is not a resting (looping)
+        // one, or rests in such a state with input off: the intro, a dialogue coming or going, the
+        // bonus stage.
         static bool MissionBusy()
         {
             var hud = VM_LevelHUD.Instance;
-
-            if (!(MissionType.Instance is MissionType_Default) || hud == null || hud.menuStateAnimator == null || hud.bInputEnabled.Value) return false;
-            return !hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).loop;
+            if (!(MissionType.Instance is MissionType_Default) || hud == null || hud.menuStateAnimator == null) return false;
+            var state = hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0);
+            return !state.loop && (state.normalizedTime < 1f || !hud.bInputEnabled.Value);
         }
     }
 }

@@ -1,0 +1,102 @@
+using Example;
+using LandeLor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Playing a level of the example's level scene: the mission, the HUD and its Animator's events.
+public class LevelTests : GameTest
+{
+    static VM_LevelHUD Hud { get { return VM_LevelHUD.Instance; } }
+    static MyGameSettings Settings { get { return MyGameSettings.Instance; } }
+    static VM_LevelTarget Target { get { return (VM_LevelTarget)Hud.levelTargetVMs.Value[0]; } }
+    static VM_Level LevelVM(int n) { return Resources.Load<VM_Level>("Data/ViewModel/Levels/VM_Level" + n); }
+
+    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+    static string Scene { get { return SceneManager.GetActiveScene().path; } }
+
+    [Fact]
+    public void LevelStartsFromItsDataAndOpensInput()
+    {
+        Run("level level_1");
+        Assert.Equal(new[] { 20, 500, 1000, 2000, 1 }, new[] { Hud.moves.Value, Hud.star1Score.Value, Hud.star2Score.Value, Hud.star3Score.Value, Hud.levelNum.Value });
+        Assert.Equal(3, Target.amount.Value);
+        Assert.True(Hud.bInputEnabled.Value);
+        Assert.Contains("moves = 20", output.ToString() + Show());
+    }
+
+    static string Show() { Host.Out = new System.IO.StringWriter(); Host.Run("show"); return Host.Out.ToString(); }
+
+    [Fact]
+    public void CountedSwapsCostMovesAndScoreFillsTheStarBar()
+    {
+        Run("level level_1", "swipe 6 6 right");
+        Assert.Equal(20, Hud.moves.Value);
+        Run("swipe 4 1 up");
+        Assert.Equal(19, Hud.moves.Value);
+        Assert.True(Hud.score.Value > 0 && Hud.scoreNormalized.Value > 0 && Hud.scoreRadial.Value > 0);
+        Assert.Equal(3, Target.amount.Value);
+    }
+
+    [Fact]
+    public void AllTargetsDoneWinsPaysUnlocksAndContinuesToTheMap()
+    {
+        Run("level level_1", "swipe 6 7 up", "frames 300");
+        Assert.Equal(0, Target.amount.Value);
+        Assert.Equal(0, Hud.moves.Value);
+        Assert.True(Hud.levelCoins.Value > 0);
+        Assert.True(LevelVM(1).rating.Value >= 2);
+        Assert.False(LevelVM(2).isLocked.Value);
+        Assert.Equal(2, Settings.topLevel);
+        Assert.True(Settings.coins.Value >= Hud.levelCoins.Value);
+        Assert.Equal(2, SaveGameManager.GetInt("topLevel"));
+        Run("press Continue", "frames 200");
+        Assert.Equal(Example.Scenes.Map, Scene);
+    }
+
+    [Fact]
+    public void RestartAfterWinningReplaysTheLevel()
+    {
+        Run("level level_1", "swipe 6 7 up", "frames 300", "press Restart", "frames 200");
+        Assert.Equal(Example.Scenes.Level, Scene);
+        Assert.Equal(20, Hud.moves.Value);
+    }
+
+    [Fact]
+    public void OutOfMovesBuysMovesOrGivesUpForALife()
+    {
+        Run("level level_1");
+        Settings.lives.Value = 3;
+        Hud.moves.Value = 1;
+        Settings.coins.Value = 900;
+        Run("swipe 4 1 up", "press BuyMoves");
+        Assert.Equal(5, Hud.moves.Value);
+        Assert.Equal(900 - Settings.additionalMovesPrice, Settings.coins.Value);
+        Assert.True(Hud.bInputEnabled.Value);
+        Hud.moves.Value = 1;
+        Run("swipe 6 4 left", "press GiveUp");
+        Assert.Equal(2, Settings.lives.Value);
+        Assert.True(Hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).IsName("ReplayDialogue"));
+    }
+
+    [Fact]
+    public void QuitIsFreeBeforeTheFirstMoveElseConfirmedForALife()
+    {
+        Run("level level_1");
+        Settings.lives.Value = 3;
+        Run("press Exit", "frames 200");
+        Assert.Equal(Example.Scenes.Map, Scene);
+        Assert.Equal(3, Settings.lives.Value);
+
+        Random.InitState(1); // the same board again
+        Run("level level_1", "swipe 4 1 up", "press Exit", "press QuitConfirm");
+        Assert.Equal(2, Settings.lives.Value);
+        Run("press ReplayQuit", "frames 200");
+        Assert.Equal(Example.Scenes.Map, Scene);
+
+        Random.InitState(1);
+        Run("level level_1", "swipe 4 1 up");
+        Match3Framework.FieldController.Instance.SendMessage("OnApplicationQuit");
+        Assert.Equal(1, Settings.lives.Value);
+    }
+}
