@@ -29,6 +29,7 @@ namespace Example
             Camera();
             var canvas = new GameObject("Canvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
+            Widgets(canvas, true);
             var container = new GameObject("FieldContainer", typeof(RectTransform)) { tag = FieldContainerTag };
             container.transform.SetParent(canvas.transform, false);
             var rect = (RectTransform)container.transform;

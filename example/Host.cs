@@ -40,6 +40,7 @@ namespace Example
                 default:
                     bool handled = false;
                     BoardCommand(a, ref handled);
+                    WidgetCommand(a, ref handled);
                     if (!handled) { Out.WriteLine("unknown command: " + a[0]); return; }
                     break;
             }
@@ -69,6 +70,8 @@ namespace Example
         static partial void BoardCommand(string[] a, ref bool handled);
         static partial void BoardBusy(ref bool busy);
         static partial void ShowBoard();
+        static partial void WidgetCommand(string[] a, ref bool handled);
+        static partial void ShowWidgets();
 
         public static void Press(string name)
         {
@@ -93,6 +96,7 @@ namespace Example
                 Out.WriteLine("scene " + s.path + (s == SceneManager.GetActiveScene() ? " (active)" : ""));
             }
             ShowBoard();
+            ShowWidgets();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

@@ -16,7 +16,7 @@ namespace Example
         public static void Register()
         {
             SceneManager.Register(Title, s => BuildTitle());
-            SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); });
+            SceneManager.Register(Map, s => { Camera(); Widgets(Canvas("MainCanvas"), false); });
             SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
             RegisterBoard();
         }
@@ -33,6 +33,7 @@ namespace Example
             audio.AddComponent<ContextProvider>().context = Resources.Load<ViewModel>("ViewModels/VM_AudioManager");
             Child(audio, "SoundButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleAudio";
             Child(audio, "MusicButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleMusic";
+            Widgets(canvas, false);
         }
 
         static Camera Camera()

@@ -54,12 +54,14 @@ namespace UI
                 difficultySlider.GetComponent<Slider>().OnValueChangedAsObservable().Subscribe(x => DifficultyValueReactiveListener((int)x));
             }
 
+            soundVolume = Manager<AudioManager>.Instance.audioVolume;
+            musicVolume = Manager<AudioManager>.Instance.musicVolume;
             if (soundVolume != null)
-                soundVolume.Subscribe(soundVolumeReactiveListener);
+                soundVolume.Subscribe(soundVolumeReactiveListener).AddTo(this);
             soundSlider.GetComponent<Slider>().OnValueChangedAsObservable().Subscribe(soundVolumeReactiveListener);
 
             if (musicVolume != null)
-                musicVolume.Subscribe(musicVolumeReactiveListener);
+                musicVolume.Subscribe(musicVolumeReactiveListener).AddTo(this);
             musicSlider.GetComponent<Slider>().OnValueChangedAsObservable().Subscribe(musicVolumeReactiveListener);
 
             qualityLevel = new IntReactiveProperty(QualitySettings.GetQualityLevel());

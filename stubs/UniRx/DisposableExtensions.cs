@@ -22,6 +22,11 @@ namespace UniRx
             trigger.disposables.Add(disposable);
             return disposable;
         }
+
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            return AddTo(disposable, component == null ? null : component.gameObject);
+        }
     }
 
     public class ObservableDestroyTrigger : MonoBehaviour
