@@ -112,7 +112,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int s_Level = 2;
+        internal static int s_Level = 2;
         public static string[] names { get; } = { "Low", "Medium", "High" };
         public static int vSyncCount { get; set; }
         public static int GetQualityLevel() { return s_Level; }

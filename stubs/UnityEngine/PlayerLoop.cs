@@ -387,7 +387,7 @@ namespace UnityEngine
             s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear(); s_Timers.Clear(); s_Deferred.Clear();
             s_DeferDepth = 0; s_FixedAccumulator = 0f;
             onUpdate = null; onEndOfFrame = null;
-            Time.timeScale = 1f;
+            Time.timeScale = 1f; QualitySettings.s_Level = 2;
             Resources.s_Cache.Clear();
             SceneManager.Reset();
             UnityEngine.Purchasing.UnityPurchasing.Reset(); UnityEngine.Advertisements.Advertisement.Reset();
