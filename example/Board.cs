@@ -90,7 +90,7 @@ namespace Example
             {
                 case "level": Level(a[1]); break;
                 case "swipe": Swipe(int.Parse(a[1]), int.Parse(a[2]), a[3]); break;
-                case "tap": Tap(int.Parse(a[1]), int.Parse(a[2])); break;
+                case "tap": Tap(int.Parse(a[1]), int.Parse(a[2]), a.Length > 3 && a[3] == "right"); break;
                 default: handled = false; break;
             }
         }
@@ -123,19 +123,24 @@ namespace Example
             PlayerLoop.Frame();
         }
 
-        public static void Tap(int row, int column)
+        public static void Tap(int row, int column, bool right = false)
         {
-            Input.mousePosition = ScreenPos(row, column);
-            Input.Set(KeyCode.Mouse0, true);
+            Click(ScreenPos(row, column), right ? KeyCode.Mouse1 : KeyCode.Mouse0);
+        }
+
+        static void Click(Vector3 position, KeyCode button)
+        {
+            Input.mousePosition = position;
+            Input.Set(button, true);
             Frames(2);
-            Input.Set(KeyCode.Mouse0, false);
+            Input.Set(button, false);
             PlayerLoop.Frame();
         }
 
         static partial void BoardBusy(ref bool busy)
         {
             var controller = FieldController.Instance;
-            if (controller == null || Field == null) return;
+            if (controller == null || Field == null || controller.GetType().Name == "FieldEditorController") return;
             busy = controller.State != "Idle" || controller.GetComponents<ISystem>().Any(s => s.IsBusy);
         }
 
@@ -172,7 +177,7 @@ namespace Example
         {
             switch (token.ElementType.name)
             {
-                case "Token": return token.ColorType.name[0];
+                case "Token": return token.ColorType.name == "Random" ? '?' : token.ColorType.name[0];
                 case "LineH": return '-';
                 case "LineV": return '|';
                 case "Bomb": return '*';

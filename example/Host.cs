@@ -40,6 +40,7 @@ namespace Example
                 default:
                     bool handled = false;
                     BoardCommand(a, ref handled);
+                    if (!handled) EditorCommand(a, ref handled);
                     if (!handled) { Out.WriteLine("unknown command: " + a[0]); return; }
                     break;
             }
@@ -69,6 +70,9 @@ namespace Example
         static partial void BoardCommand(string[] a, ref bool handled);
         static partial void BoardBusy(ref bool busy);
         static partial void ShowBoard();
+        // The level editor's part (example/Editor.cs).
+        static partial void EditorCommand(string[] a, ref bool handled);
+        static partial void ShowBorders();
 
         public static void Press(string name)
         {
@@ -93,6 +97,7 @@ namespace Example
                 Out.WriteLine("scene " + s.path + (s == SceneManager.GetActiveScene() ? " (active)" : ""));
             }
             ShowBoard();
+            ShowBorders();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

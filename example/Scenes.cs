@@ -19,10 +19,13 @@ namespace Example
             SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); });
             SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
             RegisterBoard();
+            RegisterEditor();
         }
 
         // The level scene (example/Board.cs), there once the board builds.
         static partial void RegisterBoard();
+        // The level editor scene (example/Editor.cs).
+        static partial void RegisterEditor();
 
         static void BuildTitle()
         {

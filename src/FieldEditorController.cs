@@ -20,6 +20,7 @@ public class FieldEditorController : FieldController
     protected override void Awake()
     {
         base.Awake();
+        guiVM.Init();
         guiVM.bInputEnabled.Value = false;
         guiVM.onToolsGroupSelection += OnModeToggle;
 

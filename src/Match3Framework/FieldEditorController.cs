@@ -21,6 +21,7 @@ namespace Match3Framework {
 		protected override void Awake()
 		{
 			base.Awake();
+			guiVM.Init();
 
 			guiVM.bInputEnabled.Value = false;
 			guiVM.onToolsGroupSelection += OnModeToggle;
@@ -33,7 +34,7 @@ namespace Match3Framework {
 		{
 			base.Start();
 			// An empty filename means no level is loaded, so the default board is built.
-			if (Config.Instance.match3Data.levelDataManager.filename == string.Empty)
+			if (string.IsNullOrEmpty(Config.Instance.match3Data.levelDataManager.filename))
 			{
 				ClearField();
 			}

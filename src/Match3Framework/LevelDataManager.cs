@@ -100,6 +100,7 @@ namespace Match3Framework
             }
             else
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, jsonData);
             }
         }

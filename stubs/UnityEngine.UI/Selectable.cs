@@ -38,7 +38,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -61,6 +61,16 @@ namespace UnityEngine.UI
                 m_IsOn = value;
                 onValueChanged.Invoke(m_IsOn);
             }
+        }
+
+        // The host calls this for a click; like Unity, a left click on an active, enabled, interactable toggle flips it.
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !isActiveAndEnabled || !interactable)
+            {
+                return;
+            }
+            isOn = !isOn;
         }
     }
 

@@ -602,7 +602,7 @@ namespace Match3Framework.Systems
 							var rightCell = field.GetActiveCellInDirection(cell, CellDirection.Right);
 							var topCell = field.GetActiveCellInDirection(cell, CellDirection.Top);
 							var rightCol = rightCell.pToken != null ? rightCell.pToken.ColorType : null;
-							var topCol = topCell.pToken != null ? topCell.pToken.ColorType : null;
+							var topCol = topCell != null && topCell.pToken != null ? topCell.pToken.ColorType : null;
 
 							cell.pToken.ColorType =
 								Config.Instance.match3Data.GetRandomValidColorType(rightCol, topCol);
