@@ -34,7 +34,7 @@ namespace Match3Framework {
 		{
 			base.Start();
 			// An empty filename means no level is loaded, so the default board is built.
-			if (string.IsNullOrEmpty(Config.Instance.match3Data.levelDataManager.filename))
+			if (Config.Instance.match3Data.levelDataManager.filename == string.Empty)
 			{
 				ClearField();
 			}
