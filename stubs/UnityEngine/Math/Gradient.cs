@@ -58,56 +58,20 @@ namespace UnityEngine
 
         public Color Evaluate(float time)
         {
-            Color c = Color.white;
-            int n = m_ColorKeys.Length;
-            if (n > 0)
-            {
-                int i = 0;
-                while (i < n && m_ColorKeys[i].time < time)
-                {
-                    i++;
-                }
-                if (i == 0)
-                {
-                    c = m_ColorKeys[0].color;
-                }
-                else if (i == n)
-                {
-                    c = m_ColorKeys[n - 1].color;
-                }
-                else
-                {
-                    GradientColorKey k0 = m_ColorKeys[i - 1];
-                    GradientColorKey k1 = m_ColorKeys[i];
-                    c = Color.Lerp(k0.color, k1.color, Mathf.InverseLerp(k0.time, k1.time, time));
-                }
-            }
-            float alpha = 1f;
-            n = m_AlphaKeys.Length;
-            if (n > 0)
-            {
-                int i = 0;
-                while (i < n && m_AlphaKeys[i].time < time)
-                {
-                    i++;
-                }
-                if (i == 0)
-                {
-                    alpha = m_AlphaKeys[0].alpha;
-                }
-                else if (i == n)
-                {
-                    alpha = m_AlphaKeys[n - 1].alpha;
-                }
-                else
-                {
-                    GradientAlphaKey k0 = m_AlphaKeys[i - 1];
-                    GradientAlphaKey k1 = m_AlphaKeys[i];
-                    alpha = Mathf.Lerp(k0.alpha, k1.alpha, Mathf.InverseLerp(k0.time, k1.time, time));
-                }
-            }
-            c.a = alpha;
+            Color c = Sample(m_ColorKeys, k => k.time, k => k.color, Color.Lerp, Color.white, time);
+            c.a = Sample(m_AlphaKeys, k => k.time, k => k.alpha, Mathf.Lerp, 1f, time);
             return c;
+        }
+
+        // The value at time between the two keys around it; the end keys' values outside them.
+        static V Sample<K, V>(K[] keys, Func<K, float> timeOf, Func<K, V> valueOf, Func<V, V, float, V> lerp, V none, float time)
+        {
+            int n = keys.Length, i = 0;
+            if (n == 0) return none;
+            while (i < n && timeOf(keys[i]) < time) i++;
+            if (i == 0) return valueOf(keys[0]);
+            if (i == n) return valueOf(keys[n - 1]);
+            return lerp(valueOf(keys[i - 1]), valueOf(keys[i]), Mathf.InverseLerp(timeOf(keys[i - 1]), timeOf(keys[i]), time));
         }
     }
 }
