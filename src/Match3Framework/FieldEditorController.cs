@@ -21,6 +21,7 @@ namespace Match3Framework {
 		protected override void Awake()
 		{
 			base.Awake();
+			guiVM.Init();
 
 			guiVM.bInputEnabled.Value = false;
 			guiVM.onToolsGroupSelection += OnModeToggle;
