@@ -34,7 +34,7 @@ namespace Example
             switch (a[0])
             {
                 case "frames": Frames(int.Parse(a[1])); return;
-                case "press": Press(a[1]); break;
+                case "press": Press(a[1], a.Length > 2 ? int.Parse(a[2]) : 1); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
                 case "show": Show(); return;
                 default:
@@ -70,9 +70,10 @@ namespace Example
         static partial void BoardBusy(ref bool busy);
         static partial void ShowBoard();
 
-        public static void Press(string name)
+        // Clicks the first active GameObject of that name, or the n-th (for the copies of a list).
+        public static void Press(string name, int n = 1)
         {
-            var go = GameObject.Find(name);
+            var go = n == 1 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ElementAtOrDefault(n - 1);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) { Out.WriteLine("no button " + name); return; }
             foreach (var h in handlers) h.OnPointerClick(new PointerEventData());

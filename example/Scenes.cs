@@ -15,25 +15,12 @@ namespace Example
 
         public static void Register()
         {
-            SceneManager.Register(Title, s => BuildTitle());
-            SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); });
-            SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
+            RegisterScreens();
             RegisterBoard();
         }
 
         // The level scene (example/Board.cs), there once the board builds.
         static partial void RegisterBoard();
-
-        static void BuildTitle()
-        {
-            Camera();
-            var canvas = Canvas("MainCanvas");
-            Child(canvas, "PlayLabel").AddComponent<LocalizedText>().localizedKey = "TITLE_PLAY";
-            var audio = Child(canvas, "AudioSettings");
-            audio.AddComponent<ContextProvider>().context = Resources.Load<ViewModel>("ViewModels/VM_AudioManager");
-            Child(audio, "SoundButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleAudio";
-            Child(audio, "MusicButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleMusic";
-        }
 
         static Camera Camera()
         {

@@ -109,13 +109,13 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
 
         Debug.unityLogger.logEnabled = false;
 
-        EventManager.StartListening("SaveGame_SetDefaults", SaveGame_SetDefaults_Listener);
-        EventManager.StartListening("SaveGame_GatherData", SaveGame_GatherData_Listener);
-        EventManager.StartListening("SaveGame_SpreadData", SaveGame_SpreadData_Listener);
-        EventManager.StartListening("SaveGame_SpreadData_Complete", SaveGame_SpreadData_Complete_Listener);
-        EventManager.StartListening("OnLevelStarted", OnLevelStarted_Listener);
-        EventManager.StartListening("OnLevelFinished", OnLevelFinished_Listener);
-        EventManager.StartListening("OnSceneLoad", OnSceneLoad_Listener);
+        EventManager.StartListening("SaveGame_SetDefaults", SaveGame_SetDefaults_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("SaveGame_GatherData", SaveGame_GatherData_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("SaveGame_SpreadData", SaveGame_SpreadData_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("SaveGame_SpreadData_Complete", SaveGame_SpreadData_Complete_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("OnLevelStarted", OnLevelStarted_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("OnLevelFinished", OnLevelFinished_Listener, LandeLor.EventType.GlobalEvent);
+        EventManager.StartListening("OnSceneLoad", OnSceneLoad_Listener, LandeLor.EventType.GlobalEvent);
         OnSceneLoad_Listener(UnityEngine.SceneManagement.SceneManager.GetActiveScene());
         lastLifeTime = DateTime.MaxValue;
         forcedGameCharacter = null;

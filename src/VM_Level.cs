@@ -27,7 +27,7 @@ public class VM_Level : ViewModel
     [HideInInspector]
     public VM_Episode episode;
 
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public LevelData levelData;
 
     protected override void OnEnable()

@@ -171,12 +171,14 @@ namespace UnityEngine
                 if (!mb.m_Destroyed && mb.gameObject.IsInScene && mb.gameObject.activeInHierarchy) AwakeAndEnable(mb);
         }
 
+        // Every behaviour of the copy joins the loop; the active ones wake now, the others when activated.
         internal static void Awaken(GameObject root)
         {
-            foreach (var go in root.Tree(false).ToList())
+            foreach (var go in root.Tree(true).ToList())
                 foreach (var mb in go.m_Components.OfType<MonoBehaviour>().ToList())
                 {
                     if (!s_Behaviours.Contains(mb)) s_Behaviours.Add(mb);
+                    if (!go.activeInHierarchy) continue;
                     if (s_DeferDepth > 0) s_Deferred.Add(mb);
                     else AwakeAndEnable(mb);
                 }
@@ -373,6 +375,12 @@ namespace UnityEngine
             }
         }
 
+        // A static field that holds engine objects, directly or in an array, list or property of them.
+        static bool HoldsObjects(Type t)
+        {
+            return typeof(Object).IsAssignableFrom(t) || (t.IsArray && HoldsObjects(t.GetElementType())) || (t.IsGenericType && t.GetGenericArguments().Any(HoldsObjects));
+        }
+
         // Host: forget everything between runs (tests), as a new play session would; static
         // references to engine objects are cleared as a domain reload would clear them.
         public static void Reset()
@@ -381,7 +389,7 @@ namespace UnityEngine
                 for (var b = t; b != null; b = b.BaseType)
                     if (!b.ContainsGenericParameters)
                         foreach (var f in b.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
+                            if (HoldsObjects(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
             foreach (var o in Object.s_Live.ToList()) o.m_Destroyed = true;
             Object.s_Live.Clear();
             s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear(); s_Timers.Clear(); s_Deferred.Clear();

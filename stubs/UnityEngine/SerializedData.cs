@@ -19,9 +19,16 @@ namespace UnityEngine
         internal static object New(Type type)
         {
             if (type.IsAbstract) throw new ArgumentException("Cannot create an instance of abstract " + type);
-            var obj = Activator.CreateInstance(type, true);
+            var obj = Make(type);
             if (obj is Object) FillNulls(obj, 0);
             return obj;
+        }
+
+        // Like Unity, a serializable class without a parameterless constructor is made without one.
+        static object Make(Type type)
+        {
+            return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         // Unity's serializer never leaves a serialized string, list, array or plain serializable
@@ -34,7 +41,7 @@ namespace UnityEngine
                 var t = f.FieldType;
                 if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
                 object v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
-                    : t.IsAbstract ? null : Activator.CreateInstance(t, true);
+                    : t.IsAbstract ? null : Make(t);
                 if (v != null && !t.IsArray && !(v is IList) && !(v is string)) FillNulls(v, depth + 1);
                 f.SetValue(obj, v);
             }
