@@ -38,7 +38,8 @@ namespace Example
             var canvas = Canvas("MainCanvas");
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 
-            var episode = VM_Episode.current;
+            // Each chapter map shows its episode; loaded on its own it shows the first.
+            var episode = VM_Episode.current ?? VM_Episode.List[0];
             var map = Child(canvas, "Episode");
             map.AddComponent<ContextProvider>().context = episode;
             var scroll = Child(map, "ScrollRect");
