@@ -17,10 +17,13 @@ namespace Example
         {
             RegisterScreens();
             RegisterBoard();
+            RegisterEditor();
         }
 
         // The level scene (example/Board.cs), there once the board builds.
         static partial void RegisterBoard();
+        // The level editor scene (example/Editor.cs).
+        static partial void RegisterEditor();
 
         static Camera Camera()
         {
