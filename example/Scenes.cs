@@ -15,9 +15,7 @@ namespace Example
 
         public static void Register()
         {
-            SceneManager.Register(Title, s => BuildTitle());
-            SceneManager.Register(Map, s => { Camera(); Widgets(Canvas("MainCanvas"), false); });
-            SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
+            RegisterScreens();
             RegisterBoard();
             RegisterEditor();
         }
@@ -26,18 +24,6 @@ namespace Example
         static partial void RegisterBoard();
         // The level editor scene (example/Editor.cs).
         static partial void RegisterEditor();
-
-        static void BuildTitle()
-        {
-            Camera();
-            var canvas = Canvas("MainCanvas");
-            Child(canvas, "PlayLabel").AddComponent<LocalizedText>().localizedKey = "TITLE_PLAY";
-            var audio = Child(canvas, "AudioSettings");
-            audio.AddComponent<ContextProvider>().context = Resources.Load<ViewModel>("ViewModels/VM_AudioManager");
-            Child(audio, "SoundButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleAudio";
-            Child(audio, "MusicButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleMusic";
-            Widgets(canvas, false);
-        }
 
         static Camera Camera()
         {
