@@ -55,6 +55,7 @@ namespace Example
             go.AddComponent<RotationSystem>();
             go.AddComponent<HighlightableSystem>().highlightElementPrefab = Resources.Load<GameObject>("Prefabs/Elements/Paint");
             go.AddComponent<LevelHUDLoader>().canvas = canvas.GetComponent<Canvas>();
+            Tutorials.AddTo(Level);
         }
     }
 
@@ -99,7 +100,7 @@ namespace Example
         public static void Level(string name)
         {
             Match3Framework.Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>(name);
-            SceneManager.LoadScene(Scenes.Level);
+            Manager<SceneLoader>.Instance.LoadSceneAsync(Scenes.Level);
         }
 
         static Vector3 ScreenPos(int row, int column)

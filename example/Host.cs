@@ -60,9 +60,10 @@ namespace Example
 
         static bool Busy()
         {
+            // A scene load and its transition run on LateUpdate callbacks.
             bool busy = false;
             BoardBusy(ref busy);
-            return busy;
+            return busy || UnityEngine.Object.FindObjectOfType<LateUpdateCallbackPublisher>() != null;
         }
 
         // The board's part of the host (example/Board.cs), there once the board builds.

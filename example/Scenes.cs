@@ -16,7 +16,7 @@ namespace Example
         public static void Register()
         {
             SceneManager.Register(Title, s => BuildTitle());
-            SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); });
+            SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); Tutorials.AddTo(Map); });
             SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
             RegisterBoard();
         }

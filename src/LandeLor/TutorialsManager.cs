@@ -33,9 +33,9 @@ namespace LandeLor
             EventManager.StartListening("SaveGame_SetDefaults", () => { bIgnoreSaveData = false; });
             EventManager.StartListening("SaveGame_GatherData", () => { bIgnoreSaveData = false; });
             EventManager.StartListening("SaveGame_SpreadData", () => { bIgnoreSaveData = false; });           
-            EventManager.StartListening("OnSceneLoad", OnSceneLoadListener);
+            EventManager.StartListening("OnSceneLoad", OnSceneLoadListener, EventType.GlobalEvent);
             EventManager.StartListening("OnSceneUnload", OnSceneUnloadListener);
-            EventManager.StartListening("OnMainSceneLoad", OnMainSceneLoadListener);
+            EventManager.StartListening("OnMainSceneLoad", OnMainSceneLoadListener, EventType.GlobalEvent);
             EventManager.StartListening("OnMainSceneUnload", OnMainSceneUnloadListener);
         }
 

@@ -1,0 +1,80 @@
+using LandeLor;
+using LandeLor.ReactiveUI;
+using NodeBasedTutorial;
+using NodeEditorFramework;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    // The tutorial objects of a scene, as a scene file would hold them: the scene's tutorial canvas
+    // (Assets/Resources/Tutorials/<scene>Tutorial) in a NodeCanvasSceneSave, the helper object whose
+    // methods its nodes call (MapEventsHelperObject on the map, TutorialsHelperObject in a level), the
+    // helper cursor, the mask and the dialogue view bound to VM_Dialogue.
+    public static class Tutorials
+    {
+        public static void AddTo(string scene)
+        {
+            // The manager hears the scene's load events and starts its canvases.
+            var manager = Manager<TutorialsManager>.Instance;
+            bool map = scene == Scenes.Map;
+            var ui = GameObject.FindWithTag("MainCanvas") ?? Object.FindObjectOfType<Canvas>().gameObject;
+            var dialogueVM = Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue");
+
+            var dialogue = Child(ui, "Dialogue");
+            dialogue.AddComponent<ContextProvider>().context = dialogueVM;
+            var box = Child(dialogue, "DialogueBox");
+            box.AddComponent<ReactiveGameObject>().go = "dialogueGO";
+            Child(box, "Message").AddComponent<Text>().gameObject.AddComponent<ReactiveText>().text = "message";
+
+            var cursor = Child(ui, "HelperCursor");
+            var controller = new RuntimeAnimatorController();
+            controller.parameters = new[] { Trigger("OnPointerRight"), Trigger("OnPointerLeft"), Trigger("OnStop") };
+            cursor.AddComponent<Animator>().runtimeAnimatorController = controller;
+            var mask = Child(ui, "TutorialMask");
+
+            var helperGO = new GameObject(map ? "MapEventsHelperObject" : "TutorialsHelperObject");
+            helperGO.SetActive(false);
+            Component helper;
+            if (map)
+            {
+                var h = helperGO.AddComponent<MapEventsHelperObject>();
+                h.helperCursor = cursor.AddComponent<HelperCursor>(); h.mask = mask; h.dialogueVM = dialogueVM;
+                helper = h;
+            }
+            else
+            {
+                var h = helperGO.AddComponent<TutorialsHelperObject>();
+                h.helperCursor = cursor.AddComponent<HelperCursor>(); h.mask = mask; h.dialogueVM = dialogueVM;
+                helper = h;
+            }
+            helperGO.SetActive(true);
+
+            var tutorial = Resources.Load<TutorialNodeCanvas>("Tutorials/" + (map ? "Map" : "Level") + "Tutorial");
+            tutorial.helperObject = helper;
+            tutorial.dialogueVM = dialogueVM;
+            new GameObject("Tutorial").AddComponent<NodeCanvasSceneSave>().savedNodeCanvas = tutorial;
+
+            // The map's tutorial starts a second after the map is shown (the timeout runs on game
+            // time, which stands still while the scene loads).
+            if (map)
+            {
+                var start = new GameObject("TutorialStart");
+                start.SetActive(false);
+                var dispatcher = start.AddComponent<UIEventDispatcher>();
+                dispatcher.timeout = 1f;
+                dispatcher.events = new[] { new UI.ButtonEvent { eventName = "OnMapTutorial", args = new UI.EventArgument[0] } };
+                start.SetActive(true);
+            }
+        }
+
+        static AnimatorControllerParameter Trigger(string name) { return new AnimatorControllerParameter { name = name }; }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+    }
+}
