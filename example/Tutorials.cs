@@ -1,8 +1,10 @@
+using System.Linq;
 using LandeLor;
 using LandeLor.ReactiveUI;
 using NodeBasedTutorial;
 using NodeEditorFramework;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
@@ -18,7 +20,8 @@ namespace Example
             // The manager hears the scene's load events and starts its canvases.
             var manager = Manager<TutorialsManager>.Instance;
             bool map = scene == Scenes.Map;
-            var ui = GameObject.FindWithTag("MainCanvas") ?? Object.FindObjectOfType<Canvas>().gameObject;
+            var canvases = SceneManager.GetSceneByPath(scene).GetRootGameObjects().Where(go => go.GetComponent<Canvas>() != null);
+            var ui = canvases.FirstOrDefault(go => go.CompareTag("MainCanvas")) ?? canvases.First();
             var dialogueVM = Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue");
 
             var dialogue = Child(ui, "Dialogue");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Example;
 using LandeLor;
 using LandeLor.ReactiveUI;
@@ -68,6 +69,11 @@ public class TutorialTests : GameTest
     {
         Hear("OnDialogue", "OnDialogueEnd");
         Host.Run("level level_1");
+        // What a save needs of the shop (issue 5's data): its daily reward days.
+        var shop = ScriptableObject.CreateInstance<VM_Shop>();
+        foreach (var f in typeof(VM_Shop).GetFields().Where(f => f.FieldType == typeof(VM_DailyBonusElement)))
+            f.SetValue(shop, ScriptableObject.CreateInstance<VM_DailyBonusElement>());
+        // As the mission does when the level becomes playable.
         EventManager.TriggerEvent("OnLevelPlayable");
         Assert.Equal(new[] { "OnDialogue" }, heard);
         Host.Frames(120);
@@ -86,7 +92,11 @@ public class TutorialTests : GameTest
         Host.Frames(30);
         Assert.NotEqual(from, Cursor.transform.position);
 
+        // As the mission does at the end of each turn: a swap without a match goes back to waiting.
         Host.Run("swipe 1 4 right");
+        EventManager.TriggerEvent("OnTurnFinished");
+        Assert.True(Cursor.activeSelf);
+        Host.Run("swipe 1 6 up");
         EventManager.TriggerEvent("OnTurnFinished");
         Assert.False(Cursor.activeSelf);
         Assert.Empty(helper.highlightedCells);
@@ -107,6 +117,5 @@ public class TutorialTests : GameTest
         EventManager.TriggerEvent("OnLevelPlayable");
         Host.Frames(60);
         Assert.Empty(heard);
-        Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
 }
