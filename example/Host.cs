@@ -40,6 +40,8 @@ namespace Example
                 default:
                     bool handled = false;
                     BoardCommand(a, ref handled);
+                    if (!handled) EditorCommand(a, ref handled);
+                    if (!handled) WidgetCommand(a, ref handled);
                     if (!handled) { Out.WriteLine("unknown command: " + a[0]); return; }
                     break;
             }
@@ -70,6 +72,12 @@ namespace Example
         static partial void BoardCommand(string[] a, ref bool handled);
         static partial void BoardBusy(ref bool busy);
         static partial void ShowBoard();
+        // The level editor's part (example/Editor.cs).
+        static partial void EditorCommand(string[] a, ref bool handled);
+        static partial void ShowBorders();
+        // The settings and pause widgets' part (example/Widgets.cs).
+        static partial void WidgetCommand(string[] a, ref bool handled);
+        static partial void ShowWidgets();
 
         public static void Press(string name)
         {
@@ -94,6 +102,8 @@ namespace Example
                 Out.WriteLine("scene " + s.path + (s == SceneManager.GetActiveScene() ? " (active)" : ""));
             }
             ShowBoard();
+            ShowBorders();
+            ShowWidgets();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

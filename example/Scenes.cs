@@ -16,13 +16,16 @@ namespace Example
         public static void Register()
         {
             SceneManager.Register(Title, s => BuildTitle());
-            SceneManager.Register(Map, s => { Camera(); Canvas("MainCanvas"); Tutorials.AddTo(Map); });
+            SceneManager.Register(Map, s => { Camera(); Widgets(Canvas("MainCanvas"), false); Tutorials.AddTo(Map); });
             SceneManager.Register(Shop, s => Canvas("ShopCanvas"));
             RegisterBoard();
+            RegisterEditor();
         }
 
         // The level scene (example/Board.cs), there once the board builds.
         static partial void RegisterBoard();
+        // The level editor scene (example/Editor.cs).
+        static partial void RegisterEditor();
 
         static void BuildTitle()
         {
@@ -33,6 +36,7 @@ namespace Example
             audio.AddComponent<ContextProvider>().context = Resources.Load<ViewModel>("ViewModels/VM_AudioManager");
             Child(audio, "SoundButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleAudio";
             Child(audio, "MusicButton").AddComponent<ReactiveButtonEvent>().onClick = "toggleMusic";
+            Widgets(canvas, false);
         }
 
         static Camera Camera()

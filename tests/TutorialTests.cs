@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Example;
 using LandeLor;
 using LandeLor.ReactiveUI;
@@ -69,10 +68,6 @@ public class TutorialTests : GameTest
     {
         Hear("OnDialogue", "OnDialogueEnd");
         Host.Run("level level_1");
-        // What a save needs of the shop (issue 5's data): its daily reward days.
-        var shop = ScriptableObject.CreateInstance<VM_Shop>();
-        foreach (var f in typeof(VM_Shop).GetFields().Where(f => f.FieldType == typeof(VM_DailyBonusElement)))
-            f.SetValue(shop, ScriptableObject.CreateInstance<VM_DailyBonusElement>());
         // As the mission does when the level becomes playable.
         EventManager.TriggerEvent("OnLevelPlayable");
         Assert.Equal(new[] { "OnDialogue" }, heard);
