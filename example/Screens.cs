@@ -113,6 +113,7 @@ namespace Example
                 Button(cheats, "Cheat_" + c, c);
             Child(cheats, "StartLevel").AddComponent<ReactiveInputFieldInt>().intValue = "startLevel";
             Widgets(canvas, false);
+            Tutorials.AddTo(Map);
         }
 
         static void BuildShop()
