@@ -29,6 +29,7 @@ namespace Example
             Camera();
             var canvas = new GameObject("Canvas", typeof(RectTransform));
             canvas.AddComponent<Canvas>();
+            Widgets(canvas, true);
             var container = new GameObject("FieldContainer", typeof(RectTransform)) { tag = FieldContainerTag };
             container.transform.SetParent(canvas.transform, false);
             var rect = (RectTransform)container.transform;
@@ -55,6 +56,7 @@ namespace Example
             go.AddComponent<RotationSystem>();
             go.AddComponent<HighlightableSystem>().highlightElementPrefab = Resources.Load<GameObject>("Prefabs/Elements/Paint");
             LevelHUD(canvas, controller);
+            Tutorials.AddTo(Level);
         }
     }
 
@@ -69,7 +71,7 @@ namespace Example
             {
                 case "level": Level(a[1]); break;
                 case "swipe": Swipe(int.Parse(a[1]), int.Parse(a[2]), a[3]); break;
-                case "tap": Tap(int.Parse(a[1]), int.Parse(a[2])); break;
+                case "tap": Tap(int.Parse(a[1]), int.Parse(a[2]), a.Length > 3 && a[3] == "right"); break;
                 default: handled = false; break;
             }
         }
@@ -78,7 +80,7 @@ namespace Example
         public static void Level(string name)
         {
             SelectLevel(name);
-            SceneManager.LoadScene(Scenes.Level);
+            Manager<SceneLoader>.Instance.LoadSceneAsync(Scenes.Level);
         }
 
         static Vector3 ScreenPos(int row, int column)
@@ -102,19 +104,24 @@ namespace Example
             PlayerLoop.Frame();
         }
 
-        public static void Tap(int row, int column)
+        public static void Tap(int row, int column, bool right = false)
         {
-            Input.mousePosition = ScreenPos(row, column);
-            Input.Set(KeyCode.Mouse0, true);
+            Click(ScreenPos(row, column), right ? KeyCode.Mouse1 : KeyCode.Mouse0);
+        }
+
+        static void Click(Vector3 position, KeyCode button)
+        {
+            Input.mousePosition = position;
+            Input.Set(button, true);
             Frames(2);
-            Input.Set(KeyCode.Mouse0, false);
+            Input.Set(button, false);
             PlayerLoop.Frame();
         }
 
         static partial void BoardBusy(ref bool busy)
         {
             var controller = FieldController.Instance;
-            if (controller == null || Field == null) return;
+            if (controller == null || Field == null || controller.GetType().Name == "FieldEditorController") return;
             busy = controller.State != "Idle" || controller.GetComponents<ISystem>().Any(s => s.IsBusy) || MissionBusy();
         }
 
@@ -151,7 +158,7 @@ namespace Example
         {
             switch (token.ElementType.name)
             {
-                case "Token": return token.ColorType.name[0];
+                case "Token": return token.ColorType.name == "Random" ? '?' : token.ColorType.name[0];
                 case "LineH": return '-';
                 case "LineV": return '|';
                 case "Bomb": return '*';

@@ -34,12 +34,14 @@ namespace Example
             switch (a[0])
             {
                 case "frames": Frames(int.Parse(a[1])); return;
-                case "press": Press(a[1]); break;
+                case "press": Press(a[1], a.Length > 2 ? int.Parse(a[2]) : 1); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
                 case "show": Show(); return;
                 default:
                     bool handled = false;
                     BoardCommand(a, ref handled);
+                    if (!handled) EditorCommand(a, ref handled);
+                    if (!handled) WidgetCommand(a, ref handled);
                     if (!handled) { Out.WriteLine("unknown command: " + a[0]); return; }
                     break;
             }
@@ -60,19 +62,27 @@ namespace Example
 
         static bool Busy()
         {
+            // A scene load and its transition run on LateUpdate callbacks.
             bool busy = false;
             BoardBusy(ref busy);
-            return busy;
+            return busy || UnityEngine.Object.FindObjectOfType<LateUpdateCallbackPublisher>() != null;
         }
 
         // The board's part of the host (example/Board.cs), there once the board builds.
         static partial void BoardCommand(string[] a, ref bool handled);
         static partial void BoardBusy(ref bool busy);
         static partial void ShowBoard();
+        // The level editor's part (example/Editor.cs).
+        static partial void EditorCommand(string[] a, ref bool handled);
+        static partial void ShowBorders();
+        // The settings and pause widgets' part (example/Widgets.cs).
+        static partial void WidgetCommand(string[] a, ref bool handled);
+        static partial void ShowWidgets();
 
-        public static void Press(string name)
+        // Clicks the first active GameObject of that name, or the n-th (for the copies of a list).
+        public static void Press(string name, int n = 1)
         {
-            var go = GameObject.Find(name);
+            var go = n == 1 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ElementAtOrDefault(n - 1);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) { Out.WriteLine("no button " + name); return; }
             foreach (var h in handlers) h.OnPointerClick(new PointerEventData());
@@ -93,6 +103,8 @@ namespace Example
                 Out.WriteLine("scene " + s.path + (s == SceneManager.GetActiveScene() ? " (active)" : ""));
             }
             ShowBoard();
+            ShowBorders();
+            ShowWidgets();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

@@ -27,6 +27,8 @@ namespace SmartLocalization
             {
                 if (s_Instance == null)
                     s_Instance = new GameObject("LanguageManager").AddComponent<LanguageManager>();
+                // Made while a scene is built, its Awake waits for the scene's objects: load now.
+                s_Instance.Setup();
                 return s_Instance;
             }
         }
@@ -38,6 +40,12 @@ namespace SmartLocalization
 
         void Awake()
         {
+            Setup();
+        }
+
+        void Setup()
+        {
+            if (m_Cultures != null) return;
             s_Instance = this;
             var list = Resources.Load(LanguageRuntimeData.AvailableCulturesFilePath()) as TextAsset;
             if (list != null)

@@ -171,12 +171,14 @@ namespace UnityEngine
                 if (!mb.m_Destroyed && mb.gameObject.IsInScene && mb.gameObject.activeInHierarchy) AwakeAndEnable(mb);
         }
 
+        // Every behaviour of the copy joins the loop; the active ones wake now, the others when activated.
         internal static void Awaken(GameObject root)
         {
-            foreach (var go in root.Tree(false).ToList())
+            foreach (var go in root.Tree(true).ToList())
                 foreach (var mb in go.m_Components.OfType<MonoBehaviour>().ToList())
                 {
                     if (!s_Behaviours.Contains(mb)) s_Behaviours.Add(mb);
+                    if (!go.activeInHierarchy) continue;
                     if (s_DeferDepth > 0) s_Deferred.Add(mb);
                     else AwakeAndEnable(mb);
                 }
@@ -373,16 +375,14 @@ namespace UnityEngine
             }
         }
 
-        // Host: forget everything between runs (tests), as a new play session would; static
-        // references to engine objects are cleared as a domain reload would clear them.
-        // An engine object, or a collection or property of them (a static cache of a past session).
+        // A static field that holds engine objects, directly or in an array, list or property of them.
         static bool HoldsObjects(Type t)
         {
-            if (typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return HoldsObjects(t.GetElementType());
-            return t.IsGenericType && t.GetGenericArguments().Any(HoldsObjects);
+            return typeof(Object).IsAssignableFrom(t) || (t.IsArray && HoldsObjects(t.GetElementType())) || (t.IsGenericType && t.GetGenericArguments().Any(HoldsObjects));
         }
 
+        // Host: forget everything between runs (tests), as a new play session would; static
+        // references to engine objects are cleared as a domain reload would clear them.
         public static void Reset()
         {
             foreach (var t in typeof(PlayerLoop).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
@@ -395,7 +395,7 @@ namespace UnityEngine
             s_Behaviours.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear(); s_Timers.Clear(); s_Deferred.Clear();
             s_DeferDepth = 0; s_FixedAccumulator = 0f;
             onUpdate = null; onEndOfFrame = null;
-            Time.timeScale = 1f;
+            Time.timeScale = 1f; QualitySettings.s_Level = 2;
             Resources.s_Cache.Clear();
             SceneManager.Reset();
             UnityEngine.Purchasing.UnityPurchasing.Reset(); UnityEngine.Advertisements.Advertisement.Reset();
