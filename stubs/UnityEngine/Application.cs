@@ -95,7 +95,7 @@ namespace UnityEngine
 
         static void Write(string kind, object message)
         {
-            if (kind == "error") errors.Add(message + ""); if (kind == "error" && message is Exception ex0) System.Console.Error.WriteLine(ex0);
+            if (kind == "error") errors.Add(message + "");
             if (unityLogger.logEnabled && output != null) output.WriteLine("[" + kind + "] " + message);
         }
         public static void Log(object message) { Write("log", message); }
