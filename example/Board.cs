@@ -70,7 +70,7 @@ namespace Example
             switch (a[0])
             {
                 case "level": Level(a[1]); break;
-                case "swipe": Swipe(int.Parse(a[1]), int.Parse(a[2]), a[3]); break;
+                case "swipe": Swipe(int.Parse(a[1]), int.Parse(a[2]), a[3], a.Length > 4 ? int.Parse(a[4]) : 1); break;
                 case "tap": Tap(int.Parse(a[1]), int.Parse(a[2]), a.Length > 3 && a[3] == "right"); break;
                 default: handled = false; break;
             }
@@ -90,16 +90,16 @@ namespace Example
             return Camera.main.WorldToScreenPoint(field.ParentTransform.TransformPoint(cell.LocalWorldPosition));
         }
 
-        // Finger down on the cell, moved onto its neighbour over a few frames, and up.
-        public static void Swipe(int row, int column, string dir)
+        // Finger down on the cell, moved onto its neighbour (or over n cells) over a few frames, and up.
+        public static void Swipe(int row, int column, string dir, int n = 1)
         {
             int dr = dir == "up" ? 1 : dir == "down" ? -1 : 0, dc = dir == "right" ? 1 : dir == "left" ? -1 : 0;
             if (dr == 0 && dc == 0) { Out.WriteLine("no direction " + dir); return; }
-            Vector3 from = ScreenPos(row, column), to = ScreenPos(row + dr, column + dc);
+            Vector3 from = ScreenPos(row, column), to = ScreenPos(row + dr * n, column + dc * n);
             Input.mousePosition = from;
             Input.Set(KeyCode.Mouse0, true);
             Frames(2);
-            for (int i = 1; i <= 4; i++) { Input.mousePosition = Vector3.Lerp(from, to, i / 4f); PlayerLoop.Frame(); }
+            for (int i = 1; i <= 4 * n; i++) { Input.mousePosition = Vector3.Lerp(from, to, i / (4f * n)); PlayerLoop.Frame(); }
             Input.Set(KeyCode.Mouse0, false);
             PlayerLoop.Frame();
         }

@@ -197,6 +197,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             SceneData scene = parent != null ? parent.gameObject.m_Scene : SceneManager.CreationScene;
             var root = CloneShape(src, scene, map);
+            foreach (var g in root.Tree(true)) g.m_Scene = scene;
             root.name = src.name + "(Clone)";
             foreach (var pair in map.ToList())
                 if (pair.Key is Component sc && !(sc is Transform))
@@ -223,7 +224,6 @@ namespace UnityEngine
             foreach (var child in src.transform.m_Children)
             {
                 var cc = CloneShape(child.gameObject, null, map);
-                cc.m_Scene = scene;
                 cc.transform.m_Parent = go.transform;
                 go.transform.m_Children.Add(cc.transform);
             }

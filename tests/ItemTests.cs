@@ -1,0 +1,110 @@
+using System.Linq;
+using Example;
+using LandeLor;
+using Match3Framework;
+using Match3Framework.Core;
+using UnityEngine;
+using Xunit;
+
+// Boosters chosen on the map, bonus items and the character's skill in a level of the example.
+public class ItemTests : GameTest
+{
+    static MyGameSettings Settings { get { return MyGameSettings.Instance; } }
+    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+    static M3Field Field { get { return FieldController.Instance.GetField(); } }
+    static int Count(string type)
+    {
+        int n = 0;
+        Field.ForEveryActiveInnerCell(c => { if (c.pToken != null && c.pToken.ElementType.name == type) n++; });
+        return n;
+    }
+
+    // The level tutorial (a do-once node) has run on this save, so a level starts without its dialogue.
+    static void SkipLevelTutorial() { SaveGameManager.SetBool("8e2a6f10-4c3d-4f7a-b1e9-0d5c7a9e3b03", true); }
+
+    [Fact]
+    public void BoostersChosenOnTheMapActAtLevelStart()
+    {
+        Run("press PlayButton", "frames 60");
+        SkipLevelTutorial();
+        foreach (var b in Settings.boosterItems) { b.bUnlocked.Value = true; b.amount.Value = 1; }
+        Run("press Level1", "press Booster 2", "press Booster 3", "press PlayLevel", "frames 300");
+        Assert.Equal(new[] { 1, 0, 0 }, Settings.boosterItems.Select(b => b.amount.Value));
+        Assert.True(Count("Bomb") > 0);
+        Assert.True(Settings.gameCharacter.curScore.Value > 0);
+    }
+
+    // A level opened from the map with the bonus items unlocked, one of each.
+    static void LevelWithBonusItems()
+    {
+        Run("press PlayButton", "frames 60");
+        SkipLevelTutorial();
+        foreach (var b in Settings.bonusItems) { b.bUnlocked.Value = true; b.amount.Value = 1; }
+        Run("press Level1", "press PlayLevel", "frames 300");
+    }
+
+    [Fact]
+    public void UfoDamagesTheTappedCellsTopElementWithoutCostingAMove()
+    {
+        LevelWithBonusItems();
+        var ufo = Settings.bonusItems[0];
+        var token = Field.GetActiveCell(5, 5).pToken;
+        Run("press SelectBonus", "tap 5 5");
+        Assert.Equal(0, ufo.amount.Value);
+        Assert.NotSame(token, Field.GetActiveCell(5, 5).pToken);
+        Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
+        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
+    }
+
+    [Fact]
+    public void ClusterBombLeavesAnActivationAndDeselectCancels()
+    {
+        LevelWithBonusItems();
+        var bomb = Settings.bonusItems[1];
+        Run("press SelectBonus 2", "press DeselectBonus 2", "tap 5 5");
+        Assert.Equal(1, bomb.amount.Value);
+        int bombs = Count("Bomb");
+        Run("press SelectBonus 2", "tap 5 5");
+        Assert.Equal(0, bomb.amount.Value);
+        Assert.Equal(bombs + 1, Count("Bomb"));
+        Assert.Equal('*', Host.Cell(Field.GetActiveCell(5, 5))[0]);
+        Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
+    }
+
+    static string Board()
+    {
+        var b = new System.Text.StringBuilder();
+        Field.ForEveryActiveInnerCell(c => b.Append(Host.Cell(c)));
+        return b.ToString();
+    }
+
+    // Each kind's skill, its bar filled (as the character boost does), fired from the HUD's skill
+    // button with the input it asks for; Doggo rewinds the turn played before.
+    [Theory]
+    [InlineData("Male")]
+    [InlineData("Robot")]
+    [InlineData("HigherRace")]
+    [InlineData("Female", "tap 5 5", "tap 7 7")]
+    [InlineData("Jelly", "tap 5 5", "tap 7 7")]
+    [InlineData("Frog", "swipe 5 3 right 2")]
+    [InlineData("Doggo")]
+    public void CharacterSkillActsWhenTheBarIsFull(string kind, params string[] input)
+    {
+        var character = Settings.gameCharacter = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_" + kind);
+        SkipLevelTutorial();
+        Run("level level_1", "swipe 4 1 up");
+        ((VM_LevelTarget)VM_LevelHUD.Instance.levelTargetVMs.Value[0]).amount.Value = 40;
+        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
+        string board = Board();
+        character.Boost();
+        Assert.True(VM_Character.Instance.bAvailable.Value);
+        Run("press CharacterSkill");
+        Run(input);
+        Run("frames 200");
+        Assert.NotEqual(board, Board());
+        Assert.True(character.curScore.Value < character.FullBarScore);
+        Assert.False(character.bSelected.Value);
+        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
+        Assert.Equal(kind == "Doggo" ? 20 : 19, VM_LevelHUD.Instance.moves.Value);
+    }
+}
