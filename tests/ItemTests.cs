@@ -71,6 +71,8 @@ public class ItemTests : GameTest
         Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
     }
 
+    static GameObject Mask { get { return VM_LevelHUD.Instance.mask.Value; } }
+
     static string Board()
     {
         var b = new System.Text.StringBuilder();
@@ -99,12 +101,58 @@ public class ItemTests : GameTest
         character.Boost();
         Assert.True(VM_Character.Instance.bAvailable.Value);
         Run("press CharacterSkill");
+        // The skills that ask for cells mask the HUD while the player picks them.
+        Assert.Equal(input.Length > 0, Mask.activeSelf);
         Run(input);
         Run("frames 200");
         Assert.NotEqual(board, Board());
         Assert.True(character.curScore.Value < character.FullBarScore);
-        Assert.False(character.bSelected.Value);
+        Assert.False(character.bSelected.Value || Mask.activeSelf);
         Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
         Assert.Equal(kind == "Doggo" ? 20 : 19, VM_LevelHUD.Instance.moves.Value);
+    }
+
+    [Fact]
+    public void RotateButtonsTurnTheBoardWithoutCostingAMove()
+    {
+        SkipLevelTutorial();
+        Run("level level_1");
+        string bottomRow = Row(1), board = Board();
+        Run("press RotateRight");
+        // Clockwise: the bottom row becomes the left column, read from the top.
+        Assert.Equal(bottomRow, string.Concat(Enumerable.Range(1, 9).Select(r => Host.Cell(Field.GetActiveCell(10 - r, 1)))));
+        Run("press RotateLeft");
+        Assert.Equal(board, Board());
+        Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
+    }
+
+    static string Row(int r) { return string.Concat(Enumerable.Range(1, 9).Select(c => Host.Cell(Field.GetActiveCell(r, c)))); }
+
+    // The level cheats' buttons in the HUD of a level opened from the map; with no moves left no
+    // bonus stage adds to the score the cheat sets.
+    [Theory]
+    [InlineData("onWin1", 2)]
+    [InlineData("onWin2", 3)]
+    [InlineData("onWin3", 4)]
+    [InlineData("onWinAndQuit", 4)]
+    [InlineData("onLose", 1)]
+    [InlineData("onShuffle", 1)]
+    [InlineData("onRestart", 1)]
+    public void LevelCheats(string cheat, int rating)
+    {
+        Run("press PlayButton", "frames 60");
+        SkipLevelTutorial();
+        Run("press Level1", "press PlayLevel", "frames 300");
+        var hud = VM_LevelHUD.Instance;
+        string board = Board();
+        int coins = Settings.coins.Value;
+        hud.moves.Value = cheat.StartsWith("onWin") ? 0 : 5;
+        Run("press Cheat_" + cheat, "frames 300");
+        Assert.Equal(rating, Resources.Load<VM_Level>("Data/ViewModel/Levels/VM_Level1").rating.Value);
+        Assert.Equal(cheat == "onWinAndQuit" ? Example.Scenes.Map : Example.Scenes.Level, UnityEngine.SceneManagement.SceneManager.GetActiveScene().path);
+        if (cheat == "onWinAndQuit") Assert.Equal(coins + 75, Settings.coins.Value);
+        if (cheat == "onLose") Assert.True(hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).IsName("OutOfTurnsDialogue"));
+        if (cheat == "onShuffle") Assert.NotEqual(board, Board());
+        if (cheat == "onRestart") Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
     }
 }
