@@ -107,8 +107,7 @@ public class EditorTests : GameTest
         Assert.True(MyGameSettings.Instance.bEditorMode);
         Assert.NotNull(Edge(4.5f, 3).pBorderElement);
         Assert.DoesNotContain("?", Enumerable.Range(1, 9).Select(r => Cell(r, 1)));
-        MissionType.Instance.guiVM.Quit();
-        Run("frames 10");
+        Run("press Exit", "frames 10");
         Assert.Equal(EditorScene, SceneManager.GetActiveScene().path);
         Assert.Equal(5, VM.maxMoves.Value);
         Assert.NotNull(Edge(4.5f, 3).pBorderElement);
