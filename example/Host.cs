@@ -78,6 +78,8 @@ namespace Example
         // The settings and pause widgets' part (example/Widgets.cs).
         static partial void WidgetCommand(string[] a, ref bool handled);
         static partial void ShowWidgets();
+        // The tutorials' part (example/Tutorials.cs).
+        static partial void ShowTutorial();
 
         // Clicks the first active GameObject of that name, or the n-th (for the copies of a list).
         public static void Press(string name, int n = 1)
@@ -105,6 +107,7 @@ namespace Example
             ShowBoard();
             ShowBorders();
             ShowWidgets();
+            ShowTutorial();
             foreach (var provider in UnityEngine.Object.FindObjectsOfType<ContextProvider>())
                 if (provider.context != null) ShowViewModel(provider.context);
         }

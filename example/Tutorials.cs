@@ -9,8 +9,8 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    // The tutorial objects of a scene, as a scene file would hold them: the scene's tutorial canvas
-    // (Assets/Resources/Tutorials/<scene>Tutorial) in a NodeCanvasSceneSave, the helper object whose
+    // The tutorial objects of a scene, as a scene file would hold them: the scene's tutorial
+    // canvases (Assets/Resources/Tutorials: MapTutorial; LevelTutorial and LevelBonusTutorial) in NodeCanvasSceneSaves, the helper object whose
     // methods its nodes call (MapEventsHelperObject on the map, TutorialsHelperObject in a level), the
     // helper cursor, the mask and the dialogue view bound to VM_Dialogue.
     public static class Tutorials
@@ -53,10 +53,13 @@ namespace Example
             }
             helperGO.SetActive(true);
 
-            var tutorial = Resources.Load<TutorialNodeCanvas>("Tutorials/" + (map ? "Map" : "Level") + "Tutorial");
-            tutorial.helperObject = helper;
-            tutorial.dialogueVM = dialogueVM;
-            new GameObject("Tutorial").AddComponent<NodeCanvasSceneSave>().savedNodeCanvas = tutorial;
+            foreach (var name in map ? new[] { "MapTutorial" } : new[] { "LevelTutorial", "LevelBonusTutorial" })
+            {
+                var tutorial = Resources.Load<TutorialNodeCanvas>("Tutorials/" + name);
+                tutorial.helperObject = helper;
+                tutorial.dialogueVM = dialogueVM;
+                new GameObject(name).AddComponent<NodeCanvasSceneSave>().savedNodeCanvas = tutorial;
+            }
 
             // The map's tutorial starts a second after the map is shown (the timeout runs on game
             // time, which stands still while the scene loads).
@@ -78,6 +81,27 @@ namespace Example
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent.transform, false);
             return go;
+        }
+    }
+
+    public static partial class Host
+    {
+        // `show`: the dialogue, the helper cursor, the highlighted cells and UI objects, the cells
+        // that input is limited to and the move hint lock.
+        static partial void ShowTutorial()
+        {
+            var helper = UnityEngine.Object.FindObjectOfType<TutorialsHelperObject>();
+            var map = UnityEngine.Object.FindObjectOfType<MapEventsHelperObject>();
+            var cursor = helper != null ? helper.helperCursor : map != null ? map.helperCursor : null;
+            if (cursor == null) return;
+            var dialogue = Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue");
+            Out.WriteLine("tutorial: dialogue " + (dialogue.dialogueGO.Value.activeSelf ? "shown" : "hidden")
+                + ", cursor " + (cursor.gameObject.activeSelf ? "at " + cursor.transform.position : "hidden")
+                + ", highlighted UI [" + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.sortingOrder == 99).Select(c => c.name)) + "]");
+            if (helper == null) return;
+            Out.WriteLine("tutorial: highlighted cells [" + string.Join(", ", helper.highlightedCells.Select(c => c.Row + "," + c.Column))
+                + "], input limited to [" + string.Join(", ", Match3Framework.Systems.InteractibleSystem.Instance.cellsToIgnoreRaycast.Select(c => c.Row + "," + c.Column))
+                + "], move hint " + (Match3Framework.Systems.MatchableSystem.Instance.bLockMoveHint ? "locked" : "free"));
         }
     }
 }

@@ -64,10 +64,8 @@ public class TutorialTests : GameTest
     [Fact]
     public void LevelTutorialShowsTheSwapUntilTheTurnAndRunsOncePerSave()
     {
-        Hear("OnDialogue", "OnDialogueEnd");
+        Hear("OnDialogue", "OnDialogueEnd", "OnTurnFinished");
         Host.Run("level level_1");
-        // As the mission does when the level becomes playable.
-        EventManager.TriggerEvent("OnLevelPlayable");
         Assert.Equal(new[] { "OnDialogue" }, heard);
         Host.Frames(120);
         Assert.Equal("Swap two neighbouring pieces to make a line of three.", Dialogue.message.Value);
@@ -85,30 +83,61 @@ public class TutorialTests : GameTest
         Host.Frames(30);
         Assert.NotEqual(from, Cursor.transform.position);
 
-        // As the mission does at the end of each turn: a swap without a match goes back to waiting.
-        Host.Run("swipe 1 4 right");
-        EventManager.TriggerEvent("OnTurnFinished");
+        // A swap without a match is no real turn: the tutorial waits on.
+        Host.Run("swipe 1 1 up");
+        Assert.Equal(new[] { "OnDialogue", "OnTurnFinished" }, heard);
         Assert.True(Cursor.activeSelf);
         Host.Run("swipe 1 6 up");
-        EventManager.TriggerEvent("OnTurnFinished");
         Assert.False(Cursor.activeSelf);
         Assert.Empty(helper.highlightedCells);
         Assert.Empty(InteractibleSystem.Instance.cellsToIgnoreRaycast);
         Assert.False(MatchableSystem.Instance.bLockMoveHint);
-        Host.Frames(20);
-        Assert.Equal(new[] { "OnDialogue" }, heard);
-        Host.Frames(20);
-        Assert.Equal(new[] { "OnDialogue", "OnDialogueEnd" }, heard);
+        Host.Frames(70);
+        Assert.Contains("OnDialogueEnd", heard);
+        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
 
         // A new session on the same save: the do-once node takes its other output.
         PlayerLoop.Reset();
         Host.Start(saveFolder);
         SaveGameManager.Load();
-        Host.Run("level level_1");
         heard.Clear();
         Hear("OnDialogue");
-        EventManager.TriggerEvent("OnLevelPlayable");
+        Host.Run("level level_1");
         Host.Frames(60);
         Assert.Empty(heard);
+    }
+
+    // The level's second canvas queues its bonus item hint (priority 1) behind the swap tutorial
+    // (priority 0): board input off, the UFO button highlighted and pointed at, then input on again
+    // and the canvas restarts.
+    [Fact]
+    public void BonusHintWaitsForTheSwapTutorialTurnsInputOffHighlightsTheBonusAndResets()
+    {
+        Host.Run("level level_1");
+        Host.Frames(120);
+        Host.Key(KeyCode.Mouse0);
+        Host.Run("swipe 1 6 up");
+        var ufo = Resources.Load<BonusItem>("Data/Items/Bonus_UFO");
+        var button = System.Array.Find(Object.FindObjectsOfType<ContextProvider>(), p => p.context is VM_BonusItem vm && vm.data == ufo).gameObject;
+        Assert.Null(button.GetComponent<Canvas>());
+        Host.Frames(60);
+        Assert.Equal(99, button.GetComponent<Canvas>().sortingOrder);
+        Assert.NotNull(button.GetComponent<UnityEngine.UI.GraphicRaycaster>());
+        Assert.Equal(button.transform.position, Cursor.transform.position);
+        Assert.False(VM_LevelHUD.Instance.bInputEnabled.Value);
+        // The finger on the board only completes the line.
+        Host.Run("swipe 4 1 up");
+        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
+        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
+
+        Host.Key(KeyCode.Mouse0);
+        Host.Frames(2);
+        Assert.Null(button.GetComponent<Canvas>());
+        Assert.False(Cursor.activeSelf);
+        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
+        var canvas = Resources.Load<NodeBasedTutorial.TutorialNodeCanvas>("Tutorials/LevelBonusTutorial");
+        Assert.Equal(Color.yellow, canvas.GetRootNode().backgroundColor);
+        Host.Run("swipe 4 1 up");
+        Assert.Equal(18, VM_LevelHUD.Instance.moves.Value);
     }
 }
