@@ -156,6 +156,40 @@ public class LivesAndShopTests : ScreenTest
     }
 
     [Fact]
+    public void QuittingALevelAfterAMoveCostsALifeShownOnTheMapAndSaved()
+    {
+        Play();
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(60);
+        Host.Settle();
+        foreach (var c in new[] { "swipe 3 2 down", "press Exit", "press QuitConfirm", "press ReplayQuit", "frames 60" }) Host.Run(c);
+        Host.Settle();
+        Assert.Equal("4", Text("NumLives"));
+        Assert.StartsWith("29:", Text("TimeTillNextLife"));
+        Restart();
+        Play();
+        Assert.Equal("4", Text("NumLives"));
+    }
+
+    [Fact]
+    public void OutOfMovesWithTooFewCoinsOpensTheCoinShopInTheLevel()
+    {
+        Play();
+        Press("CoinsButton");
+        Press("CloseCoinsShop");
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(60);
+        Host.Settle();
+        VM_LevelHUD.Instance.moves.Value = 1;
+        Host.Run("swipe 2 9 up");
+        Press("BuyMoves");
+        Assert.True(Shown("CoinsShop"));
+        Assert.Equal(new[] { 0, 500 }, new[] { VM_LevelHUD.Instance.moves.Value, Settings.coins.Value });
+    }
+
+    [Fact]
     public void CoinsShowOpenTheShopWhereACoinPackIsNotPaidWithoutAStore()
     {
         Play();
