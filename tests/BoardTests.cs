@@ -136,7 +136,7 @@ public class BoardTests : GameTest
     [Fact]
     public void HintShowsAfterIdleTime()
     {
-        Run("level level_2", "frames 240");
+        Run("level level_2", "swipe 2 3 down", "frames 240");
         Assert.Contains(Field.GetValidInnerActiveCells(), c => c.pToken != null && c.pToken.Transform.localPosition != c.LocalWorldPosition);
     }
 
