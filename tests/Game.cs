@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LandeLor;
 using System.IO;
 using Example;
 using UnityEngine;
@@ -11,6 +13,13 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "match3-tests", Guid.NewGuid().ToString("N"));
     protected readonly StringWriter output = new StringWriter();
+    protected readonly List<string> heard = new List<string>();
+
+    // Records each of these events when it is triggered.
+    protected void Hear(params string[] names)
+    {
+        foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n), LandeLor.EventType.GlobalEvent);
+    }
 
     protected GameTest()
     {

@@ -10,13 +10,6 @@ using Xunit;
 // The tutorial canvases of the example's map and level scenes (Assets/Resources/Tutorials).
 public class TutorialTests : GameTest
 {
-    readonly List<string> heard = new List<string>();
-
-    void Hear(params string[] names)
-    {
-        foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n), LandeLor.EventType.GlobalEvent);
-    }
-
     static VM_Dialogue Dialogue { get { return Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue"); } }
     static GameObject Cursor
     {

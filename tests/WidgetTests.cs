@@ -10,13 +10,6 @@ using Xunit;
 
 public class WidgetTests : GameTest
 {
-    readonly List<string> heard = new List<string>();
-
-    void Hear(params string[] names)
-    {
-        foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n));
-    }
-
     // An inactive object gets its components and fields first, as a scene file would hold them.
     static GameObject Build(string name, System.Action<GameObject> setup, GameObject parent = null)
     {
