@@ -28,9 +28,6 @@ namespace UnityEngine.SceneManagement
         public string path { get { return m_Data?.path; } }
         public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
         public int handle { get { return m_Data?.handle ?? 0; } }
-        public int buildIndex { get { return m_Data == null ? -1 : SceneManager.s_Paths.IndexOf(m_Data.path); } }
-        public int rootCount { get { return m_Data?.roots.Count ?? 0; } }
-        public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.Where(g => g).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
@@ -49,7 +46,6 @@ namespace UnityEngine.SceneManagement
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { Reset(); }
 
@@ -64,14 +60,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount { get { return s_Scenes.Count; } }
         public static Scene GetActiveScene() { return new Scene(s_Active); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null || !s_Scenes.Contains(scene.m_Data)) return false;
-            var old = s_Active;
-            s_Active = scene.m_Data;
-            activeSceneChanged?.Invoke(new Scene(old), scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) { return new Scene(s_Scenes[index]); }
         public static Scene GetSceneByPath(string path) { return new Scene(s_Scenes.FirstOrDefault(s => s.path == path)); }
         public static Scene GetSceneByName(string name) { return new Scene(s_Scenes.FirstOrDefault(s => s.name == name || s.path == name)); }
@@ -128,15 +116,12 @@ namespace UnityEngine.SceneManagement
                 foreach (var s in s_Scenes.ToList()) Unload(s);
             var data = new SceneData { path = path, name = Path.GetFileNameWithoutExtension(path) };
             s_Scenes.Add(data);
-            var oldActive = s_Active;
             if (mode == LoadSceneMode.Single || s_Active == null) s_Active = data;
             s_Building = data;
             PlayerLoop.BeginDefer();
             try { s_Builders[path](new Scene(data)); }
             finally { s_Building = null; PlayerLoop.EndDefer(); }
             data.isLoaded = true;
-            PlayerLoop.s_LevelLoadTime = Time.time;
-            if (oldActive != s_Active) activeSceneChanged?.Invoke(new Scene(oldActive), new Scene(s_Active));
             sceneLoaded?.Invoke(new Scene(data), mode);
         }
 

@@ -15,9 +15,6 @@ namespace UnityEngine
     {
         public string name;
         public AnimatorControllerParameterType type = AnimatorControllerParameterType.Trigger;
-        public float defaultFloat;
-        public int defaultInt;
-        public bool defaultBool;
         public int nameHash { get { return Animator.StringToHash(name); } }
     }
 
@@ -58,7 +55,6 @@ namespace UnityEngine
         public bool loop { get { return m_State != null && m_State.loop; } }
         public float speed { get { return 1f; } }
         public float normalizedTime { get { return length > 0f ? m_Time / length : 1f; } }
-        public int shortNameHash { get { return Animator.StringToHash(m_State?.name ?? ""); } }
         public bool IsName(string name) { return m_State != null && m_State.name == name; }
     }
 
@@ -68,7 +64,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        readonly Dictionary<int, float> m_Values = new Dictionary<int, float>();
         AnimatorState m_State;
         float m_Time;
         bool m_Initialized;
@@ -81,35 +76,21 @@ namespace UnityEngine
         public AnimatorControllerParameter[] parameters { get { return runtimeAnimatorController?.parameters ?? new AnimatorControllerParameter[0]; } }
         public int parameterCount { get { return parameters.Length; } }
 
-        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { Set(id, 1f); }
-        public void ResetTrigger(string name) { m_Values.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Values.Remove(id); }
-        public void SetBool(string name, bool value) { Set(StringToHash(name), value ? 1f : 0f); }
         public void SetBool(int id, bool value) { Set(id, value ? 1f : 0f); }
-        public bool GetBool(string name) { return Get(StringToHash(name)) != 0f; }
-        public void SetInteger(string name, int value) { Set(StringToHash(name), value); }
         public void SetInteger(int id, int value) { Set(id, value); }
-        public int GetInteger(string name) { return (int)Get(StringToHash(name)); }
-        public void SetFloat(string name, float value) { Set(StringToHash(name), value); }
         public void SetFloat(int id, float value) { Set(id, value); }
-        public float GetFloat(string name) { return Get(StringToHash(name)); }
-
-        float Get(int id) { return m_Values.TryGetValue(id, out var v) ? v : 0f; }
 
         void Set(int id, float value)
         {
             var p = parameters.FirstOrDefault(x => x.nameHash == id);
             if (p == null) return;
-            m_Values[id] = value;
             var state = runtimeAnimatorController.states.FirstOrDefault(s => s != m_State && s.parameter == p.name && s.value == value);
             if (state == null) return;
-            if (p.type == AnimatorControllerParameterType.Trigger) m_Values.Remove(id);
             Enter(state);
         }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime)
+        public void Play(string stateName)
         {
             var state = runtimeAnimatorController?.states.FirstOrDefault(s => s.name == stateName);
             if (state != null) Enter(state);
@@ -119,7 +100,6 @@ namespace UnityEngine
 
         public void Rebind()
         {
-            m_Values.Clear();
             m_State = null;
             m_Initialized = runtimeAnimatorController != null;
             if (m_Initialized && runtimeAnimatorController.defaultState != null) Play(runtimeAnimatorController.defaultState);
@@ -174,6 +154,5 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

@@ -51,7 +51,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 720;
         public static int height { get; set; } = 1280;
-        public static float dpi { get { return 160f; } }
     }
 
     public static class Input
@@ -74,7 +73,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool anyKey { get { return s_Last.Count > 0; } }
         public static bool anyKeyDown { get { return s_Last.Any(k => !s_Prev.Contains(k)); } }
     }
 
@@ -88,7 +86,6 @@ namespace UnityEngine
         class Logger : ILogger { public bool logEnabled { get; set; } = true; }
 
         public static ILogger unityLogger { get; } = new Logger();
-        public static bool isDebugBuild { get; set; } = true;
         // Host and tests may redirect or silence the log.
         public static System.IO.TextWriter output = Console.Error;
         public static readonly List<string> errors = new List<string>();
@@ -100,14 +97,11 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("log", message); }
         public static void Log(object message, Object context) { Write("log", message); }
-        public static void LogFormat(string format, params object[] args) { Write("log", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("warning", message); }
         public static void LogWarning(object message, Object context) { Write("warning", message); }
         public static void LogError(object message) { Write("error", message); }
         public static void LogError(object message, Object context) { Write("error", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("error", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("error", exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public static class QualitySettings

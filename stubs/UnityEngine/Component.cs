@@ -77,15 +77,11 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutine(this, routine); }
-        public void StopAllCoroutines() { PlayerLoop.StopCoroutine(this, null); }
 
         public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.Invoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
         public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

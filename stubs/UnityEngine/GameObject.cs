@@ -80,7 +80,7 @@ namespace UnityEngine
                 return rt;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rtype in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var rtype in new[] { req.m_Type0, req.m_Type1 })
                     if (rtype != null && GetComponent(rtype) == null) AddComponent(rtype);
             var c = AttachComponent(type);
             PlayerLoop.ComponentAdded(c);
@@ -166,7 +166,6 @@ namespace UnityEngine
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return ActiveInScenes().FirstOrDefault(g => g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return ActiveInScenes().Where(g => g.tag == tag).ToArray(); }
 
         // ---- scenes and destruction ----
         internal void MoveToScene(SceneData scene)

@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_InstanceID; }
         public override int GetHashCode() { return m_InstanceID; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override string ToString() { return m_Destroyed ? "null" : name + " (" + GetType().FullName + ")"; }

@@ -13,11 +13,8 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - PlayerLoop.s_LevelLoadTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
@@ -26,36 +23,10 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_End;
-        public WaitForSecondsRealtime(float time) { m_End = Time.unscaledTime + time; }
-        public override bool keepWaiting { get { return Time.unscaledTime < m_End; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -82,7 +53,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Deferred = new List<MonoBehaviour>();
         static int s_DeferDepth;
         static float s_FixedAccumulator;
-        internal static float s_LevelLoadTime;
 
         class Timer
         {
@@ -107,7 +77,6 @@ namespace UnityEngine
                 s_FixedAccumulator -= Time.fixedDeltaTime;
                 Time.fixedTime += Time.fixedDeltaTime;
                 foreach (var b in Running()) Call(b, "FixedUpdate");
-                ResumeCoroutines(typeof(WaitForFixedUpdate));
             }
 
             foreach (var b in Running()) StartIfNeeded(b);
@@ -319,11 +288,10 @@ namespace UnityEngine
         {
             var w = co.m_Wait;
             if (phase != null) return w != null && w.GetType() == phase;
-            if (w is WaitForEndOfFrame || w is WaitForFixedUpdate) return false;
+            if (w is WaitForEndOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= co.m_WaitUntil;
             if (w is Coroutine c) return c.m_Done;
             if (w is AsyncOperation op) return op.isDone;
-            if (w is IEnumerator e) return !e.MoveNext();
             return true;
         }
 
@@ -338,7 +306,7 @@ namespace UnityEngine
                 catch (Exception e) { Debug.LogException(e); co.m_Done = true; return; }
                 if (!more) { co.m_Stack.Pop(); continue; }
                 var y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.m_Stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
                 co.m_Wait = y;
                 if (y is WaitForSeconds ws) co.m_WaitUntil = Time.time + ws.m_Seconds;
                 return;

@@ -9,12 +9,9 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public Material material;
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingLayerID;
-        public string sortingLayerName = "Default";
         public int sortingOrder;
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class SpriteRenderer : Renderer
@@ -38,8 +35,6 @@ namespace UnityEngine
     {
         public Vector3[] positions = new Vector3[2];
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f;
-        public int positionCount { get { return positions.Length; } set { System.Array.Resize(ref positions, value); } }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public Vector3 GetPosition(int index) { return positions[index]; }
     }
@@ -52,35 +47,15 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
     }
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
         public virtual bool OverlapPoint(Vector2 point) { return false; }
-    }
-
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-        public override bool OverlapPoint(Vector2 point)
-        {
-            var local = transform.InverseTransformPoint(point);
-            return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
-        }
     }
 
     public static class Physics2D
     {
-        public static Collider2D OverlapPoint(Vector2 point)
-        {
-            return Object.s_Live.OfType<Collider2D>().FirstOrDefault(c => !c.m_Destroyed && c.gameObject.IsInScene
-                && c.isActiveAndEnabled && c.OverlapPoint(point));
-        }
         public static Collider2D OverlapPoint(Vector2 point, int layerMask)
         {
             return Object.s_Live.OfType<Collider2D>().FirstOrDefault(c => !c.m_Destroyed && c.gameObject.IsInScene
