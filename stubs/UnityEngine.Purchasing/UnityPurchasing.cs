@@ -44,7 +44,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get { return true; } }
     }
 
     public class ProductCollection
