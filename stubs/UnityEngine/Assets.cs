@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types. No art exists here: sprites, textures, clips, materials and fonts
+// Stand-in for Unity's asset types. No art exists here: sprites, textures, clips and materials
 // are named blanks with the sizes the code measures.
 using System.Text;
 
@@ -31,7 +31,6 @@ namespace UnityEngine
         public Rect rect = new Rect(0, 0, 100, 100);
         public Vector2 pivot = new Vector2(50, 50);
         public float pixelsPerUnit = 100f;
-        public Texture2D texture;
         public Rect textureRect { get { return rect; } }
         public Bounds bounds
         {
@@ -63,8 +62,6 @@ namespace UnityEngine
     {
         public float length = 1f;
     }
-
-    public class Font : Object { }
 
     public class Mesh : Object
     {

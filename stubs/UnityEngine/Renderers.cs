@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         public override Bounds bounds
         {
             get

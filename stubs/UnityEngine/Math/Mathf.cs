@@ -36,9 +36,6 @@ namespace UnityEngine
             return m;
         }
 
-        // 1 for zero and positive values, as in Unity.
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
