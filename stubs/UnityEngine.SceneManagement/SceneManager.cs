@@ -45,7 +45,6 @@ namespace UnityEngine.SceneManagement
         static SceneData s_Active, s_Building;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         static SceneManager() { Reset(); }
 
@@ -62,7 +61,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene(s_Active); }
         public static Scene GetSceneAt(int index) { return new Scene(s_Scenes[index]); }
         public static Scene GetSceneByPath(string path) { return new Scene(s_Scenes.FirstOrDefault(s => s.path == path)); }
-        public static Scene GetSceneByName(string name) { return new Scene(s_Scenes.FirstOrDefault(s => s.name == name || s.path == name)); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -77,14 +75,6 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             s_Pending.Add((sceneName, mode, op));
             return op;
-        }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (scene.m_Data == null || !s_Scenes.Contains(scene.m_Data)) return null;
-            Unload(scene.m_Data);
-            if (s_Active == scene.m_Data) s_Active = s_Scenes.FirstOrDefault();
-            return AsyncOperation.Done();
         }
 
         static string Resolve(string name)
@@ -130,7 +120,6 @@ namespace UnityEngine.SceneManagement
             foreach (var root in s.roots.ToList()) if (root) root.DestroyNow();
             s.isLoaded = false;
             s_Scenes.Remove(s);
-            sceneUnloaded?.Invoke(new Scene(s));
         }
 
         internal static void Reset()

@@ -11,7 +11,6 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject;
         public int sortingLayer;
         public int sortingOrder;
-        public Vector2 screenPosition;
     }
 
     public class EventSystem : UIBehaviour
@@ -26,7 +25,7 @@ namespace UnityEngine.EventSystems
                 if (!g.isActiveAndEnabled || !g.raycastTarget || g.GetComponentsInParent<CanvasGroup>().Any(c => !c.blocksRaycasts)) continue;
                 var canvas = g.GetComponentInParent<Canvas>();
                 if (canvas == null || !Contains(g.rectTransform, canvas, eventData.position)) continue;
-                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, sortingLayer = canvas.sortingLayerID, sortingOrder = canvas.sortingOrder, screenPosition = eventData.position });
+                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, sortingLayer = canvas.sortingLayerID, sortingOrder = canvas.sortingOrder });
             }
             raycastResults.Sort((a, b) => b.sortingOrder.CompareTo(a.sortingOrder));
         }

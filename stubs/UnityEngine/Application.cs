@@ -31,10 +31,8 @@ namespace UnityEngine
         public static readonly List<string> openedURLs = new List<string>();
         public static void OpenURL(string url) { openedURLs.Add(url); }
 
-        public static bool isQuitting { get; private set; }
         public static void Quit()
         {
-            isQuitting = true;
             foreach (var mb in PlayerLoop.s_Behaviours.ToList()) if (!mb.m_Destroyed) PlayerLoop.Message(mb, "OnApplicationQuit", null);
         }
 

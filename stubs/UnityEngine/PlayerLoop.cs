@@ -14,11 +14,8 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
     }
 
     public class YieldInstruction { }
@@ -63,10 +60,8 @@ namespace UnityEngine
 
         public static void Frame(float dt)
         {
-            Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
-            Time.unscaledTime += dt;
             Time.time += Time.deltaTime;
             Input.NewFrame();
             SceneManager.ProcessLoads();
@@ -75,7 +70,6 @@ namespace UnityEngine
             while (s_FixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
             {
                 s_FixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 foreach (var b in Running()) Call(b, "FixedUpdate");
             }
 
