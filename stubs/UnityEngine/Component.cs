@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
         public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
@@ -69,19 +68,8 @@ namespace UnityEngine
         internal bool m_Awoken, m_Started, m_OnEnableCalled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = PlayerLoop.FindMethod(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
-        }
-        public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutine(this, routine); }
 
-        public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
-        public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
+        public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time); }
     }
 
     public class ScriptableObject : Object

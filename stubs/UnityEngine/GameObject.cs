@@ -98,7 +98,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
         public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return Comps(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return Comps(type).ToArray(); }
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }

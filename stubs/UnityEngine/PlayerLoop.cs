@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-        internal IEnumerator m_Root;
         internal float m_WaitUntil;
         internal object m_Wait;
         internal bool m_Done;
@@ -53,7 +52,7 @@ namespace UnityEngine
 
         class Timer
         {
-            public float at, repeat; public Action action; public MonoBehaviour owner; public string method;
+            public float at; public Action action; public MonoBehaviour owner;
         }
 
         public static void Frame() { Frame(1f / 60f); }
@@ -245,7 +244,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Root = routine };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -256,15 +255,6 @@ namespace UnityEngine
             Step(co);
             if (!co.m_Done) s_Coroutines.Add(co);
             return co;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, object which)
-        {
-            foreach (var c in s_Coroutines.Where(c => c.m_Owner == owner && (which == null || c == which || c.m_Root == which)).ToList())
-            {
-                c.m_Done = true;
-                s_Coroutines.Remove(c);
-            }
         }
 
         static void ResumeCoroutines(Type phase)
@@ -311,20 +301,12 @@ namespace UnityEngine
         // ---- timers and Invoke ----
         internal static void Schedule(float delay, Action action)
         {
-            s_Timers.Add(new Timer { at = Time.time + delay, repeat = -1f, action = action });
+            s_Timers.Add(new Timer { at = Time.time + delay, action = action });
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float delay)
         {
-            s_Timers.Add(new Timer { at = Time.time + delay, repeat = repeat, owner = owner, method = method, action = () => Call(owner, method) });
-        }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            s_Timers.RemoveAll(t => t.owner == owner && (method == null || t.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Timers.Any(t => t.owner == owner && t.method == method);
+            s_Timers.Add(new Timer { at = Time.time + delay, owner = owner, action = () => Call(owner, method) });
         }
 
         static void RunTimers()
@@ -332,7 +314,7 @@ namespace UnityEngine
             foreach (var t in s_Timers.Where(t => t.at <= Time.time).ToList())
             {
                 if (t.owner != null && t.owner.m_Destroyed) { s_Timers.Remove(t); continue; }
-                if (t.repeat > 0f) t.at += t.repeat; else s_Timers.Remove(t);
+                s_Timers.Remove(t);
                 t.action();
             }
         }
