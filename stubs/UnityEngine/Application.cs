@@ -94,11 +94,8 @@ namespace UnityEngine
             if (unityLogger.logEnabled && output != null) output.WriteLine("[" + kind + "] " + message);
         }
         public static void Log(object message) { Write("log", message); }
-        public static void Log(object message, Object context) { Write("log", message); }
         public static void LogWarning(object message) { Write("warning", message); }
-        public static void LogWarning(object message, Object context) { Write("warning", message); }
         public static void LogError(object message) { Write("error", message); }
-        public static void LogError(object message, Object context) { Write("error", message); }
         public static void LogException(Exception exception) { Write("error", exception); }
     }
 

@@ -97,19 +97,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type); }
         public T[] GetComponents<T>() { return Comps(typeof(T)).Cast<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return Comps(type).ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         internal IEnumerable<Component> Comps(Type type) { return m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.Comps(type)).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.Comps(typeof(T))).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
         public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive)

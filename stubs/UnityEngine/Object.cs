@@ -36,8 +36,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         // ---- Instantiate ----
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, true, null, null); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Clone(original, parent, worldPositionStays, null, null);
@@ -50,9 +49,6 @@ namespace UnityEngine
         {
             return (T)Clone(original, parent, true, position, rotation);
         }
-        public static Object Instantiate(Object original) { return Clone(original, null, true, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation); }
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
@@ -105,7 +101,6 @@ namespace UnityEngine
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {

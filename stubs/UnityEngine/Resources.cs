@@ -37,7 +37,6 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.AllLoaded(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfTypeAll(Type type) { return Object.AllLoaded(type).ToArray(); }
         public static AsyncOperation UnloadUnusedAssets() { return AsyncOperation.Done(); }
 
         static string Relative(string file)
