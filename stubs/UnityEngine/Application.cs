@@ -25,7 +25,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static string version { get { return "1.0"; } }
 
         // OpenURL opens nothing here; the host and tests read what was asked for.
         public static readonly List<string> openedURLs = new List<string>();
