@@ -5,7 +5,6 @@ namespace LandeLor.Core {
     /// MonoBehaviour whose own methods are the states of a FiniteStateMachine, run in LateUpdate.
     /// </summary>
     public abstract class FiniteStateMachineBehaviour : MonoBehaviour {
-        public bool bDebugFSM = false;
         public string FSMInitState;
 
         FiniteStateMachine _FSM;
@@ -14,7 +13,6 @@ namespace LandeLor.Core {
                 // Created on first access, starting in FSMInitState.
                 if (null == _FSM) {
                     _FSM = new FiniteStateMachine(this);
-                    _FSM.bDebug = bDebugFSM;
                     if (!string.IsNullOrEmpty(FSMInitState)) { _FSM.state = FSMInitState; }
                 }
                 return _FSM;
