@@ -35,7 +35,7 @@ namespace LandeLor
             EventManager.StartListening("SaveGame_SpreadData", () => { bIgnoreSaveData = false; });           
             EventManager.StartListening("OnSceneLoad", OnSceneLoadListener, EventType.GlobalEvent);
             EventManager.StartListening("OnSceneUnload", OnSceneUnloadListener);
-            EventManager.StartListening("OnMainSceneLoad", OnMainSceneLoadListener, EventType.GlobalEvent);
+            EventManager.StartListening("OnMainSceneLoad", OnMainSceneLoadListener);
             EventManager.StartListening("OnMainSceneUnload", OnMainSceneUnloadListener);
         }
 
