@@ -12,7 +12,7 @@ public class SceneLoadingTests : GameTest
 {
     readonly List<string> events = new List<string>();
 
-    void Hear(params string[] names)
+    void HearWithScene(params string[] names)
     {
         foreach (var n in names)
         {
@@ -26,7 +26,7 @@ public class SceneLoadingTests : GameTest
     [Fact]
     public void LoadSceneLoadsSingleAndAdditiveScenesWithTheirEvents()
     {
-        Hear("OnMainSceneUnload", "OnSceneUnload", "OnSceneCleanup", "OnMainSceneLoad", "OnSceneLoad");
+        HearWithScene("OnMainSceneUnload", "OnSceneUnload", "OnSceneCleanup", "OnMainSceneLoad", "OnSceneLoad");
         Manager<SceneLoader>.Instance.LoadScene(Scenes.Map);
         Manager<SceneLoader>.Instance.LoadScene(Scenes.Shop, LoadSceneMode.Additive);
         Host.Settle();
@@ -43,7 +43,7 @@ public class SceneLoadingTests : GameTest
     [Fact]
     public void LoadSceneAsyncRunsTheTransitionAroundTheLoad()
     {
-        Hear("OnMainSceneUnload", "OnSceneCleanup", "OnMainSceneLoad", "OnSceneLoad");
+        HearWithScene("OnMainSceneUnload", "OnSceneCleanup", "OnMainSceneLoad", "OnSceneLoad");
         var blackout = Resources.Load<Transition_Blackout>("Transitions/Transition_Blackout");
         var transition = Manager<SceneLoader>.Instance.defaultTransition;
         var fades = new List<float>();
