@@ -87,7 +87,7 @@ namespace Example
             var go = n == 1 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ElementAtOrDefault(n - 1);
             var handlers = go == null ? new IPointerClickHandler[0] : go.GetComponents<IPointerClickHandler>();
             if (handlers.Length == 0) { Out.WriteLine("no button " + name); return; }
-            foreach (var h in handlers) h.OnPointerClick(new PointerEventData());
+            foreach (var h in handlers) PlayerLoop.Guard(() => h.OnPointerClick(new PointerEventData()));
         }
 
         public static void Key(KeyCode key)

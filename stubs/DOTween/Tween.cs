@@ -112,7 +112,7 @@ namespace DG.Tweening
             }
             if (onComplete != null)
             {
-                onComplete();
+                PlayerLoop.Guard(onComplete);
             }
         }
 
@@ -263,7 +263,7 @@ namespace DG.Tweening
                     if (!it.fired)
                     {
                         it.fired = true;
-                        it.callback();
+                        PlayerLoop.Guard(it.callback);
                     }
                 }
                 else if (!it.tween.completed)

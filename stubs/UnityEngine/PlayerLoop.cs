@@ -76,7 +76,7 @@ namespace UnityEngine
             foreach (var b in Running()) if (b.m_Started) Call(b, "Update");
             RunTimers();
             ResumeCoroutines(null);
-            onUpdate?.Invoke();
+            if (onUpdate != null) foreach (Action a in onUpdate.GetInvocationList()) Guard(a);
             Animator.UpdateAll(Time.deltaTime);
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (var b in Running()) if (b.m_Started) Call(b, "LateUpdate");
@@ -239,6 +239,13 @@ namespace UnityEngine
         {
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+        }
+
+        // Host and stand-ins: a throw in a callback (a tween's, a subscriber's, a click's) is logged and the frame goes on.
+        public static void Guard(Action action)
+        {
+            try { action(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         // ---- coroutines ----
