@@ -76,10 +76,11 @@ namespace Example
             }
         }
 
-        // As a level button on the map does: the level's data is loaded, then the level scene.
+        // As the title's Play (the save loads) and then a level button on the map do: the level's data
+        // is loaded, then the level scene. A name that no map level names is refused.
         public static void Level(string name)
         {
-            SelectLevel(name);
+            if (!SelectLevel(name)) { Out.WriteLine("no level " + name); return; }
             Manager<SceneLoader>.Instance.LoadSceneAsync(Scenes.Level);
         }
 

@@ -2,6 +2,7 @@ using System.Linq;
 using LandeLor;
 using Match3Framework;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Example
 {
@@ -23,13 +24,15 @@ namespace Example
 
     public static partial class Host
     {
-        // As a level button on the map does (VM_Level.onButton): the level becomes the current one
-        // and its data is loaded.
-        static void SelectLevel(string name)
+        // From the title, its Play first (the save loads, the map opens); then as a level button on the
+        // map does (VM_Level.onButton): the level becomes the current one and its data is loaded.
+        static bool SelectLevel(string name)
         {
             var level = VM_Episode.List.Count > 0 ? Resources.FindObjectsOfTypeAll<VM_Level>().FirstOrDefault(l => l.levelFilename == name) : null;
-            if (level != null) level.onButton.Invoke(null);
-            else Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>(name);
+            if (level == null) return false;
+            if (SceneManager.GetActiveScene().path == Manager<SceneLoader>.Instance.firstScene.scenePath) { Press("PlayButton"); Settle(); }
+            level.onButton.Invoke(null);
+            return true;
         }
 
         // The mission is busy while the HUD's Animator plays a state that is not a resting (looping)

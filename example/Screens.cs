@@ -29,6 +29,7 @@ namespace Example
             Child(title, "LoadingBar").AddComponent<ReactiveSlider>().normalizedValue = "loadingNormalizedValue";
             Button(container, "PlayButton", "onPlay");
             Child(container, "PlayLabel").AddComponent<LocalizedText>().localizedKey = "TITLE_PLAY";
+            new GameObject("DeviceLanguagePreloader").AddComponent<DeviceLanguagePreloader>();
             Audio(canvas);
             Widgets(canvas, false);
         }

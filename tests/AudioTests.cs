@@ -6,22 +6,21 @@ using Xunit;
 
 public class AudioTests : GameTest
 {
+    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+
+    // Volumes chosen on the settings panel are saved when it closes, once the save is loaded; on
+    // the title, before the load, the panel writes nothing over the save.
     [Fact]
-    public void VolumesChangeAreSavedAndScaleThePlayedSounds()
+    public void PanelVolumesAreSavedAndScaleThePlayedSounds()
     {
-        Host.Press("SoundButton");
-        Assert.Equal(0f, Manager<AudioManager>.Instance.audioVolume.Value);
-        Manager<AudioManager>.Instance.ChangeMusicVolume(0.25f);
-        SaveGameManager.Save();
+        Run("press PlayButton", "press SettingsButton", "slide SoundSlider 0.5", "slide MusicSlider 0.25", "press CloseSettingsButton");
 
         PlayerLoop.Reset();
         Host.Start(saveFolder);
-        SaveGameManager.Load();
-        Assert.Equal(0f, Manager<AudioManager>.Instance.audioVolume.Value);
+        Run("press SettingsButton", "slide SoundSlider 0.9", "press CloseSettingsButton", "press PlayButton");
+        Assert.Equal(0.5f, Manager<AudioManager>.Instance.audioVolume.Value);
         Assert.Equal(0.25f, Manager<AudioManager>.Instance.musicVolume.Value);
 
-        Host.Press("SoundButton");
-        Manager<AudioManager>.Instance.ChangeSoundVolume(0.5f);
         var sound = ScriptableObject.CreateInstance<SoundType>();
         sound.clips = new[] { new AudioClip { name = "Click" } };
         sound.volume = new RangedFloat { minValue = 0.8f, maxValue = 0.8f };

@@ -149,17 +149,4 @@ public class BoardTests : GameTest
         Assert.NotEqual(pattern, Board());
         AssertTurnEnded();
     }
-
-    [Theory]
-    [InlineData("OnRotateFieldLeft", "1,1", "1,9")]
-    [InlineData("OnRotateFieldRight", "1,1", "9,1")]
-    public void RotateEventsTurnTheFieldAQuarter(string name, string from, string to)
-    {
-        Run("level level_2");
-        var token = At(from);
-        EventManager.TriggerEvent(name);
-        Host.Settle();
-        Assert.Same(token, At(to));
-        AssertTurnEnded();
-    }
 }

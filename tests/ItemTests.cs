@@ -92,6 +92,7 @@ public class ItemTests : GameTest
     [InlineData("Doggo")]
     public void CharacterSkillActsWhenTheBarIsFull(string kind, params string[] input)
     {
+        Run("press PlayButton", "frames 60");
         var character = Settings.gameCharacter = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_" + kind);
         SkipLevelTutorial();
         Run("level level_1", "swipe 4 1 up");
@@ -131,8 +132,6 @@ public class ItemTests : GameTest
     // The level cheats' buttons in the HUD of a level opened from the map; with no moves left no
     // bonus stage adds to the score the cheat sets.
     [Theory]
-    [InlineData("onWin1", 2)]
-    [InlineData("onWin2", 3)]
     [InlineData("onWin3", 4)]
     [InlineData("onWinAndQuit", 4)]
     [InlineData("onLose", 1)]

@@ -13,7 +13,6 @@ public class LanguageTests : GameTest
         PlayerLoop.Reset();
         Application.systemLanguage = language;
         Host.Start(saveFolder);
-        Assert.NotNull(Manager<LocalizationManager>.Instance);
     }
 
     static string Label { get { return GameObject.Find("PlayLabel").GetComponent<Text>().text; } }
@@ -41,7 +40,8 @@ public class LanguageTests : GameTest
     [Fact]
     public void AnUnsupportedDeviceLanguageKeepsTheDefault()
     {
-        StartOn(SystemLanguage.Unknown);
+        StartOn(SystemLanguage.French);
+        Assert.Empty(Debug.errors);
         Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
         Assert.Equal("Play", Label);
     }

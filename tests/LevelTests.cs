@@ -93,10 +93,27 @@ public class LevelTests : GameTest
         Assert.Equal(2, Settings.lives.Value);
         Run("press ReplayQuit", "frames 200");
         Assert.Equal(Example.Scenes.Map, Scene);
+    }
 
-        Random.InitState(1);
-        Run("level level_1", "swipe 4 1 up");
-        Match3Framework.FieldController.Instance.SendMessage("OnApplicationQuit");
-        Assert.Equal(1, Settings.lives.Value);
+    // The example's `level` opens a map level on the loaded save and refuses other names; a session
+    // that ends inside a level closes the game, which costs a life in the save.
+    [Fact]
+    public void LevelCommandKeepsTheSaveAndTheEndOfASessionInALevelCostsALife()
+    {
+        Run("press PlayButton", "press Level1", "press PlayLevel", "key Mouse0", "press Cheat_onWinAndQuit", "frames 300");
+        int coins = Settings.coins.Value;
+        PlayerLoop.Reset();
+        var stdin = System.Console.In;
+        System.Console.SetIn(new System.IO.StringReader("level my_board\nlevel level_3\nswipe 4 1 up\n"));
+        try { Assert.Equal(0, Program.Main(new[] { saveFolder })); }
+        finally { System.Console.SetIn(stdin); }
+        Assert.Contains("no level my_board", output.ToString());
+        Assert.Equal(coins, Settings.coins.Value);
+        Assert.False(LevelVM(2).isLocked.Value);
+
+        PlayerLoop.Reset();
+        Host.Start(saveFolder);
+        Run("press PlayButton");
+        Assert.Equal(Settings.livesMax - 1, Settings.lives.Value);
     }
 }

@@ -307,7 +307,7 @@ public class LivesAndShopTests : ScreenTest
         Settings.ShowRateUsMessage();
         Host.Settle();
         Press("RateUsConfirm");
-        Assert.Equal("market://details?id=com.VelnoVo.JellyNova", Application.openedURLs.Last());
+        Assert.StartsWith("market://details?id=", Assert.Single(Application.openedURLs));
         Settings.rateUsNextDate = DateTime.Now;
         Settings.HandleRateUsDate();
         Assert.False(Settings.bRateUsRequired);

@@ -94,6 +94,8 @@ public class WidgetTests : GameTest
             tooltip.content.transform.SetParent(go.transform);
             tooltip.eventToEnable = "ShowTip";
             tooltip.eventToDisable = "HideTip";
+            tooltip.bPauseGame = true;
+            tooltip.autohideTime = 0.2f;
         }, canvas).GetComponent<UITooltip>();
         var items = new[] { "First", "Second", "Third" }.Select(n => new GameObject(n)).ToArray();
         Build("Sequencer", go =>
@@ -108,10 +110,19 @@ public class WidgetTests : GameTest
         Host.Frames(1);
 
         Assert.False(tip.content.activeSelf);
+        Time.timeScale = 0.5f;
         EventManager.TriggerEvent("ShowTip");
         Assert.True(tip.content.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
         EventManager.TriggerEvent("HideTip");
         Assert.False(tip.content.activeSelf);
+        Assert.Equal(0.5f, Time.timeScale);
+        // Shown again, it hides itself after its time while the game is paused.
+        EventManager.TriggerEvent("ShowTip");
+        Host.Frames(15);
+        Assert.False(tip.content.activeSelf);
+        Assert.Equal(0.5f, Time.timeScale);
+        Time.timeScale = 1f;
 
         Assert.All(items, i => Assert.False(i.activeSelf));
         EventManager.TriggerEvent("Reveal");

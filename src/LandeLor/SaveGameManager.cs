@@ -19,6 +19,10 @@ namespace LandeLor
         SaveGameSlot defaultSaveGameSlot;
 
         SaveGameSlot saveGameSlot;
+        // Set once a load has put the saved data, or the defaults, into the slot.
+        [NonSerialized] bool bLoaded;
+
+        public static bool IsLoaded { get { return Instance.bLoaded; } }
 
         static SaveDataOperationBuffer operationBuffer;
 
@@ -132,6 +136,7 @@ namespace LandeLor
 
             PersistentDataManager.Instance.LoadPersistentData<SaveGameDataSerializable>(Instance.saveGameSlot.GUID, SaveFormat.JSON_ZIPPED, (data) =>
             {
+                Instance.bLoaded = true;
                 // Missing data, or data older than ignoreVersionsBelow, counts as a failed load
                 // and resets the slot to defaults. For example, with a threshold of 2.0, saves
                 // stamped 1.5 are discarded.

@@ -132,6 +132,9 @@ namespace UI
 
         public void Close()
         {
+            // The chosen volumes are kept, but never written over a save that is not loaded yet.
+            if (SaveGameManager.IsLoaded)
+                SaveGameManager.Save();
             Destroy(gameObject);
         }
     }

@@ -14,6 +14,7 @@ public class UITooltip : MonoBehaviour {
     public float autohideTime;
 
     private float timer;
+    private float prevTimeScale = 1;
     public bool bPauseGame;
 
     // Use this for initialization
@@ -44,12 +45,11 @@ public class UITooltip : MonoBehaviour {
         // A zero autohideTime keeps the content up until the disable event.
         if( content.activeSelf && autohideTime != 0 )
         {
-            // Scaled time: while bPauseGame holds the scale at zero this countdown does not
-            // advance.
-            timer -= Time.deltaTime;
+            // Unscaled time, so the countdown runs while bPauseGame holds the scale at zero.
+            timer -= Time.unscaledDeltaTime;
             if( timer < 0 )
             {
-                content.SetActive(false);
+                disableMethod();
             }
         }
     }
@@ -58,6 +58,7 @@ public class UITooltip : MonoBehaviour {
     {
         if (!content.activeSelf)
         {
+            prevTimeScale = Time.timeScale;
             content.SetActive(true);
            
         }
@@ -65,7 +66,7 @@ public class UITooltip : MonoBehaviour {
         {
             timer = autohideTime;
         }
-        // Pausing sets the scale to zero; the disable event resumes at a scale of 1.
+        // Pausing sets the scale to zero; hiding resumes at the scale found when shown.
         if (bPauseGame)
         {
             Time.timeScale = 0;
@@ -77,7 +78,7 @@ public class UITooltip : MonoBehaviour {
         content.SetActive(false);
         if (bPauseGame)
         {
-            Time.timeScale = 1;
+            Time.timeScale = prevTimeScale;
         }
         
     }

@@ -8,7 +8,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum SystemLanguage { English = 10, German = 15, Unknown = 42 }
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Unknown = 42 }
 
     public static class Application
     {
@@ -23,7 +23,8 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        // The device's language is the host's culture (LANG); one Unity does not name is Unknown.
+        public static SystemLanguage systemLanguage { get; set; } = DeviceLanguage();
         public static int targetFrameRate { get; set; } = -1;
 
         // OpenURL opens nothing here; the host and tests read what was asked for.
@@ -33,6 +34,13 @@ namespace UnityEngine
         public static void Quit()
         {
             foreach (var mb in PlayerLoop.s_Behaviours.ToList()) if (!mb.m_Destroyed) PlayerLoop.Message(mb, "OnApplicationQuit", null);
+        }
+
+        static SystemLanguage DeviceLanguage()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentUICulture;
+            SystemLanguage language;
+            return Enum.TryParse(new System.Globalization.CultureInfo(culture.TwoLetterISOLanguageName).EnglishName, out language) ? language : SystemLanguage.Unknown;
         }
 
         // The folder named Assets that holds Resources, found upwards from the program's folder.
