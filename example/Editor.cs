@@ -55,11 +55,20 @@ namespace Example
             foreach (var tool in new[] { "Config", "Draw" })
                 Child(ui, tool).AddComponent<ReactiveToggle>().onValueChanged = "toolsToggleAction";
             Child(ui, "Filename").AddComponent<ReactiveInputFieldString>().stringValue = "filename";
-            foreach (var f in new[] { "MaxMoves:maxMoves", "Target1Amount:target1_amount" })
+            // Per target N: TargetNAmount, and the dropdowns TargetNElement (none, then the collectable
+            // prefabs) and TargetNColor (the colours, then random).
+            foreach (var f in new[] { "MaxMoves:maxMoves", "Star1Score:star1Score", "Star2Score:star2Score", "Star3Score:star3Score",
+                "ScoreToGet:scoreToGet", "SpecialsFirstSpawnDelay:specialsFirstSpawnDelay", "SpecialsSpawnDelay:specialsSpawnDelay" }
+                .Concat(Enumerable.Range(1, 4).Select(i => "Target" + i + "Amount:target" + i + "_amount")))
                 Child(ui, f.Split(':')[0]).AddComponent<ReactiveInputFieldInt>().intValue = f.Split(':')[1];
-            var mission = Child(ui, "MissionType").AddComponent<ReactiveDropdown>();
-            mission.selectionVariable = "missionType";
-            mission.dataArray = "missionTypes";
+            foreach (var d in new[] { "MissionType:missionType:missionTypes" }.Concat(Enumerable.Range(1, 4).SelectMany(i => new[] {
+                "Target" + i + "Element:target" + i + "_elementType_selection:collectableElementPrefabs",
+                "Target" + i + "Color:target" + i + "_colorType_selection:colorTypes" })))
+            {
+                var dropdown = Child(ui, d.Split(':')[0]).AddComponent<ReactiveDropdown>();
+                dropdown.selectionVariable = d.Split(':')[1];
+                dropdown.dataArray = d.Split(':')[2];
+            }
 
             // Palettes: one toggle per prefab (named after it), per colour, per active colour; one
             // button per level file (named after it).
@@ -129,10 +138,13 @@ namespace Example
             Click(Vector3.Lerp(ScreenPos(row, column), ScreenPos(row + dr, column + dc), 0.45f), right ? KeyCode.Mouse1 : KeyCode.Mouse0);
         }
 
-        // Clicks the N-th (from 1) shown entry of a palette or list.
+        // Clicks the N-th (from 1) shown entry of a palette or list, or chooses a dropdown's N-th option.
         public static void Pick(string list, int n)
         {
             var go = GameObject.Find(list);
+            var dropdown = go == null ? null : go.GetComponent<Dropdown>();
+            if (dropdown != null && (n < 1 || n > dropdown.options.Count)) { Out.WriteLine("no option " + n + " in " + list); return; }
+            if (dropdown != null) { dropdown.value = n - 1; return; }
             var entries = go == null ? new GameObject[0] : Enumerable.Range(0, go.transform.childCount)
                 .Select(i => go.transform.GetChild(i).gameObject).Where(g => g.activeInHierarchy).ToArray();
             if (n < 1 || n > entries.Length) { Out.WriteLine("no entry " + n + " in " + list); return; }
