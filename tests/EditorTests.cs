@@ -114,6 +114,40 @@ public class EditorTests : GameTest
         Assert.Empty(Debug.errors);
     }
 
+    static string[] Goals(System.Collections.Generic.IEnumerable<GameTokenKeyValue> goals)
+    {
+        return goals.Where(g => g.amount > 0).Select(g => g.prefab + " " + g.color + " " + g.amount).ToArray();
+    }
+
+    static string[] HudGoals() { return Goals(VM_LevelHUD.Instance.levelTargetVMs.Value.Select(t => ((VM_LevelTarget)t).data)); }
+
+    [Fact]
+    public void OpensTheChapterTwoLevelsThatPlayWithTwoGoals()
+    {
+        Run("level level_5");
+        Assert.Equal(new[] { "Token Red 10", "Token Blue 15" }, HudGoals());
+        Run("key Escape");
+        Assert.Equal(new[] { 10, 15, 0, 0 }, new[] { VM.target1_amount.Value, VM.target2_amount.Value, VM.target3_amount.Value, VM.target4_amount.Value });
+        Run("press Browse", "press level_6");
+        Assert.Equal("level_6", VM.filename.Value);
+        Assert.Equal(new[] { 20, 15 }, new[] { VM.target1_amount.Value, VM.target2_amount.Value });
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void ChoosesTargetsAfterClearThenPlaysAndSavesThem()
+    {
+        OpenEditor("level_3");
+        Run("press Clear", "pick Target1Element 2", "pick Target1Color 3", "type Target1Amount 7", "pick Target2Element 2",
+            "pick Target2Color 2", "type Target2Amount 4", "type Star1Score 50", "type MaxMoves 5", "type Filename mine", "press Save");
+        var saved = JsonUtility.FromJson<LevelData>(File.ReadAllText(Path.Combine(saveFolder, "Data", "Levels", "mine.json")));
+        Assert.Equal(new[] { "Token Blue 7", "Token Green 4" }, Goals(saved.objectsToGather));
+        Assert.Equal(50, saved.score1);
+        Run("press Play");
+        Assert.Equal(new[] { "Token Blue 7", "Token Green 4" }, HudGoals());
+        Assert.Empty(Debug.errors);
+    }
+
     [Fact]
     public void FrameworkEditorPaintsAndDeletes()
     {
