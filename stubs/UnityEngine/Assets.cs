@@ -1,5 +1,6 @@
 // Stand-in for Unity's asset types. No art exists here: sprites, textures, clips and materials
 // are named blanks with the sizes the code measures.
+using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine
@@ -48,14 +49,15 @@ namespace UnityEngine
         public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
+    // A material keeps each named colour it is given, as its shader's properties.
     public class Material : Object
     {
+        readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
         public Shader shader;
-        public Color color = Color.white;
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; }
-        public void SetColor(string property, Color value) { if (property == "_Color") color = value; }
+        public void SetColor(string property, Color value) { m_Colors[property] = value; }
+        public Color GetColor(string property) { Color value; m_Colors.TryGetValue(property, out value); return value; }
     }
 
     public class AudioClip : Object
