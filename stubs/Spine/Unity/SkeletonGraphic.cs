@@ -1,8 +1,9 @@
 // Stand-in for spine-unity (Spine.Unity): the skeleton data asset, animation reference assets and the
 // SkeletonGraphic UI component with its AnimationState, advanced each frame by Time.deltaTime.
-// Nothing is drawn and no mesh is built (GetLastMesh is null).
-// Data form: a SkeletonDataAsset holds its animations as names and durations:
-//   {"$type": "Spine.Unity.SkeletonDataAsset", "animations": [{"name": "idle", "duration": 1.5}]}
+// Nothing is drawn; each LateUpdate builds the last mesh as the skeleton's box (its data's width and
+// height, none without a size), as spine-unity rebuilds it each frame.
+// Data form: a SkeletonDataAsset holds its size and its animations as names and durations:
+//   {"$type": "Spine.Unity.SkeletonDataAsset", "width": 200, "height": 300, "animations": [{"name": "idle", "duration": 1.5}]}
 // and an AnimationReferenceAsset names one of them:
 //   {"$type": "Spine.Unity.AnimationReferenceAsset", "skeletonDataAsset": "Path/To/Skeleton", "animationName": "idle"}
 using System;
@@ -26,6 +27,7 @@ namespace Spine.Unity
             public float duration;
         }
 
+        public float width, height;
         public AnimationData[] animations = new AnimationData[0];
 
         readonly Dictionary<string, Animation> m_Animations = new Dictionary<string, Animation>();
@@ -63,6 +65,8 @@ namespace Spine.Unity
 
         public AnimationState AnimationState { get; private set; }
 
+        Mesh m_LastMesh;
+
         protected override void Awake()
         {
             base.Awake();
@@ -81,9 +85,17 @@ namespace Spine.Unity
             if (AnimationState != null) AnimationState.Update(Time.deltaTime);
         }
 
+        void LateUpdate()
+        {
+            if (skeletonDataAsset == null) return;
+            float w = skeletonDataAsset.width, h = skeletonDataAsset.height;
+            if (m_LastMesh == null) m_LastMesh = new Mesh();
+            m_LastMesh.vertices = w > 0f && h > 0f ? new[] { Vector3.zero, new Vector3(w, 0f), new Vector3(0f, h), new Vector3(w, h) } : new Vector3[0];
+        }
+
         public Mesh GetLastMesh()
         {
-            return null;
+            return m_LastMesh;
         }
     }
 }
