@@ -1,7 +1,9 @@
 // Stand-in for Unity's Animator. Nothing is animated; what the game relies on is data of the controller
 // asset: its parameters, and states entered by a parameter (a trigger, or a bool/int/float set to the
 // state's value) whose animation events (function and argument at a time) fire through SendMessage,
-// as Unity fires the events of a state's clip. A state with "next" moves on after its length.
+// as Unity fires the events of a state's clip. A state with "next" moves on after its length. A state
+// plays at its speed and holds its StateMachineBehaviours (inline sub-assets, copied per Animator as
+// Unity does), whose OnStateEnter is called when it is entered.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,9 +37,11 @@ namespace UnityEngine
         public string parameter;
         public float value = 1f;
         public float length = 1f;
+        public float speed = 1f;
         public bool loop;
         public string next;
         public List<AnimationEvent> events = new List<AnimationEvent>();
+        public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
     }
 
     public class RuntimeAnimatorController : Object
@@ -53,7 +57,7 @@ namespace UnityEngine
         internal float m_Time;
         public float length { get { return m_State?.length ?? 0f; } }
         public bool loop { get { return m_State != null && m_State.loop; } }
-        public float speed { get { return 1f; } }
+        public float speed { get { return m_State?.speed ?? 0f; } }
         public float normalizedTime { get { return length > 0f ? m_Time / length : 1f; } }
         public bool IsName(string name) { return m_State != null && m_State.name == name; }
     }
@@ -66,6 +70,7 @@ namespace UnityEngine
         public float speed = 1f;
         AnimatorState m_State;
         float m_Time;
+        readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> m_Behaviours = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
         bool m_Initialized;
 
         public Animator() { s_All.Add(this); }
@@ -109,6 +114,11 @@ namespace UnityEngine
         {
             m_State = state;
             m_Time = 0f;
+            foreach (var b in state.behaviours)
+            {
+                if (!m_Behaviours.TryGetValue(b, out var own)) m_Behaviours[b] = own = Instantiate(b);
+                own.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+            }
             Fire(-1f, 0f);
         }
 
@@ -117,7 +127,7 @@ namespace UnityEngine
             if (!m_Initialized) Rebind();
             if (m_State == null) return;
             float from = m_Time;
-            m_Time += deltaTime * speed;
+            m_Time += deltaTime * speed * m_State.speed;
             var state = m_State;
             Fire(from, m_Time);
             if (state != m_State || m_Time < state.length) return;
