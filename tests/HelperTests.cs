@@ -3,6 +3,7 @@ using System.Linq;
 using Example;
 using GameUI;
 using Match3Framework;
+using Spine.Unity;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -160,5 +161,156 @@ public class HelperTests : GameTest
         Assert.Equal(new Vector3(2, 2, 0), scaled.transform.localScale);
         Assert.Equal(2f, beam.transform.localScale.y, 3);
         Assert.Equal(new Vector3(3, 0, 0), walker.transform.localPosition);
+    }
+
+    [Fact]
+    public void UIHelpersSetSizesPivotsAnchorsSortingAndColours()
+    {
+        var hit = Build<GraphiclessButton>("Hit", b => { b.bOverrideRectTransform = true; b.customSize = new Vector2(120, 40); });
+        var icon = Build<SetImagePivotToSpritePivot>("Icon", i => i.GetComponent<Image>().sprite = new Sprite { rect = new Rect(0, 0, 64, 64), pivot = new Vector2(16, 48) });
+        var frame = new GameObject("Frame", typeof(RectTransform)).GetComponent<RectTransform>();
+        frame.sizeDelta = new Vector2(200, 100);
+        var panel = Build<AnchorsSetter>("Panel", a =>
+        {
+            var t = (RectTransform)a.transform;
+            t.anchorMin = t.anchorMax = Vector2.zero;
+            t.offsetMin = new Vector2(50, 25);
+            t.offsetMax = new Vector2(150, 75);
+        }, frame);
+        panel.SendMessage("SetAnchorsFromPosition");
+        var popup = Build<CanvasSortingOverride>("Popup", c => { c.sortingLayer = 3; c.sortingOrder = 7; });
+        var world = Build<UIInjectMainCamera>("WorldCanvas", c => { });
+        var bar = Build<SliderGradient>("Bar", g =>
+        {
+            g.slider = g.GetComponent<Slider>();
+            g.foreground = new GameObject("Fill").AddComponent<Image>();
+            g.gradient.SetKeys(new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(new Color(0f, 0f, 1f), 1f) }, new[] { new GradientAlphaKey(1f, 0f) });
+            g.slider.onValueChanged.AddListener(v => g.OnChanged());
+        });
+        bar.slider.value = 0.25f;
+        var colors = new[] { Color.red, Color.green, new Color(0f, 0f, 1f), Color.white };
+        var backdrop = Build<GradientShaderController>("Backdrop", g => { g.colorTopLeft = colors[0]; g.colorTopRight = colors[1]; g.colorBottomLeft = colors[2]; g.colorBottomRight = colors[3]; });
+        Host.Frames(1);
+
+        Assert.Equal(new Vector2(120, 40), ((RectTransform)hit.transform).sizeDelta);
+        Assert.Equal(new Vector2(0.25f, 0.75f), ((RectTransform)icon.transform).pivot);
+        var rect = (RectTransform)panel.transform;
+        Assert.Equal((new Vector2(0.25f, 0.25f), new Vector2(0.75f, 0.75f), Vector2.zero, Vector2.zero), (rect.anchorMin, rect.anchorMax, rect.offsetMin, rect.offsetMax));
+        var canvas = popup.GetComponent<Canvas>();
+        Assert.Equal((true, 3, 7), (canvas.overrideSorting, canvas.sortingLayerID, canvas.sortingOrder));
+        Assert.Equal((Camera.main, 1f), (world.GetComponent<Canvas>().worldCamera, world.GetComponent<Canvas>().planeDistance));
+        Assert.Equal(new Color(0.75f, 0f, 0.25f, 1f), bar.foreground.color);
+        var material = backdrop.GetComponent<Image>().material;
+        Assert.Equal(colors, new[] { "_ColorTopLeft", "_ColorTopRight", "_ColorBottomLeft", "_ColorBottomRight" }.Select(material.GetColor).ToArray());
+    }
+
+    [Fact]
+    public void ObjectHelpersDestroyRestoreAndToggleTheirObjects()
+    {
+        Assert.NotNull(LandeLor.Manager<LandeLor.GameObjectFactory>.Instance);
+        var popup = new GameObject("Popup");
+        var close = Build<UIDestroy>("Close", u => u.gameObject = popup);
+        var card = new GameObject("Card");
+        var closeCard = Build<DestroyParent>("CloseCard", d => { }, card.transform);
+        close.Destroy();
+        closeCard.DestroyParentGameObject();
+        Host.Frames(1);
+        Assert.Equal((false, true, false, false), ((bool)popup, (bool)close, (bool)card, (bool)closeCard));
+
+        var token = Build<RestoreTransform>("Token", r =>
+        {
+            r.transform.localPosition = new Vector3(1, 2, 0);
+            r.gameObject.AddComponent<SpriteRenderer>().color = Color.red;
+            r.gameObject.AddComponent<RestoreSpriteRenderer>();
+        });
+        token.transform.localPosition = new Vector3(5, 5, 0);
+        token.transform.localScale = new Vector3(2, 2, 2);
+        token.transform.localRotation = Quaternion.Euler(0, 0, 45);
+        token.GetComponent<SpriteRenderer>().color = Color.green;
+        token.gameObject.SetActive(false);
+        Assert.Equal((new Vector3(1, 2, 0), Vector3.one, Quaternion.identity, Color.red),
+            (token.transform.localPosition, token.transform.localScale, token.transform.localRotation, token.GetComponent<SpriteRenderer>().color));
+
+        // A player ignores the key; in the editor it flips the object.
+        var debug = new GameObject("Debug");
+        Build<ToggleOnKeyPress>("DebugKey", t => { t.go = debug; t.key = KeyCode.Space; });
+        Host.Key(KeyCode.Space);
+        Host.Frames(1);
+        Assert.True(debug.activeSelf);
+        Application.isEditor = true;
+        try { Host.Key(KeyCode.Space); } finally { Application.isEditor = false; }
+        Assert.False(debug.activeSelf);
+    }
+
+    [Fact]
+    public void WorldHelpersFitShiftAndSpinTheirSprites()
+    {
+        // The title's camera: size 5 on 720 x 1280 shows 5.625 x 10 units around (0, 0).
+        var background = Build<FitSpriteInCamera>("Background", f => f.GetComponent<SpriteRenderer>().sprite = new Sprite { rect = new Rect(0, 0, 200, 100) });
+        Transform Sprite(string name, Transform parent, Vector3 position, string tag = "Untagged")
+        {
+            var go = new GameObject(name) { tag = tag };
+            go.AddComponent<SpriteRenderer>();
+            go.transform.SetParent(parent, false);
+            go.transform.position = position;
+            return go.transform;
+        }
+        Transform far = null, near = null;
+        var parallax = Build<ZBasedParallax>("Parallax", p =>
+        {
+            p.origin = new GameObject("Origin").transform;
+            p.zMovement = 0.5f;
+            far = Sprite("Far", p.transform, new Vector3(1, 0, 10));
+            near = Sprite("Near", new GameObject("Layer").transform, new Vector3(2, 0, 5));
+            near.parent.SetParent(p.transform, false);
+        });
+        Transform moon = null, sky = null;
+        Build<AddRandomRotationByTag>("Planets", a =>
+        {
+            a.tags = new List<string> { "Planet" };
+            a.rotationTime = new RangedFloat { minValue = 2f, maxValue = 2f };
+            moon = Sprite("Moon", a.transform, Vector3.zero, "Planet");
+            sky = Sprite("Sky", a.transform, Vector3.zero);
+        });
+        parallax.origin.localPosition = new Vector3(2, 0, 0);
+        Host.Frames(30);
+
+        Assert.Equal((new Vector3(2.8125f, 10f, 0f), Vector3.zero), (background.transform.localScale, background.transform.position));
+        Assert.Equal((2f, 3.5f), (far.position.x, near.position.x));
+        // A quarter of the two-second turn, either way.
+        Assert.Equal(90f, Mathf.Abs(moon.localRotation.eulerAngles.z - 180f), 1);
+        Assert.Equal(Quaternion.identity, sky.localRotation);
+    }
+
+    [Fact]
+    public void AnimatorStatesPlayTheirSpineAnimationAndTheGraphicIsFitted()
+    {
+        var male = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_Male");
+        var cheer = ScriptableObject.CreateInstance<AnimationStateMecanimState>();
+        cheer.animation = male.GetAnimationReferenceAsset(Resources.Load<SkeletonAnimationPackType>("Data/Characters/Pack_InGame"), Resources.Load<SkeletonAnimationEmotionType>("Data/Characters/Emotion_Happy"));
+        var controller = new RuntimeAnimatorController { parameters = new[] { new AnimatorControllerParameter { name = "Cheer" } }, defaultState = "Idle" };
+        controller.states.Add(new AnimatorState { name = "Idle", length = 0f });
+        controller.states.Add(new AnimatorState { name = "Cheer", parameter = "Cheer", speed = 2f, loop = true, behaviours = { cheer } });
+        var hero = Build<SkeletonGraphic>("Hero", g =>
+        {
+            g.skeletonDataAsset = male.SkeletonDataAsset;
+            g.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
+            g.gameObject.AddComponent<RestartAnimatorOnEnable>();
+            g.gameObject.AddComponent<SkeletonGraphicFitter>().offsetY = 10f;
+            g.transform.localScale = new Vector3(1f, 0.5f, 1f);
+        });
+        var animator = hero.GetComponent<Animator>();
+        animator.SetTrigger(Animator.StringToHash("Cheer"));
+        var track = hero.AnimationState.GetCurrent(0);
+        Assert.Equal(("male_happy", true, 2f), (track.Animation.Name, track.Loop, track.TimeScale));
+        hero.gameObject.SetActive(false);
+        hero.gameObject.SetActive(true);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+
+        // The fitter hides the graphic until the new skeleton's mesh (300 high, at half scale) is built.
+        hero.GetComponent<SkeletonGraphicFitter>().OnChangeSkeleton();
+        Assert.Equal(new Vector2(99999, 99999), hero.rectTransform.anchoredPosition);
+        Host.Frames(2);
+        Assert.Equal(new Vector2(0, -160), hero.rectTransform.anchoredPosition);
     }
 }
