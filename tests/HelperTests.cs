@@ -184,7 +184,7 @@ public class HelperTests : GameTest
         {
             g.slider = g.GetComponent<Slider>();
             g.foreground = new GameObject("Fill").AddComponent<Image>();
-            g.gradient.SetKeys(new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(new Color(0f, 0f, 1f), 1f) }, new[] { new GradientAlphaKey(1f, 0f) });
+            JsonUtility.FromJsonOverwrite("{\"m_ColorKeys\":[{\"color\":{\"r\":1,\"a\":1},\"time\":0},{\"color\":{\"b\":1,\"a\":1},\"time\":1}]}", g.gradient);
             g.slider.onValueChanged.AddListener(v => g.OnChanged());
         });
         bar.slider.value = 0.25f;

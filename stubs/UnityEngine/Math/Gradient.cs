@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Gradient: colour and alpha keys blended linearly over 0..1.
 using System;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -36,12 +35,6 @@ namespace UnityEngine
         // A new gradient is plain opaque white, as in Unity.
         [SerializeField] private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            m_ColorKeys = colorKeys.OrderBy(k => k.time).ToArray();
-            m_AlphaKeys = alphaKeys.OrderBy(k => k.time).ToArray();
-        }
 
         public Color Evaluate(float time)
         {
