@@ -99,4 +99,41 @@ public class LevelTests : GameTest
         Match3Framework.FieldController.Instance.SendMessage("OnApplicationQuit");
         Assert.Equal(1, Settings.lives.Value);
     }
+
+    static readonly string[] DialogueButtons = { "BuyMoves", "GiveUp", "QuitContinue", "QuitConfirm", "ReplayQuit", "Replay", "Continue", "Restart", "Skip" };
+    static string Shown() { return string.Join(" ", System.Linq.Enumerable.Where(DialogueButtons, b => GameObject.Find(b) != null)); }
+
+    // Each dialogue's buttons live in its panel, which the HUD's Animator shows only in that dialogue's states.
+    [Fact]
+    public void DialogueButtonsArePressableOnlyWhileTheirDialogueIsShown()
+    {
+        Run("level level_1");
+        Settings.coins.Value = 10500;
+        Run("press BuyMoves", "press GiveUp", "press Continue");
+        Assert.Equal(new[] { 20, 10500, 5 }, new[] { Hud.moves.Value, Settings.coins.Value, Settings.lives.Value });
+        Assert.Contains("no button BuyMoves", output.ToString());
+        Assert.Equal("", Shown());
+        Hud.moves.Value = 1;
+        Run("swipe 4 1 up");
+        Assert.Equal("BuyMoves GiveUp", Shown());
+        Run("press BuyMoves");
+        Assert.Equal("", Shown());
+        Run("press Exit");
+        Assert.Equal("QuitContinue QuitConfirm", Shown());
+        Run("press QuitContinue");
+        Assert.Equal("", Shown());
+        Run("press Exit", "press QuitConfirm");
+        Assert.Equal("ReplayQuit Replay", Shown());
+        Assert.Equal(new[] { 5, 10500 - Settings.additionalMovesPrice, 4 }, new[] { Hud.moves.Value, Settings.coins.Value, Settings.lives.Value });
+
+        Random.InitState(1);
+        Run("level level_1");
+        string inBonusStage = null;
+        EventManager.StartListening("RegisterFieldBonusListeners", () => inBonusStage = Shown());
+        Run("swipe 6 7 up");
+        Assert.Equal("", inBonusStage);
+        Assert.Equal("Continue Restart Skip", Shown());
+        Run("frames 300");
+        Assert.Equal("Continue Restart", Shown());
+    }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator. Nothing is animated; what the game relies on is data of the controller
 // asset: its parameters, and states entered by a parameter (a trigger, or a bool/int/float set to the
 // state's value) whose animation events (function and argument at a time) fire through SendMessage,
-// as Unity fires the events of a state's clip. A state with "next" moves on after its length.
+// as Unity fires the events of a state's clip. A state with "next" moves on after its length. A state's
+// "active" names the objects (paths from the Animator's object) that its clip keys GameObject.m_IsActive on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,7 @@ namespace UnityEngine
         public bool loop;
         public string next;
         public List<AnimationEvent> events = new List<AnimationEvent>();
+        public List<string> active = new List<string>();
     }
 
     public class RuntimeAnimatorController : Object
@@ -67,6 +69,7 @@ namespace UnityEngine
         AnimatorState m_State;
         float m_Time;
         bool m_Initialized;
+        Dictionary<string, bool> m_Defaults;
 
         public Animator() { s_All.Add(this); }
 
@@ -101,6 +104,7 @@ namespace UnityEngine
         public void Rebind()
         {
             m_State = null;
+            m_Defaults = null;
             m_Initialized = runtimeAnimatorController != null;
             if (m_Initialized && runtimeAnimatorController.defaultState != null) Play(runtimeAnimatorController.defaultState);
         }
@@ -109,7 +113,16 @@ namespace UnityEngine
         {
             m_State = state;
             m_Time = 0f;
+            WriteActive();
             Fire(-1f, 0f);
+        }
+
+        // As Unity writes defaults: an object that some state's clip keys active is active while such a state
+        // plays, else it has the value it had when the Animator bound.
+        void WriteActive()
+        {
+            if (m_Defaults == null) m_Defaults = runtimeAnimatorController.states.SelectMany(s => s.active).Distinct().ToDictionary(p => p, p => transform.Find(p).gameObject.activeSelf);
+            foreach (var d in m_Defaults) transform.Find(d.Key).gameObject.SetActive(m_State.active.Contains(d.Key) || d.Value);
         }
 
         public void Update(float deltaTime)
