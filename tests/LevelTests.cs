@@ -74,7 +74,7 @@ public class LevelTests : GameTest
         Assert.Equal(900 - Settings.additionalMovesPrice, Settings.coins.Value);
         Assert.True(Hud.bInputEnabled.Value);
         Hud.moves.Value = 1;
-        Run("swipe 6 4 left", "press GiveUp");
+        Run("swipe 4 1 up", "press GiveUp");
         Assert.Equal(2, Settings.lives.Value);
         Assert.True(Hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).IsName("ReplayDialogue"));
     }
