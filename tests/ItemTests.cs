@@ -80,6 +80,20 @@ public class ItemTests : GameTest
         return b.ToString();
     }
 
+    // The skill button is bound to VM_Character.bAvailable: with the bar short of full a press does nothing.
+    [Fact]
+    public void CharacterSkillIsNotPressableWithTheBarShort()
+    {
+        Run("press PlayButton", "frames 60");
+        SkipLevelTutorial();
+        Run("press Level1", "press PlayLevel", "frames 300");
+        string board = Board();
+        Run("press CharacterSkill", "frames 200");
+        Assert.Equal(board, Board());
+        Assert.Equal(0, VM_Character.Instance.Character.curScore.Value);
+        Assert.False(VM_Character.Instance.Character.bSelected.Value);
+    }
+
     // Each kind's skill, its bar filled (as the character boost does), fired from the HUD's skill
     // button with the input it asks for; Doggo rewinds the turn played before.
     [Theory]
