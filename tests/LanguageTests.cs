@@ -45,4 +45,17 @@ public class LanguageTests : GameTest
         Assert.Equal("en", LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
         Assert.Equal("Play", Label);
     }
+
+    // The first character's texts and the combo captions name their keys, which both languages hold.
+    [Fact]
+    public void CharacterAndComboTextsAreKeyed()
+    {
+        StartOn(SystemLanguage.German);
+        foreach (var c in new[] { "press PlayButton", "frames 60", "press CharacterButton" }) Host.Run(c);
+        Assert.Equal("Held", GameObject.Find("CharacterName").GetComponent<Text>().text);
+        Assert.Equal("Fähigkeit: Held", MyGameSettings.Instance.gameCharacter.SkillName);
+        Assert.Equal(new[] { "Gut!", "Super!" }, System.Array.ConvertAll(Match3Framework.Config.Instance.match3Data.comboNames, n => (string)n));
+        Manager<LocalizationManager>.Instance.CycleLanguages();
+        Assert.Equal(new[] { "Max", "Good!" }, new[] { MyGameSettings.Instance.gameCharacter.CharacterName, (string)Match3Framework.Config.Instance.match3Data.comboNames[0] });
+    }
 }
