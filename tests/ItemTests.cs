@@ -120,6 +120,9 @@ public class ItemTests : GameTest
         Run(input);
         Run("frames 200");
         Assert.NotEqual(board, Board());
+        // Each pooled effect went back to its pool once: as many draws give as many objects.
+        var drawn = Enumerable.Range(0, 8).Select(i => GameObjectFactory.Instantiate(Resources.Load<GameObject>("FX/FX_Removal"))).ToList();
+        Assert.Equal(8, drawn.Distinct().Count());
         Assert.True(character.curScore.Value < character.FullBarScore);
         Assert.False(character.bSelected.Value || Mask.activeSelf);
         Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
