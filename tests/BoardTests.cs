@@ -162,4 +162,21 @@ public class BoardTests : GameTest
         Assert.Same(token, At(to));
         AssertTurnEnded();
     }
+
+    // The token prefab's clips (Data/Animations/Token): an idle token, a new one (its colour set) and a
+    // removed one each step the token's sprite through their clip's frames.
+    [Fact]
+    public void TokensPlayTheirClips()
+    {
+        var seen = new System.Collections.Generic.HashSet<string>();
+        PlayerLoop.onUpdate += () => { foreach (var a in Object.FindObjectsOfType<Match3Framework.Components.AnimationSimple>()) seen.Add(a.GetComponent<SpriteRenderer>().sprite.name); };
+        Run("level level_1");
+        seen.Clear();
+        Run("frames 300");
+        Assert.Contains("token_idle_2", seen);
+        Assert.DoesNotContain("token_outofhealth_1", seen);
+        Run("swipe 4 1 up");
+        Assert.Contains("token_outofhealth_2", seen);
+        Assert.Contains("token_appearance_2", seen);
+    }
 }
