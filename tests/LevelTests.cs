@@ -128,12 +128,12 @@ public class LevelTests : GameTest
 
         Random.InitState(1);
         Run("level level_1");
-        string inBonusStage = null;
+        string inBonusStage = null, whileStarsCount = null;
         EventManager.StartListening("RegisterFieldBonusListeners", () => inBonusStage = Shown());
-        Run("swipe 6 7 up");
+        EventManager.StartListening("OnRatingStar1", () => whileStarsCount = Shown());
+        Run("swipe 6 7 up", "frames 300");
         Assert.Equal("", inBonusStage);
-        Assert.Equal("Continue Restart Skip", Shown());
-        Run("frames 300");
+        Assert.Equal("Continue Restart Skip", whileStarsCount);
         Assert.Equal("Continue Restart", Shown());
     }
 }
