@@ -74,7 +74,7 @@ public class LevelTests : GameTest
         Assert.Equal(900 - Settings.additionalMovesPrice, Settings.coins.Value);
         Assert.True(Hud.bInputEnabled.Value);
         Hud.moves.Value = 1;
-        Run("swipe 6 4 left", "press GiveUp");
+        Run("swipe 4 1 up", "press GiveUp");
         Assert.Equal(2, Settings.lives.Value);
         Assert.True(Hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).IsName("ReplayDialogue"));
     }
@@ -115,5 +115,42 @@ public class LevelTests : GameTest
         Host.Start(saveFolder);
         Run("press PlayButton");
         Assert.Equal(Settings.livesMax - 1, Settings.lives.Value);
+    }
+
+    static readonly string[] DialogueButtons = { "BuyMoves", "GiveUp", "QuitContinue", "QuitConfirm", "ReplayQuit", "Replay", "Continue", "Restart", "Skip" };
+    static string Shown() { return string.Join(" ", System.Linq.Enumerable.Where(DialogueButtons, b => GameObject.Find(b) != null)); }
+
+    // Each dialogue's buttons live in its panel, which the HUD's Animator shows only in that dialogue's states.
+    [Fact]
+    public void DialogueButtonsArePressableOnlyWhileTheirDialogueIsShown()
+    {
+        Run("level level_1");
+        Settings.coins.Value = 10500;
+        Run("press BuyMoves", "press GiveUp", "press Continue");
+        Assert.Equal(new[] { 20, 10500, 5 }, new[] { Hud.moves.Value, Settings.coins.Value, Settings.lives.Value });
+        Assert.Contains("no button BuyMoves", output.ToString());
+        Assert.Equal("", Shown());
+        Hud.moves.Value = 1;
+        Run("swipe 4 1 up");
+        Assert.Equal("BuyMoves GiveUp", Shown());
+        Run("press BuyMoves");
+        Assert.Equal("", Shown());
+        Run("press Exit");
+        Assert.Equal("QuitContinue QuitConfirm", Shown());
+        Run("press QuitContinue");
+        Assert.Equal("", Shown());
+        Run("press Exit", "press QuitConfirm");
+        Assert.Equal("ReplayQuit Replay", Shown());
+        Assert.Equal(new[] { 5, 10500 - Settings.additionalMovesPrice, 4 }, new[] { Hud.moves.Value, Settings.coins.Value, Settings.lives.Value });
+
+        Random.InitState(1);
+        Run("level level_1");
+        string inBonusStage = null, whileStarsCount = null;
+        EventManager.StartListening("RegisterFieldBonusListeners", () => inBonusStage = Shown());
+        EventManager.StartListening("OnRatingStar1", () => whileStarsCount = Shown());
+        Run("swipe 6 7 up", "frames 300");
+        Assert.Equal("", inBonusStage);
+        Assert.Equal("Continue Restart Skip", whileStarsCount);
+        Assert.Equal("Continue Restart", Shown());
     }
 }

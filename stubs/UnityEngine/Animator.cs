@@ -3,7 +3,8 @@
 // state's value) whose animation events (function and argument at a time) fire through SendMessage,
 // as Unity fires the events of a state's clip. A state with "next" moves on after its length. A state
 // plays at its speed and holds its StateMachineBehaviours (inline sub-assets, copied per Animator as
-// Unity does), whose OnStateEnter is called when it is entered.
+// Unity does), whose OnStateEnter is called when it is entered. A state's "active" names the objects
+// (paths from the Animator's object) that its clip keys GameObject.m_IsActive on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,6 +43,7 @@ namespace UnityEngine
         public string next;
         public List<AnimationEvent> events = new List<AnimationEvent>();
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        public List<string> active = new List<string>();
     }
 
     public class RuntimeAnimatorController : Object
@@ -72,6 +74,7 @@ namespace UnityEngine
         float m_Time;
         readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> m_Behaviours = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
         bool m_Initialized;
+        Dictionary<string, bool> m_Defaults;
 
         public Animator() { s_All.Add(this); }
 
@@ -106,6 +109,7 @@ namespace UnityEngine
         public void Rebind()
         {
             m_State = null;
+            m_Defaults = null;
             m_Initialized = runtimeAnimatorController != null;
             if (m_Initialized && runtimeAnimatorController.defaultState != null) Play(runtimeAnimatorController.defaultState);
         }
@@ -114,12 +118,21 @@ namespace UnityEngine
         {
             m_State = state;
             m_Time = 0f;
+            WriteActive();
             foreach (var b in state.behaviours)
             {
                 if (!m_Behaviours.TryGetValue(b, out var own)) m_Behaviours[b] = own = Instantiate(b);
                 own.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
             }
             Fire(-1f, 0f);
+        }
+
+        // As Unity writes defaults: an object that some state's clip keys active is active while such a state
+        // plays, else it has the value it had when the Animator bound.
+        void WriteActive()
+        {
+            if (m_Defaults == null) m_Defaults = runtimeAnimatorController.states.SelectMany(s => s.active).Distinct().ToDictionary(p => p, p => transform.Find(p).gameObject.activeSelf);
+            foreach (var d in m_Defaults) transform.Find(d.Key).gameObject.SetActive(m_State.active.Contains(d.Key) || d.Value);
         }
 
         public void Update(float deltaTime)
