@@ -151,7 +151,7 @@ public class BoardTests : GameTest
     }
 
     // The token prefab's clips (Data/Animations/Token): an idle token, a new one (its colour set) and a
-    // removed one each step the token's sprite through their clip's frames.
+    // removed one each step the token's sprite through their clip's frames; so does an activated bonus.
     [Fact]
     public void TokensPlayTheirClips()
     {
@@ -165,5 +165,7 @@ public class BoardTests : GameTest
         Run("swipe 4 1 up");
         Assert.Contains("token_outofhealth_2", seen);
         Assert.Contains("token_appearance_2", seen);
+        Run("level level_2", "swipe 9 3 down");
+        Assert.Contains("bonus_activation_2", seen);
     }
 }

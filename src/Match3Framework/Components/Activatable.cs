@@ -1,11 +1,12 @@
 using Match3Framework.Core;
 using Match3Framework.Systems;
+using UnityEngine;
 
 namespace Match3Framework.Components
 {
     /// <summary>
     /// A bonus element's effect: when the element runs out of health its activation starts through
-    /// ActivatableSystem.
+    /// ActivatableSystem, and its object hears OnActivation (Animatable plays the activation clip).
     /// </summary>
     public class Activatable : ElementComponent<IElement>
     {
@@ -22,6 +23,7 @@ namespace Match3Framework.Components
         public void OnOutOfHealthListener()
         {
             ActivatableSystem.Instance.RegisterActiveComponent(this);
+            SendMessage("OnActivation", SendMessageOptions.DontRequireReceiver);
         }
     }
 }
