@@ -41,7 +41,9 @@ namespace Example
             var controller = go.AddComponent<Match3Framework.FieldLevelController>();
             controller.guiFieldContainerTag = FieldContainerTag;
             controller.FSMInitState = "Idle";
-            go.AddComponent<InteractibleSystem>().selectionBracketsPrefab = Resources.Load<GameObject>("Prefabs/UI/SelectionBrackets");
+            var interactible = go.AddComponent<InteractibleSystem>();
+            interactible.selectionBracketsPrefab = Resources.Load<GameObject>("Prefabs/UI/SelectionBrackets");
+            interactible.blockingSortingLayers = new[] { Tutorials.MaskSortingLayer };
             go.AddComponent<ProcessSystem>();
             go.AddComponent<MovableSystem>();
             var matchable = go.AddComponent<MatchableSystem>();

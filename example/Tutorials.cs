@@ -15,6 +15,8 @@ namespace Example
     // helper cursor, the mask and the dialogue view bound to VM_Dialogue.
     public static class Tutorials
     {
+        public const int MaskSortingLayer = 1;
+
         public static void AddTo(string scene)
         {
             // The manager hears the scene's load events and starts its canvases.
@@ -26,15 +28,27 @@ namespace Example
 
             var dialogue = Child(ui, "Dialogue");
             dialogue.AddComponent<ContextProvider>().context = dialogueVM;
+            // The box stays hidden until a line is shown; its parent publishes it to the view model.
             var box = Child(dialogue, "DialogueBox");
-            box.AddComponent<ReactiveGameObject>().go = "dialogueGO";
+            var boxGO = dialogue.AddComponent<ReactiveGameObject>();
+            boxGO.obj = box; boxGO.go = "dialogueGO";
             Child(box, "Message").AddComponent<Text>().gameObject.AddComponent<ReactiveText>().text = "message";
+            box.SetActive(false);
 
             var cursor = Child(ui, "HelperCursor");
             var controller = new RuntimeAnimatorController();
             controller.parameters = new[] { Trigger("OnPointerRight"), Trigger("OnPointerLeft"), Trigger("OnStop") };
             cursor.AddComponent<Animator>().runtimeAnimatorController = controller;
+            // The mask covers the screen on the tutorial's sorting layer, which the board's input
+            // system lists as blocking: while it shows, only the cells a tutorial selects take input.
             var mask = Child(ui, "TutorialMask");
+            var maskRect = (RectTransform)mask.transform;
+            maskRect.sizeDelta = new Vector2(Screen.width, Screen.height);
+            maskRect.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+            var maskCanvas = mask.AddComponent<Canvas>();
+            maskCanvas.overrideSorting = true;
+            maskCanvas.sortingLayerID = MaskSortingLayer;
+            mask.AddComponent<Image>();
 
             var helperGO = new GameObject(map ? "MapEventsHelperObject" : "TutorialsHelperObject");
             helperGO.SetActive(false);
@@ -86,7 +100,7 @@ namespace Example
 
     public static partial class Host
     {
-        // `show`: the dialogue, the helper cursor, the highlighted cells and UI objects, the cells
+        // `show`: the dialogue, the helper cursor, the mask, the highlighted cells and UI objects, the cells
         // that input is limited to and the move hint lock.
         static partial void ShowTutorial()
         {
@@ -94,9 +108,11 @@ namespace Example
             var map = UnityEngine.Object.FindObjectOfType<MapEventsHelperObject>();
             var cursor = helper != null ? helper.helperCursor : map != null ? map.helperCursor : null;
             if (cursor == null) return;
+            var mask = helper != null ? helper.mask : map.mask;
             var dialogue = Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue");
             Out.WriteLine("tutorial: dialogue " + (dialogue.dialogueGO.Value.activeSelf ? "shown" : "hidden")
                 + ", cursor " + (cursor.gameObject.activeSelf ? "at " + cursor.transform.position : "hidden")
+                + ", mask " + (mask.activeSelf ? "shown" : "hidden")
                 + ", highlighted UI [" + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.sortingOrder == 99).Select(c => c.name)) + "]");
             if (helper == null) return;
             Out.WriteLine("tutorial: highlighted cells [" + string.Join(", ", helper.highlightedCells.Select(c => c.Row + "," + c.Column))

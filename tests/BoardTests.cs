@@ -24,6 +24,8 @@ public class BoardTests : GameTest
 
     static int Count(char c) { return Board().Count(x => x == c); }
 
+    static IElement[] Bonuses(char c) { return Field.GetValidInnerActiveCells().Where(x => Host.Cell(x)[0] == c).Select(x => x.pToken).ToArray(); }
+
     // Every turn ends: the controller is back in Idle with a full board.
     static void AssertTurnEnded()
     {
@@ -76,9 +78,9 @@ public class BoardTests : GameTest
     public void ShapesMakeTheirBonus(string swipe, char bonus)
     {
         Run("level level_2");
-        int before = Count(bonus);
+        var before = Bonuses(bonus);
         Run("swipe " + swipe);
-        Assert.True(Count(bonus) > before);
+        Assert.Contains(Bonuses(bonus), b => !before.Contains(b));
         AssertTurnEnded();
     }
 
@@ -119,10 +121,11 @@ public class BoardTests : GameTest
     public void BlockersGoSpreadersSpreadWallsStopPassableEdgesPass()
     {
         Run("level level_3");
+        int slime = Count('S');
         Run("swipe 2 3 down");
         Assert.Equal(0, Count('C'));
         Assert.DoesNotContain(Field.GetValidInnerActiveCells(), c => Host.Cell(c)[1] == 'i' || Host.Cell(c)[1] == 'j');
-        Assert.Equal(2, Count('S'));
+        Assert.Equal(slime + 1, Count('S'));
         AssertTurnEnded();
 
         var aboveWall = At("3,8");

@@ -21,6 +21,13 @@ public abstract class GameTest : IDisposable
         foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n), LandeLor.EventType.GlobalEvent);
     }
 
+    // Level 1's tutorials (their do-once nodes) have run on this save, so the level starts without them.
+    protected static void SkipLevelTutorial()
+    {
+        SaveGameManager.SetBool("8e2a6f10-4c3d-4f7a-b1e9-0d5c7a9e3b03", true);
+        SaveGameManager.SetBool("9f4e2b61-7c3a-4d8e-a1b5-3e6f7a8b9c05", true);
+    }
+
     protected GameTest()
     {
         PlayerLoop.Reset();

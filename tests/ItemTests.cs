@@ -19,9 +19,6 @@ public class ItemTests : GameTest
         return n;
     }
 
-    // The level tutorial (a do-once node) has run on this save, so a level starts without its dialogue.
-    static void SkipLevelTutorial() { SaveGameManager.SetBool("8e2a6f10-4c3d-4f7a-b1e9-0d5c7a9e3b03", true); }
-
     [Fact]
     public void BoostersChosenOnTheMapActAtLevelStart()
     {
@@ -48,10 +45,10 @@ public class ItemTests : GameTest
     {
         LevelWithBonusItems();
         var ufo = Settings.bonusItems[0];
-        var token = Field.GetActiveCell(5, 5).pToken;
-        Run("press SelectBonus", "tap 5 5");
+        var token = Field.GetActiveCell(9, 1).pToken;
+        Run("press SelectBonus", "tap 9 1");
         Assert.Equal(0, ufo.amount.Value);
-        Assert.NotSame(token, Field.GetActiveCell(5, 5).pToken);
+        Assert.NotSame(token, Field.GetActiveCell(9, 1).pToken);
         Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
         Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
     }
@@ -94,7 +91,7 @@ public class ItemTests : GameTest
     {
         var character = Settings.gameCharacter = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_" + kind);
         SkipLevelTutorial();
-        Run("level level_1", "swipe 4 1 up");
+        Run("level level_1", "swipe 4 9 down");
         ((VM_LevelTarget)VM_LevelHUD.Instance.levelTargetVMs.Value[0]).amount.Value = 40;
         Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
         string board = Board();

@@ -13,6 +13,8 @@ public class LevelTests : GameTest
     static VM_Level LevelVM(int n) { return Resources.Load<VM_Level>("Data/ViewModel/Levels/VM_Level" + n); }
 
     static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+
+    public LevelTests() { SkipLevelTutorial(); }
     static string Scene { get { return SceneManager.GetActiveScene().path; } }
 
     [Fact]
@@ -32,7 +34,7 @@ public class LevelTests : GameTest
     {
         Run("level level_1", "swipe 6 6 right");
         Assert.Equal(20, Hud.moves.Value);
-        Run("swipe 4 1 up");
+        Run("swipe 4 9 down");
         Assert.Equal(19, Hud.moves.Value);
         Assert.True(Hud.score.Value > 0 && Hud.scoreNormalized.Value > 0 && Hud.scoreRadial.Value > 0);
         Assert.Equal(3, Target.amount.Value);
@@ -41,7 +43,7 @@ public class LevelTests : GameTest
     [Fact]
     public void AllTargetsDoneWinsPaysUnlocksAndContinuesToTheMap()
     {
-        Run("level level_1", "swipe 6 7 up", "frames 300");
+        Run("level level_1", "swipe 2 2 down", "frames 300");
         Assert.Equal(0, Target.amount.Value);
         Assert.Equal(0, Hud.moves.Value);
         Assert.True(Hud.levelCoins.Value > 0);
@@ -57,7 +59,7 @@ public class LevelTests : GameTest
     [Fact]
     public void RestartAfterWinningReplaysTheLevel()
     {
-        Run("level level_1", "swipe 6 7 up", "frames 300", "press Restart", "frames 200");
+        Run("level level_1", "swipe 2 2 down", "frames 300", "press Restart", "frames 200");
         Assert.Equal(Example.Scenes.Level, Scene);
         Assert.Equal(20, Hud.moves.Value);
     }
@@ -69,7 +71,7 @@ public class LevelTests : GameTest
         Settings.lives.Value = 3;
         Hud.moves.Value = 1;
         Settings.coins.Value = 900;
-        Run("swipe 4 1 up", "press BuyMoves");
+        Run("swipe 4 9 down", "press BuyMoves");
         Assert.Equal(5, Hud.moves.Value);
         Assert.Equal(900 - Settings.additionalMovesPrice, Settings.coins.Value);
         Assert.True(Hud.bInputEnabled.Value);
@@ -89,13 +91,13 @@ public class LevelTests : GameTest
         Assert.Equal(3, Settings.lives.Value);
 
         Random.InitState(1); // the same board again
-        Run("level level_1", "swipe 4 1 up", "press Exit", "press QuitConfirm");
+        Run("level level_1", "swipe 4 9 down", "press Exit", "press QuitConfirm");
         Assert.Equal(2, Settings.lives.Value);
         Run("press ReplayQuit", "frames 200");
         Assert.Equal(Example.Scenes.Map, Scene);
 
         Random.InitState(1);
-        Run("level level_1", "swipe 4 1 up");
+        Run("level level_1", "swipe 4 9 down");
         Match3Framework.FieldController.Instance.SendMessage("OnApplicationQuit");
         Assert.Equal(1, Settings.lives.Value);
     }

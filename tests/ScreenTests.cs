@@ -176,6 +176,7 @@ public class LivesAndShopTests : ScreenTest
     public void OutOfMovesWithTooFewCoinsOpensTheCoinShopInTheLevel()
     {
         Play();
+        SkipLevelTutorial();
         Press("CoinsButton");
         Press("CloseCoinsShop");
         Press("Level1");
@@ -183,7 +184,7 @@ public class LivesAndShopTests : ScreenTest
         Host.Frames(60);
         Host.Settle();
         VM_LevelHUD.Instance.moves.Value = 1;
-        Host.Run("swipe 2 9 up");
+        Host.Run("swipe 4 3 down");
         Press("BuyMoves");
         Assert.True(Shown("CoinsShop"));
         Assert.Equal(new[] { 0, 500 }, new[] { VM_LevelHUD.Instance.moves.Value, Settings.coins.Value });

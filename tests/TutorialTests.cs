@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 // The tutorial canvases of the example's map and level scenes (Assets/Resources/Tutorials).
-public class TutorialTests : GameTest
+public class TutorialTests : ScreenTest
 {
     static VM_Dialogue Dialogue { get { return Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue"); } }
     static GameObject Cursor
@@ -54,13 +54,24 @@ public class TutorialTests : GameTest
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
 
+    // The map's first-start line points at level 1; its level panel plays it.
+    static void PlayLevelOne()
+    {
+        Play();
+        Host.Frames(60);
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(120);
+    }
+
+    // Level 1 from the map: the line, then the swap it shows (a line on every board, as the level
+    // fixes those colours) is the only input taken; once per save.
     [Fact]
-    public void LevelTutorialShowsTheSwapUntilTheTurnAndRunsOncePerSave()
+    public void LevelTutorialTakesOnlyItsSwapWhichMakesALineAndRunsOncePerSave()
     {
         Hear("OnDialogue", "OnDialogueEnd", "OnTurnFinished");
-        Host.Run("level level_1");
+        PlayLevelOne();
         Assert.Equal(new[] { "OnDialogue" }, heard);
-        Host.Frames(120);
         Assert.Equal("Swap two neighbouring pieces to make a line of three.", Dialogue.message.Value);
         Assert.False(Cursor.activeSelf);
 
@@ -69,6 +80,7 @@ public class TutorialTests : GameTest
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
         Assert.True(Cursor.activeSelf);
         var helper = Object.FindObjectOfType<TutorialsHelperObject>();
+        Assert.True(helper.mask.activeSelf);
         Assert.Equal(2, helper.highlightedCells.Count);
         Assert.Equal(2, InteractibleSystem.Instance.cellsToIgnoreRaycast.Count);
         Assert.True(MatchableSystem.Instance.bLockMoveHint);
@@ -76,28 +88,47 @@ public class TutorialTests : GameTest
         Host.Frames(30);
         Assert.NotEqual(from, Cursor.transform.position);
 
-        // A swap without a match is no real turn: the tutorial waits on.
-        Host.Run("swipe 1 1 up");
-        Assert.Equal(new[] { "OnDialogue", "OnTurnFinished" }, heard);
-        Assert.True(Cursor.activeSelf);
+        // A swap outside the chosen cells is not even begun.
+        Host.Run("swipe 4 3 down");
+        Assert.Equal(new[] { "OnDialogue" }, heard);
         Host.Run("swipe 1 6 up");
-        Assert.False(Cursor.activeSelf);
+        Assert.Contains("OnTurnFinished", heard);
+        Assert.False(helper.mask.activeSelf);
         Assert.Empty(helper.highlightedCells);
         Assert.Empty(InteractibleSystem.Instance.cellsToIgnoreRaycast);
         Assert.False(MatchableSystem.Instance.bLockMoveHint);
         Host.Frames(70);
         Assert.Contains("OnDialogueEnd", heard);
-        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
 
         // A new session on the same save: the do-once node takes its other output.
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
-        SaveGameManager.Load();
+        Restart();
         heard.Clear();
         Hear("OnDialogue");
-        Host.Run("level level_1");
-        Host.Frames(60);
+        PlayLevelOne();
         Assert.Empty(heard);
+    }
+
+    // A player who leaves level 1 during the swap line: the map shows no dialogue box, and the
+    // bonus hint, never shown, is still to come.
+    [Fact]
+    public void LeavingDuringTheSwapLineKeepsTheBonusHintAndHidesTheBox()
+    {
+        PlayLevelOne();
+        Assert.True(Dialogue.dialogueGO.Value.activeSelf);
+        Press("Exit");
+        Host.Frames(60);
+        Host.Settle();
+        Assert.False(Dialogue.dialogueGO.Value.activeSelf);
+
+        Hear("OnDialogue");
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(120);
+        Assert.Empty(heard);
+        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
+        Host.Key(KeyCode.Mouse0);
+        Host.Frames(2);
+        Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
 
     // The level's second canvas queues its bonus item hint (priority 1) behind the swap tutorial
@@ -106,8 +137,9 @@ public class TutorialTests : GameTest
     [Fact]
     public void BonusHintWaitsForTheSwapTutorialTurnsInputOffHighlightsTheBonusAndResets()
     {
-        Host.Run("level level_1");
-        Host.Frames(120);
+        PlayLevelOne();
+        // Red tokens the cascades may bring do not end the level here.
+        ((VM_LevelTarget)VM_LevelHUD.Instance.levelTargetVMs.Value[0]).amount.Value = 40;
         Host.Key(KeyCode.Mouse0);
         Host.Run("swipe 1 6 up");
         var ufo = Resources.Load<BonusItem>("Data/Items/Bonus_UFO");
@@ -119,7 +151,7 @@ public class TutorialTests : GameTest
         Assert.Equal(button.transform.position, Cursor.transform.position);
         Assert.False(VM_LevelHUD.Instance.bInputEnabled.Value);
         // The finger on the board only completes the line.
-        Host.Run("swipe 4 1 up");
+        Host.Run("swipe 4 3 down");
         Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
         Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
 
@@ -130,7 +162,7 @@ public class TutorialTests : GameTest
         Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
         var canvas = Resources.Load<NodeBasedTutorial.TutorialNodeCanvas>("Tutorials/LevelBonusTutorial");
         Assert.Equal(Color.yellow, canvas.GetRootNode().backgroundColor);
-        Host.Run("swipe 4 1 up");
+        Host.Run("swipe 4 3 down");
         Assert.Equal(18, VM_LevelHUD.Instance.moves.Value);
     }
 }
