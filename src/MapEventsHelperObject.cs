@@ -156,10 +156,11 @@ public class MapEventsHelperObject : MonoBehaviour
     public void ShowLevelSelectionGUI(int level)
     {
         // Maps the global level to its episode-local index and sets the current level. It then
-        // loads "Level_<n>" and fires OnLevelSelection, so listeners can rely on both being ready.
+        // loads "Level_<n>" as that level's data and fires OnLevelSelection, so listeners can rely
+        // on both being ready.
         VM_Episode episodeVM = VM_Episode.GetEpisodeFromLevel(level);
         VM_Level.current = episodeVM.GetLevel(episodeVM.GetLocalLevelNum(level));
-        Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>("Level_" + level);
+        VM_Level.current.levelData = Config.Instance.match3Data.levelDataManager.LoadLevelData<LevelData>("Level_" + level);
         EventManager.TriggerEvent("OnLevelSelection");
     }
 

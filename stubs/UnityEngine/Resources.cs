@@ -22,7 +22,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             var file = FindFile(path);
-            return file == null ? null : As(LoadFile(file, path), type);
+            return file == null ? null : As(LoadFile(file, Relative(file)), type);
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
@@ -45,13 +45,14 @@ namespace UnityEngine
             return rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
         }
 
+        // The name is matched ignoring case, as Unity's Resources paths are.
         static string FindFile(string path)
         {
             var full = Path.Combine(Root, path);
             var dir = Path.GetDirectoryName(full);
             if (!Directory.Exists(dir)) return null;
             var name = Path.GetFileName(full);
-            return Directory.GetFiles(dir, name + ".*").Where(f => !f.EndsWith(".meta") && Path.GetFileNameWithoutExtension(f) == name)
+            return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta") && string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase))
                 .OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
         }
 
@@ -155,7 +156,7 @@ namespace UnityEngine
             }
             string path = (string)token;
             var file = FindFile(path);
-            if (file != null) return As(LoadFile(file, path), type);
+            if (file != null) return As(LoadFile(file, Relative(file)), type);
             if (typeof(ScriptableObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
                 throw new FormatException("No asset '" + path + "' in Resources for a " + type.Name);
             return Blank(type == typeof(Object) ? typeof(Sprite) : type, path);
