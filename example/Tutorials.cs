@@ -10,7 +10,7 @@ using UnityEngine.UI;
 namespace Example
 {
     // The tutorial objects of a scene, as a scene file would hold them: the scene's tutorial
-    // canvases (Assets/Resources/Tutorials: MapTutorial; LevelTutorial and LevelBonusTutorial) in NodeCanvasSceneSaves, the helper object whose
+    // canvases (Assets/Resources/Tutorials: MapTutorial and the map's unlock and reward canvases; LevelTutorial and LevelBonusTutorial) in NodeCanvasSceneSaves, the helper object whose
     // methods its nodes call (MapEventsHelperObject on the map, TutorialsHelperObject in a level), the
     // helper cursor, the mask and the dialogue view bound to VM_Dialogue.
     public static class Tutorials
@@ -67,7 +67,7 @@ namespace Example
             }
             helperGO.SetActive(true);
 
-            foreach (var name in map ? new[] { "MapTutorial" } : new[] { "LevelTutorial", "LevelBonusTutorial" })
+            foreach (var name in map ? new[] { "MapTutorial", "MapBoosterTutorial", "MapBonusUnlock", "MapCharacterUnlock", "MapChapterReward", "MapDailyReward", "MapRateUs" } : new[] { "LevelTutorial", "LevelBonusTutorial" })
             {
                 var tutorial = Resources.Load<TutorialNodeCanvas>("Tutorials/" + name);
                 tutorial.helperObject = helper;

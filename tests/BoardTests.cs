@@ -120,6 +120,7 @@ public class BoardTests : GameTest
     [Fact]
     public void BlockersGoSpreadersSpreadWallsStopPassableEdgesPass()
     {
+        SkipLevelTutorial();
         Run("level level_3");
         int slime = Count('S');
         Run("swipe 2 3 down");

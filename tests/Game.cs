@@ -21,7 +21,8 @@ public abstract class GameTest : IDisposable
         foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n), LandeLor.EventType.GlobalEvent);
     }
 
-    // Level 1's tutorials (their do-once nodes) have run on this save, so the level starts without them.
+    // The level tutorials (their do-once nodes: the swap in level 1, the bonus hint in level 3) have
+    // run on this save, so a level starts without them.
     protected static void SkipLevelTutorial()
     {
         SaveGameManager.SetBool("8e2a6f10-4c3d-4f7a-b1e9-0d5c7a9e3b03", true);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Example;
 using LandeLor;
+using LandeLor.ReactiveUI;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
@@ -29,7 +30,44 @@ public abstract class ScreenTest : GameTest
 
     protected static void Press(string name, int n = 1) { Host.Press(name, n); Host.Settle(); }
 
+    // Plays the level of that map button (a click closes a tutorial line) and wins it with the
+    // level cheat, back on the map.
+    protected static void Win(string level)
+    {
+        Press(level);
+        Press("PlayLevel");
+        Host.Frames(120);
+        Host.Run("key Mouse0");
+        Press("Cheat_onWin3");
+        Host.Frames(300);
+        Press("Continue");
+        Host.Frames(200);
+        Host.Settle();
+    }
+
+    // Saves, closes and starts the game again, a day later as far as the save is concerned when
+    // the test has aged one of its dates.
+    protected void Reopen()
+    {
+        SaveGameManager.Save();
+        Restart();
+        Play();
+        Host.Frames(60);
+        Host.Settle();
+    }
+
     protected static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+    // The tutorials' dialogue and the helper cursor of the map or the level.
+    protected static VM_Dialogue Dialogue { get { return Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue"); } }
+    protected static GameObject Cursor
+    {
+        get
+        {
+            var map = UnityEngine.Object.FindObjectOfType<MapEventsHelperObject>();
+            return (map != null ? map.helperCursor : UnityEngine.Object.FindObjectOfType<TutorialsHelperObject>().helperCursor).gameObject;
+        }
+    }
 
     // The text of an object, or of the child of an object ("Level1/Rating").
     protected static string Text(string name)
@@ -92,35 +130,6 @@ public class TitleAndMapTests : ScreenTest
         Host.Frames(60);
         Host.Settle();
         Assert.Equal(Scenes.Level, SceneManager.GetActiveScene().path);
-    }
-
-    [Fact]
-    public void BoostersSelectOrOpenTheItemShopWhereCoinsBuyThem()
-    {
-        Play();
-        Settings.boosterItems[0].bUnlocked.Value = true;
-        Settings.boosterItems[1].bUnlocked.Value = true;
-        Press("Level1");
-        Press("Booster");
-        Host.Settle();
-        Assert.True(Shown("ItemShop"));
-        Assert.Equal("300", Text("itemCost"));
-        Press("BuyItem");
-        Assert.False(Shown("ItemShop"));
-        Assert.Equal(200, Settings.coins.Value);
-        Assert.Equal(3, Settings.boosterItems[0].amount.Value);
-        Press("Booster");
-        Assert.True(Settings.boosterItems[0].bSelected.Value);
-        Press("Booster");
-        Assert.False(Settings.boosterItems[0].bSelected.Value);
-
-        Press("Booster", 2);
-        Press("BuyItem");
-        Assert.True(Shown("CoinsShop"));
-        Assert.Equal(0, Settings.boosterItems[1].amount.Value);
-        Restart();
-        Play();
-        Assert.Equal(new[] { 200, 3 }, new[] { Settings.coins.Value, Settings.boosterItems[0].amount.Value });
     }
 }
 
@@ -242,77 +251,6 @@ public class LivesAndShopTests : ScreenTest
         Press("VideoButton");
         Assert.Equal(650, Settings.coins.Value);
     }
-
-    [Fact]
-    public void DailyRewardRunsSevenDaysAndPaysWhatItShows()
-    {
-        Play();
-        Settings.topLevel = 2;
-        int coins = Settings.coins.Value;
-        for (int day = 1; day <= 8; day++)
-        {
-            Settings.lastLoginDate = DateTime.Now.AddDays(-1);
-            Settings.HandleLastLoginDate();
-            Assert.True(Settings.bDailyRewardRequired);
-            Settings.ShowDailyReward();
-            Host.Settle();
-            Assert.Equal(day == 8 ? 1 : day, Settings.chainDay);
-            var today = VM_Shop.Instance.DayToVM[Settings.chainDay];
-            Assert.True(GameObject.Find("Day" + Settings.chainDay).transform.Find("Today").gameObject.activeSelf);
-            int items = Settings.boosterItems.Concat<IShopItem>(Settings.bonusItems).Sum(i => i is BoosterItem b ? b.amount.Value : ((BonusItem)i).amount.Value);
-            Press("CollectDailyBonus");
-            Assert.True(Shown("RewardBoosterPanel"));
-            Assert.Equal(coins += today.coins, Settings.coins.Value);
-            Assert.Equal(today.coins > 0 ? 0 : 1, Settings.boosterItems.Concat<IShopItem>(Settings.bonusItems).Sum(i => i is BoosterItem b ? b.amount.Value : ((BonusItem)i).amount.Value) - items);
-            Press("ContinueReward");
-            if (day == 1) Array.ForEach(Settings.boosterItems, b => b.bUnlocked.Value = true);
-        }
-        Settings.lastLoginDate = DateTime.Now.AddDays(-3);
-        Settings.HandleLastLoginDate();
-        Settings.ShowDailyReward();
-        Assert.Equal(1, Settings.chainDay);
-    }
-
-    [Fact]
-    public void ChapterRewardEveryTwentyLevelsAndRateUs()
-    {
-        Play();
-        var go = new GameObject("MapEvents");
-        go.SetActive(false);
-        var helper = go.AddComponent<MapEventsHelperObject>();
-        helper.helperCursor = new GameObject("Cursor").AddComponent<HelperCursor>();
-        helper.mask = new GameObject("TutorialMask");
-        go.SetActive(true);
-        Settings.boosterItems[2].bUnlocked.Value = true;
-        Settings.topLevel = 20;
-        Assert.False(helper.IsRewardRequired());
-        Settings.topLevel = 21;
-        Assert.True(helper.IsRewardRequired());
-        helper.AddRandomRewardAndShowIt();
-        Host.Settle();
-        helper.MarkRewardAsTaken();
-        Assert.False(helper.IsRewardRequired());
-        Assert.Equal(1000, Settings.coins.Value);
-        Assert.Equal(2, Settings.boosterItems[2].amount.Value);
-        Assert.Equal("x 500", Text("coinsAmount"));
-        Assert.Equal("x 2", Text("charboostsAmount"));
-        Assert.False(Shown("bonuses"));
-
-        Settings.rateUsNextDate = DateTime.Now;
-        Settings.HandleRateUsDate();
-        Assert.True(Settings.bRateUsRequired);
-        Settings.ShowRateUsMessage();
-        Host.Settle();
-        Press("RateUsCancel");
-        Assert.False(Settings.bRateUsHasBeenShown);
-        Settings.ShowRateUsMessage();
-        Host.Settle();
-        Press("RateUsConfirm");
-        Assert.Equal("market://details?id=com.VelnoVo.JellyNova", Application.openedURLs.Last());
-        Settings.rateUsNextDate = DateTime.Now;
-        Settings.HandleRateUsDate();
-        Assert.False(Settings.bRateUsRequired);
-    }
 }
 
 public class MapSettingsTests : ScreenTest
@@ -382,5 +320,200 @@ public class MapSettingsTests : ScreenTest
         Host.Frames(60);
         Host.Settle();
         Assert.Equal(new[] { 4, 4, 1 }, new[] { Settings.topLevel, VM_Episode.List[0].GetLevel(2).rating.Value, VM_Episode.List[0].GetLevel(3).rating.Value });
+    }
+}
+
+// The map's unlock and reward canvases (Assets/Resources/Tutorials/Map*) as a player meets them.
+public class MapCanvasTests : ScreenTest
+{
+    static GameObject View<T>(Func<T, bool> match) where T : ViewModel
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<ContextProvider>(), p => p.context is T vm && match(vm)).gameObject;
+    }
+
+    [Fact]
+    public void AtTopLevelTwoABoosterIsUnlockedPointedAtOnItsPanelAndSpentAtTheLevelStart()
+    {
+        Play();
+        var booster = Settings.boosterItems[0];
+        Assert.False(booster.bUnlocked.Value);
+        Win("Level1");
+        Assert.Equal("2", Text("LevelNum"));
+        Assert.Equal(new[] { "40" }, GameObject.Find("Targets").GetComponentsInChildren<Text>().Select(t => t.text));
+        Assert.Equal(3, booster.amount.Value);
+        var button = View<VM_Booster>(vm => vm.data == booster);
+        Assert.Equal(99, button.GetComponent<Canvas>().sortingOrder);
+        Assert.Equal(button.transform.position, Cursor.transform.position);
+        Assert.Equal("You have a new booster! Tap it to take it into the level.", Dialogue.message.Value);
+
+        Press("Booster");
+        Assert.True(booster.bSelected.Value);
+        Assert.Null(button.GetComponent<Canvas>());
+        Assert.False(Cursor.activeSelf || Dialogue.dialogueGO.Value.activeSelf);
+        Press("PlayLevel");
+        Host.Frames(300);
+        Assert.Equal(2, booster.amount.Value);
+    }
+
+    [Fact]
+    public void ABoosterWithNoneInStockOpensTheItemShopWhichSellsForCoins()
+    {
+        Play();
+        Win("Level1");
+        var booster = Settings.boosterItems[0];
+        Press("Booster");
+        Press("PlayLevel");
+        Host.Frames(300);
+        foreach (var c in new[] { "Cheat_onRestart", "Cheat_onRestart", "Exit" }) { Press(c); Host.Frames(300); }
+        Host.Settle();
+        Assert.Equal(0, booster.amount.Value);
+        Press("CharacterButton");
+        Press("UpgradeCharacter");
+        Press("UpgradeCharacter");
+        Press("CloseCharacters");
+        Assert.True(Settings.coins.Value < 300);
+
+        Press("Level2");
+        Press("Booster");
+        Assert.True(Shown("ItemShop"));
+        Assert.Equal("300", Text("itemCost"));
+        Press("BuyItem");
+        Assert.True(Shown("CoinsShop"));
+        Assert.Equal(0, booster.amount.Value);
+        Press("CloseCoinsShop");
+        Press("Cheat_getCoins");
+        int coins = Settings.coins.Value;
+        Press("Booster");
+        Press("BuyItem");
+        Assert.False(Shown("ItemShop"));
+        Assert.Equal(new[] { coins - 300, 3 }, new[] { Settings.coins.Value, booster.amount.Value });
+    }
+
+    // The bonus hint of level 3 also shows that the hint counts only once shown: level 1, played
+    // before, does not use it up.
+    [Fact]
+    public void AtTopLevelThreeTheUfoIsUnlockedAndLevelThreeShowsItForUse()
+    {
+        Play();
+        Win("Level1");
+        Win("Level2");
+        var ufo = Settings.bonusItems[0];
+        Assert.Equal(3, ufo.amount.Value);
+        Press("Level3");
+        Press("PlayLevel");
+        Host.Frames(120);
+        var button = View<VM_BonusItem>(vm => vm.data == ufo);
+        Assert.Equal(99, button.GetComponent<Canvas>().sortingOrder);
+        Assert.Equal(button.transform.position, Cursor.transform.position);
+        Assert.False(VM_LevelHUD.Instance.bInputEnabled.Value);
+        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
+
+        Host.Key(KeyCode.Mouse0);
+        Host.Settle();
+        Assert.Null(button.GetComponent<Canvas>());
+        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
+        Host.Run("press SelectBonus");
+        Host.Run("tap 5 5");
+        Assert.Equal(new[] { 2, 20 }, new[] { ufo.amount.Value, VM_LevelHUD.Instance.moves.Value });
+    }
+
+    [Fact]
+    public void AtTopLevelFourASecondCharacterIsUnlockedShownThenSelectedAndPlayed()
+    {
+        Play();
+        foreach (var level in new[] { "Level1", "Level2", "Level3" }) Win(level);
+        var female = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_Female");
+        Assert.True(female.bUnlocked);
+        Assert.True(Shown("RewardHeroPanel"));
+        Press("ContinueHero");
+        Press("CharacterButton");
+        Press("NextCharacter");
+        Assert.Equal(female.CharacterName, Text("CharacterName"));
+        Press("CloseCharacters");
+        Press("Level4");
+        Press("PlayLevel");
+        Host.Frames(60);
+        Assert.Same(female, VM_Character.Instance.Character);
+    }
+
+    // A save whose last login is a day old: the map shows the day's reward; day after day the
+    // chain runs seven days and starts again, and a longer pause starts it again too.
+    [Fact]
+    public void DailyRewardOnADayOldSaveRunsSevenDaysAndPaysWhatItShows()
+    {
+        Play();
+        Win("Level1");
+        Press("Booster");
+        Press("ClosePlayLevel");
+        int coins = Settings.coins.Value;
+        for (int day = 1; day <= 8; day++)
+        {
+            Settings.lastLoginDate = DateTime.Now.AddDays(-1);
+            Reopen();
+            Assert.Equal(day == 8 ? 1 : day, Settings.chainDay);
+            var today = VM_Shop.Instance.DayToVM[Settings.chainDay];
+            Assert.True(GameObject.Find("Day" + Settings.chainDay).transform.Find("Today").gameObject.activeSelf);
+            int items = Settings.boosterItems.Concat<IShopItem>(Settings.bonusItems).Sum(i => i is BoosterItem b ? b.amount.Value : ((BonusItem)i).amount.Value);
+            Press("CollectDailyBonus");
+            Assert.True(Shown("RewardBoosterPanel"));
+            Assert.Equal(coins += today.coins, Settings.coins.Value);
+            Assert.Equal(today.coins > 0 ? 0 : 1, Settings.boosterItems.Concat<IShopItem>(Settings.bonusItems).Sum(i => i is BoosterItem b ? b.amount.Value : ((BonusItem)i).amount.Value) - items);
+            Press("ContinueReward");
+        }
+        Settings.lastLoginDate = DateTime.Now.AddDays(-3);
+        Reopen();
+        Assert.Equal(1, Settings.chainDay);
+        Assert.True(Shown("DailyBonusPanel"));
+    }
+
+    // A save on the day the prompt is due: cancel asks again in three days, rating ends it.
+    [Fact]
+    public void RateUsPromptOnTheDayItIsDue()
+    {
+        Play();
+        Host.Frames(60);
+        Settings.rateUsNextDate = DateTime.Now;
+        Reopen();
+        Assert.True(Shown("RateUsPanel"));
+        Press("RateUsCancel");
+        Assert.False(Shown("RateUsPanel"));
+        Reopen();
+        Assert.False(Shown("RateUsPanel"));
+
+        Settings.rateUsNextDate = DateTime.Now;
+        Reopen();
+        Press("RateUsConfirm");
+        Assert.Equal("market://details?id=com.VelnoVo.JellyNova", Application.openedURLs.Last());
+        Settings.rateUsNextDate = DateTime.Now;
+        Reopen();
+        Assert.False(Shown("RateUsPanel"));
+    }
+
+    [Fact]
+    public void ChapterRewardIsPaidOnceAtTopLevelTwentyOne()
+    {
+        Play();
+        Host.Run("type StartLevel 20");
+        Press("Cheat_onStartCleanWithLevel");
+        Host.Frames(120);
+        Host.Settle();
+        Assert.Equal("20", Text("Level16/Number"));
+        Press("Level16");
+        Press("PlayLevel");
+        Host.Frames(120);
+        Press("Cheat_onWin3");
+        Host.Frames(300);
+        Press("Continue");
+        int coins = Settings.coins.Value;
+        Assert.False(Shown("RewardBoosterPanel"));
+        Host.Frames(100);
+        Assert.Equal(21, Settings.topLevel);
+        Assert.True(Shown("RewardBoosterPanel"));
+        Assert.Equal("x 500", Text("coinsAmount"));
+        Assert.Equal(coins + 500, Settings.coins.Value);
+        Press("ContinueReward");
+        Reopen();
+        Assert.False(Shown("RewardBoosterPanel"));
+        Assert.Equal(coins + 500, Settings.coins.Value);
     }
 }

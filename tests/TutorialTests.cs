@@ -10,16 +10,6 @@ using Xunit;
 // The tutorial canvases of the example's map and level scenes (Assets/Resources/Tutorials).
 public class TutorialTests : ScreenTest
 {
-    static VM_Dialogue Dialogue { get { return Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue"); } }
-    static GameObject Cursor
-    {
-        get
-        {
-            var map = Object.FindObjectOfType<MapEventsHelperObject>();
-            return (map != null ? map.helperCursor : Object.FindObjectOfType<TutorialsHelperObject>().helperCursor).gameObject;
-        }
-    }
-
     static VM_Level LevelVM(int num)
     {
         var vm = ScriptableObject.CreateInstance<VM_Level>();
@@ -109,9 +99,9 @@ public class TutorialTests : ScreenTest
     }
 
     // A player who leaves level 1 during the swap line: the map shows no dialogue box, and the
-    // bonus hint, never shown, is still to come.
+    // line, shown once, does not come again.
     [Fact]
-    public void LeavingDuringTheSwapLineKeepsTheBonusHintAndHidesTheBox()
+    public void LeavingDuringTheSwapLineHidesTheBoxAndTheLineCountsAsShown()
     {
         PlayLevelOne();
         Assert.True(Dialogue.dialogueGO.Value.activeSelf);
@@ -125,44 +115,6 @@ public class TutorialTests : ScreenTest
         Press("PlayLevel");
         Host.Frames(120);
         Assert.Empty(heard);
-        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
-        Host.Key(KeyCode.Mouse0);
-        Host.Frames(2);
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
-    }
-
-    // The level's second canvas queues its bonus item hint (priority 1) behind the swap tutorial
-    // (priority 0): board input off, the UFO button highlighted and pointed at, then input on again
-    // and the canvas restarts.
-    [Fact]
-    public void BonusHintWaitsForTheSwapTutorialTurnsInputOffHighlightsTheBonusAndResets()
-    {
-        PlayLevelOne();
-        // Red tokens the cascades may bring do not end the level here.
-        ((VM_LevelTarget)VM_LevelHUD.Instance.levelTargetVMs.Value[0]).amount.Value = 40;
-        Host.Key(KeyCode.Mouse0);
-        Host.Run("swipe 1 6 up");
-        var ufo = Resources.Load<BonusItem>("Data/Items/Bonus_UFO");
-        var button = System.Array.Find(Object.FindObjectsOfType<ContextProvider>(), p => p.context is VM_BonusItem vm && vm.data == ufo).gameObject;
-        Assert.Null(button.GetComponent<Canvas>());
-        Host.Frames(60);
-        Assert.Equal(99, button.GetComponent<Canvas>().sortingOrder);
-        Assert.NotNull(button.GetComponent<UnityEngine.UI.GraphicRaycaster>());
-        Assert.Equal(button.transform.position, Cursor.transform.position);
-        Assert.False(VM_LevelHUD.Instance.bInputEnabled.Value);
-        // The finger on the board only completes the line.
-        Host.Run("swipe 4 3 down");
-        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
-        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
-
-        Host.Key(KeyCode.Mouse0);
-        Host.Frames(2);
-        Assert.Null(button.GetComponent<Canvas>());
-        Assert.False(Cursor.activeSelf);
-        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
-        var canvas = Resources.Load<NodeBasedTutorial.TutorialNodeCanvas>("Tutorials/LevelBonusTutorial");
-        Assert.Equal(Color.yellow, canvas.GetRootNode().backgroundColor);
-        Host.Run("swipe 4 3 down");
-        Assert.Equal(18, VM_LevelHUD.Instance.moves.Value);
     }
 }
