@@ -25,10 +25,11 @@ namespace Example
     public static partial class Host
     {
         // From the title, its Play first (the save loads, the map opens); then as a level button on the
-        // map does (VM_Level.onButton): the level becomes the current one and its data is loaded.
+        // map does (VM_Level.onButton): the first map level of that file becomes the current one and
+        // its data is loaded.
         static bool SelectLevel(string name)
         {
-            var level = VM_Episode.List.Count > 0 ? Resources.FindObjectsOfTypeAll<VM_Level>().FirstOrDefault(l => l.levelFilename == name) : null;
+            var level = VM_Episode.List.Count > 0 ? Resources.FindObjectsOfTypeAll<VM_Level>().OrderBy(l => l.globalNum.Value).FirstOrDefault(l => l.levelFilename == name) : null;
             if (level == null) return false;
             if (SceneManager.GetActiveScene().path == Manager<SceneLoader>.Instance.firstScene.scenePath) { Press("PlayButton"); Settle(); }
             level.onButton.Invoke(null);

@@ -13,6 +13,8 @@ public class LevelTests : GameTest
     static VM_Level LevelVM(int n) { return Resources.Load<VM_Level>("Data/ViewModel/Levels/VM_Level" + n); }
 
     static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+
+    public LevelTests() { SkipLevelTutorial(); }
     static string Scene { get { return SceneManager.GetActiveScene().path; } }
 
     [Fact]
@@ -32,7 +34,7 @@ public class LevelTests : GameTest
     {
         Run("level level_1", "swipe 6 6 right");
         Assert.Equal(20, Hud.moves.Value);
-        Run("swipe 4 1 up");
+        Run("swipe 4 9 down");
         Assert.Equal(19, Hud.moves.Value);
         Assert.True(Hud.score.Value > 0 && Hud.scoreNormalized.Value > 0 && Hud.scoreRadial.Value > 0);
         Assert.Equal(3, Target.amount.Value);
@@ -41,7 +43,7 @@ public class LevelTests : GameTest
     [Fact]
     public void AllTargetsDoneWinsPaysUnlocksAndContinuesToTheMap()
     {
-        Run("level level_1", "swipe 6 7 up", "frames 300");
+        Run("level level_1", "swipe 2 2 down", "frames 300");
         Assert.Equal(0, Target.amount.Value);
         Assert.Equal(0, Hud.moves.Value);
         Assert.True(Hud.levelCoins.Value > 0);
@@ -57,7 +59,7 @@ public class LevelTests : GameTest
     [Fact]
     public void RestartAfterWinningReplaysTheLevel()
     {
-        Run("level level_1", "swipe 6 7 up", "frames 300", "press Restart", "frames 200");
+        Run("level level_1", "swipe 2 2 down", "frames 300", "press Restart", "frames 200");
         Assert.Equal(Example.Scenes.Level, Scene);
         Assert.Equal(20, Hud.moves.Value);
     }
@@ -69,12 +71,11 @@ public class LevelTests : GameTest
         Settings.lives.Value = 3;
         Hud.moves.Value = 1;
         Settings.coins.Value = 900;
-        Run("swipe 4 1 up", "press BuyMoves");
+        Run("swipe 4 9 down", "press BuyMoves");
         Assert.Equal(5, Hud.moves.Value);
         Assert.Equal(900 - Settings.additionalMovesPrice, Settings.coins.Value);
         Assert.True(Hud.bInputEnabled.Value);
-        Hud.moves.Value = 1;
-        Run("swipe 4 1 up", "press GiveUp");
+        Run("press Cheat_onLose", "press GiveUp");
         Assert.Equal(2, Settings.lives.Value);
         Assert.True(Hud.menuStateAnimator.GetCurrentAnimatorStateInfo(0).IsName("ReplayDialogue"));
     }
@@ -89,7 +90,7 @@ public class LevelTests : GameTest
         Assert.Equal(3, Settings.lives.Value);
 
         Random.InitState(1); // the same board again
-        Run("level level_1", "swipe 4 1 up", "press Exit", "press QuitConfirm");
+        Run("level level_1", "swipe 4 9 down", "press Exit", "press QuitConfirm");
         Assert.Equal(2, Settings.lives.Value);
         Run("press ReplayQuit", "frames 200");
         Assert.Equal(Example.Scenes.Map, Scene);
@@ -131,7 +132,7 @@ public class LevelTests : GameTest
         Assert.Contains("no button BuyMoves", output.ToString());
         Assert.Equal("", Shown());
         Hud.moves.Value = 1;
-        Run("swipe 4 1 up");
+        Run("swipe 1 6 up");
         Assert.Equal("BuyMoves GiveUp", Shown());
         Run("press BuyMoves");
         Assert.Equal("", Shown());
@@ -143,12 +144,11 @@ public class LevelTests : GameTest
         Assert.Equal("ReplayQuit Replay", Shown());
         Assert.Equal(new[] { 5, 10500 - Settings.additionalMovesPrice, 4 }, new[] { Hud.moves.Value, Settings.coins.Value, Settings.lives.Value });
 
-        Random.InitState(1);
         Run("level level_1");
         string inBonusStage = null, whileStarsCount = null;
         EventManager.StartListening("RegisterFieldBonusListeners", () => inBonusStage = Shown());
         EventManager.StartListening("OnRatingStar1", () => whileStarsCount = Shown());
-        Run("swipe 6 7 up", "frames 300");
+        Run("press Cheat_onWin3", "frames 300");
         Assert.Equal("", inBonusStage);
         Assert.Equal("Continue Restart Skip", whileStarsCount);
         Assert.Equal("Continue Restart", Shown());

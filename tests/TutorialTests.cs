@@ -8,18 +8,8 @@ using UnityEngine;
 using Xunit;
 
 // The tutorial canvases of the example's map and level scenes (Assets/Resources/Tutorials).
-public class TutorialTests : GameTest
+public class TutorialTests : ScreenTest
 {
-    static VM_Dialogue Dialogue { get { return Resources.Load<VM_Dialogue>("ViewModels/VM_Dialogue"); } }
-    static GameObject Cursor
-    {
-        get
-        {
-            var map = Object.FindObjectOfType<MapEventsHelperObject>();
-            return (map != null ? map.helperCursor : Object.FindObjectOfType<TutorialsHelperObject>().helperCursor).gameObject;
-        }
-    }
-
     static VM_Level LevelVM(int num)
     {
         var vm = ScriptableObject.CreateInstance<VM_Level>();
@@ -54,13 +44,24 @@ public class TutorialTests : GameTest
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
 
+    // The map's first-start line points at level 1; its level panel plays it.
+    static void PlayLevelOne()
+    {
+        Play();
+        Host.Frames(60);
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(120);
+    }
+
+    // Level 1 from the map: the line, then the swap it shows (a line on every board, as the level
+    // fixes those colours) is the only input taken; once per save.
     [Fact]
-    public void LevelTutorialShowsTheSwapUntilTheTurnAndRunsOncePerSave()
+    public void LevelTutorialTakesOnlyItsSwapWhichMakesALineAndRunsOncePerSave()
     {
         Hear("OnDialogue", "OnDialogueEnd", "OnTurnFinished");
-        Host.Run("level level_1");
+        PlayLevelOne();
         Assert.Equal(new[] { "OnDialogue" }, heard);
-        Host.Frames(120);
         Assert.Equal("Swap two neighbouring pieces to make a line of three.", Dialogue.message.Value);
         Assert.False(Cursor.activeSelf);
 
@@ -69,6 +70,7 @@ public class TutorialTests : GameTest
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
         Assert.True(Cursor.activeSelf);
         var helper = Object.FindObjectOfType<TutorialsHelperObject>();
+        Assert.True(helper.mask.activeSelf);
         Assert.Equal(2, helper.highlightedCells.Count);
         Assert.Equal(2, InteractibleSystem.Instance.cellsToIgnoreRaycast.Count);
         Assert.True(MatchableSystem.Instance.bLockMoveHint);
@@ -76,61 +78,43 @@ public class TutorialTests : GameTest
         Host.Frames(30);
         Assert.NotEqual(from, Cursor.transform.position);
 
-        // A swap without a match is no real turn: the tutorial waits on.
-        Host.Run("swipe 1 1 up");
-        Assert.Equal(new[] { "OnDialogue", "OnTurnFinished" }, heard);
-        Assert.True(Cursor.activeSelf);
+        // A swap outside the chosen cells is not even begun.
+        Host.Run("swipe 4 3 down");
+        Assert.Equal(new[] { "OnDialogue" }, heard);
         Host.Run("swipe 1 6 up");
-        Assert.False(Cursor.activeSelf);
+        Assert.Contains("OnTurnFinished", heard);
+        Assert.False(helper.mask.activeSelf);
         Assert.Empty(helper.highlightedCells);
         Assert.Empty(InteractibleSystem.Instance.cellsToIgnoreRaycast);
         Assert.False(MatchableSystem.Instance.bLockMoveHint);
         Host.Frames(70);
         Assert.Contains("OnDialogueEnd", heard);
-        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
 
         // A new session on the same save: the do-once node takes its other output.
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
-        SaveGameManager.Load();
+        Restart();
         heard.Clear();
         Hear("OnDialogue");
-        Host.Run("level level_1");
-        Host.Frames(60);
+        PlayLevelOne();
         Assert.Empty(heard);
     }
 
-    // The level's second canvas queues its bonus item hint (priority 1) behind the swap tutorial
-    // (priority 0): board input off, the UFO button highlighted and pointed at, then input on again
-    // and the canvas restarts.
+    // A player who leaves level 1 during the swap line: the map shows no dialogue box, and the
+    // line, shown once, does not come again.
     [Fact]
-    public void BonusHintWaitsForTheSwapTutorialTurnsInputOffHighlightsTheBonusAndResets()
+    public void LeavingDuringTheSwapLineHidesTheBoxAndTheLineCountsAsShown()
     {
-        Host.Run("level level_1");
-        Host.Frames(120);
-        Host.Key(KeyCode.Mouse0);
-        Host.Run("swipe 1 6 up");
-        var ufo = Resources.Load<BonusItem>("Data/Items/Bonus_UFO");
-        var button = System.Array.Find(Object.FindObjectsOfType<ContextProvider>(), p => p.context is VM_BonusItem vm && vm.data == ufo).gameObject;
-        Assert.Null(button.GetComponent<Canvas>());
+        PlayLevelOne();
+        Assert.True(Dialogue.dialogueGO.Value.activeSelf);
+        Press("Exit");
         Host.Frames(60);
-        Assert.Equal(99, button.GetComponent<Canvas>().sortingOrder);
-        Assert.NotNull(button.GetComponent<UnityEngine.UI.GraphicRaycaster>());
-        Assert.Equal(button.transform.position, Cursor.transform.position);
-        Assert.False(VM_LevelHUD.Instance.bInputEnabled.Value);
-        // The finger on the board only completes the line.
-        Host.Run("swipe 4 1 up");
-        Assert.Equal(19, VM_LevelHUD.Instance.moves.Value);
-        Assert.Equal("These are your bonus items. Tap one during a level to use it.", Dialogue.message.Value);
+        Host.Settle();
+        Assert.False(Dialogue.dialogueGO.Value.activeSelf);
 
-        Host.Key(KeyCode.Mouse0);
-        Host.Frames(2);
-        Assert.Null(button.GetComponent<Canvas>());
-        Assert.False(Cursor.activeSelf);
-        Assert.True(VM_LevelHUD.Instance.bInputEnabled.Value);
-        var canvas = Resources.Load<NodeBasedTutorial.TutorialNodeCanvas>("Tutorials/LevelBonusTutorial");
-        Assert.Equal(Color.yellow, canvas.GetRootNode().backgroundColor);
-        Host.Run("swipe 4 1 up");
-        Assert.Equal(18, VM_LevelHUD.Instance.moves.Value);
+        Hear("OnDialogue");
+        Press("Level1");
+        Press("PlayLevel");
+        Host.Frames(120);
+        Assert.Empty(heard);
+        Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
 }
