@@ -6,8 +6,6 @@ using Xunit;
 
 public class AudioTests : GameTest
 {
-    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
-
     // Volumes chosen on the settings panel are saved when it closes, once the save is loaded; on
     // the title, before the load, the panel writes nothing over the save.
     [Fact]
@@ -15,8 +13,7 @@ public class AudioTests : GameTest
     {
         Run("press PlayButton", "press SettingsButton", "slide SoundSlider 0.5", "slide MusicSlider 0.25", "press CloseSettingsButton");
 
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
+        Restart();
         Run("press SettingsButton", "slide SoundSlider 0.9", "press CloseSettingsButton", "press PlayButton");
         Assert.Equal(0.5f, Manager<AudioManager>.Instance.audioVolume.Value);
         Assert.Equal(0.25f, Manager<AudioManager>.Instance.musicVolume.Value);

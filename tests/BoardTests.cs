@@ -11,8 +11,6 @@ public class BoardTests : GameTest
 {
     static M3Field Field { get { return FieldController.Instance.GetField(); } }
 
-    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
-
     static IElement At(string rc) { var p = rc.Split(','); return Field.GetActiveCell(int.Parse(p[0]), int.Parse(p[1])).pToken; }
 
     // Rows 9 to 1, one character a cell as `show` prints it.

@@ -15,8 +15,6 @@ public class EditorTests : GameTest
     static M3Field Field { get { return FieldController.Instance.GetField(); } }
     static string EditorScene { get { return Config.Instance.match3Data.editorScene.scenePath; } }
 
-    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
-
     static string Cell(int row, int column) { return Host.Cell(Field.GetActiveCell(row, column)).Trim(); }
 
     // The border cell on the edge between rows (4.5) or columns (3.5), as `show` names it.

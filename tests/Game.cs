@@ -21,6 +21,15 @@ public abstract class GameTest : IDisposable
         foreach (var n in names) EventManager.StartListening(n, () => heard.Add(n), LandeLor.EventType.GlobalEvent);
     }
 
+    protected static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
+
+    // The game closed and started again on the same save folder.
+    protected void Restart()
+    {
+        PlayerLoop.Reset();
+        Host.Start(saveFolder);
+    }
+
     // The level tutorials (their do-once nodes: the swap in level 1, the bonus hint in level 3) have
     // run on this save, so a level starts without them.
     protected static void SkipLevelTutorial()

@@ -10,7 +10,6 @@ using Xunit;
 public class ItemTests : GameTest
 {
     static MyGameSettings Settings { get { return MyGameSettings.Instance; } }
-    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
     static M3Field Field { get { return FieldController.Instance.GetField(); } }
     static int Count(string type)
     {

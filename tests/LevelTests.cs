@@ -12,8 +12,6 @@ public class LevelTests : GameTest
     static VM_LevelTarget Target { get { return (VM_LevelTarget)Hud.levelTargetVMs.Value[0]; } }
     static VM_Level LevelVM(int n) { return Resources.Load<VM_Level>("Data/ViewModel/Levels/VM_Level" + n); }
 
-    static void Run(params string[] commands) { foreach (var c in commands) Host.Run(c); }
-
     public LevelTests() { SkipLevelTutorial(); }
     static string Scene { get { return SceneManager.GetActiveScene().path; } }
 
@@ -112,8 +110,7 @@ public class LevelTests : GameTest
         Assert.Equal(coins, Settings.coins.Value);
         Assert.False(LevelVM(2).isLocked.Value);
 
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
+        Restart();
         Run("press PlayButton");
         Assert.Equal(Settings.livesMax - 1, Settings.lives.Value);
     }

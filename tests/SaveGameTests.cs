@@ -10,12 +10,6 @@ public class SaveGameTests : GameTest
 {
     string SlotFile { get { return Path.Combine(saveFolder, Resources.Load<SaveGameSlot>("SaveGameSlot_Default").GUID); } }
 
-    void Restart()
-    {
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
-    }
-
     [Fact]
     public void SaveWritesZippedJsonThatANewStartLoads()
     {

@@ -22,12 +22,6 @@ public abstract class ScreenTest : GameTest
         Host.Settle();
     }
 
-    protected void Restart()
-    {
-        PlayerLoop.Reset();
-        Host.Start(saveFolder);
-    }
-
     protected static void Press(string name, int n = 1) { Host.Press(name, n); Host.Settle(); }
 
     // Plays the level of that map button (a click closes a tutorial line) and wins it with the

@@ -14,8 +14,7 @@ public class MyGameSettingsTests : GameTest
         settings.topLevel = 7;
         SaveGameManager.Save();
 
-        PlayerLoop.Reset();
-        Example.Host.Start(saveFolder);
+        Restart();
         // As the title's Play does: the settings start, then the save game loads into them.
         MyGameSettings.Instance.bEditorMode = false;
         SaveGameManager.Load();
