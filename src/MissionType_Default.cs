@@ -278,8 +278,9 @@ public class MissionType_Default : MissionType
     public override void OnApplicationQuit()
     {
         // Quitting the app during a level that is still running costs a life. Win and giving up
-        // clear bGameIsOn first, so the life is not taken twice.
-        if (bGameIsOn)
+        // clear bGameIsOn first, so the life is not taken twice; the editor's test play, whose
+        // quit costs none, has no save to take it from.
+        if (bGameIsOn && !MyGameSettings.Instance.bEditorMode)
             MyGameSettings.Instance.DecreaseLives();
     }
 

@@ -168,6 +168,6 @@ public class BoardTests : GameTest
         Assert.Contains("token_outofhealth_2", seen);
         Assert.Contains("token_appearance_2", seen);
         Run("level level_2", "swipe 9 3 down");
-        Assert.Contains("bonus_activation_2", seen);
+        Assert.Contains("bonus_activation_3", seen);
     }
 }

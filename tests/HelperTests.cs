@@ -307,10 +307,14 @@ public class HelperTests : GameTest
         hero.gameObject.SetActive(true);
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
 
-        // The fitter hides the graphic until the new skeleton's mesh (300 high, at half scale) is built.
+        // The fitter hides the graphic until the new skeleton's mesh (500 high, at half scale) is built.
+        Host.Frames(1);
+        hero.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        hero.skeletonDataAsset.width = hero.skeletonDataAsset.height = 500f;
+        hero.Initialize(true);
         hero.GetComponent<SkeletonGraphicFitter>().OnChangeSkeleton();
         Assert.Equal(new Vector2(99999, 99999), hero.rectTransform.anchoredPosition);
         Host.Frames(2);
-        Assert.Equal(new Vector2(0, -160), hero.rectTransform.anchoredPosition);
+        Assert.Equal(new Vector2(0, -260), hero.rectTransform.anchoredPosition);
     }
 }

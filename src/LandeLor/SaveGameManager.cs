@@ -22,7 +22,8 @@ namespace LandeLor
         // Set once a load has put the saved data, or the defaults, into the slot.
         [NonSerialized] bool bLoaded;
 
-        public static bool IsLoaded { get { return Instance.bLoaded; } }
+        // A slot taken away (the editor's test play) holds no loaded save.
+        public static bool IsLoaded { get { return Instance.bLoaded && Instance.saveGameSlot != null; } }
 
         static SaveDataOperationBuffer operationBuffer;
 

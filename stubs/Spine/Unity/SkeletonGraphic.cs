@@ -1,7 +1,7 @@
 // Stand-in for spine-unity (Spine.Unity): the skeleton data asset, animation reference assets and the
 // SkeletonGraphic UI component with its AnimationState, advanced each frame by Time.deltaTime.
 // Nothing is drawn; each LateUpdate builds the last mesh as the skeleton's box (its data's width and
-// height, none without a size), as spine-unity rebuilds it each frame.
+// height, none without a size), as spine-unity rebuilds it each frame; Initialize drops it until then.
 // Data form: a SkeletonDataAsset holds its size and its animations as names and durations:
 //   {"$type": "Spine.Unity.SkeletonDataAsset", "width": 200, "height": 300, "animations": [{"name": "idle", "duration": 1.5}]}
 // and an AnimationReferenceAsset names one of them:
@@ -73,11 +73,13 @@ namespace Spine.Unity
             Initialize(false);
         }
 
-        // Builds a fresh animation state for the current skeleton data; none without data.
+        // Builds a fresh animation state for the current skeleton data; none without data. The old
+        // skeleton's mesh goes: the next LateUpdate builds the new one.
         public void Initialize(bool overwrite)
         {
             if (AnimationState != null && !overwrite) return;
             AnimationState = skeletonDataAsset == null ? null : new AnimationState();
+            m_LastMesh = null;
         }
 
         void Update()
