@@ -98,7 +98,7 @@ public class EditorTests : GameTest
     public void PlaysTheEditedLevelAndQuitsBackToTheEditor()
     {
         OpenEditor("level_1");
-        Run("press Draw", "press Wall", "edge 4 3 up", "press Play");
+        Run("press Draw", "press Wall", "edge 4 3 up", "type Target1Amount 0", "press Play");
         Assert.Equal(EditorScene, SceneManager.GetActiveScene().path);
         Run("type MaxMoves 5", "type Target1Amount 3", "press Play");
         Assert.Equal(Config.Instance.match3Data.levelScene.scenePath, SceneManager.GetActiveScene().path);
