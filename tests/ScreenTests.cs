@@ -162,6 +162,7 @@ public class LivesAndShopTests : ScreenTest
     public void QuittingALevelAfterAMoveCostsALifeShownOnTheMapAndSaved()
     {
         Play();
+        SkipLevelTutorial();
         Press("Level1");
         Press("PlayLevel");
         Host.Frames(60);

@@ -98,6 +98,22 @@ public class TutorialTests : ScreenTest
         Assert.Empty(heard);
     }
 
+    // A swipe while level 1's line is up takes no move (its click only closes the line); the shown
+    // swap then makes its line and the tutorial ends.
+    [Fact]
+    public void ASwipeDuringTheSwapLineTakesNoMove()
+    {
+        Hear("OnDialogueEnd");
+        Run("press PlayButton", "frames 60", "press Level1", "press PlayLevel", "frames 10");
+        Assert.True(Dialogue.dialogueGO.Value.activeSelf);
+        Run("swipe 2 3 up");
+        Assert.Equal(20, VM_LevelHUD.Instance.moves.Value);
+        Assert.Equal(0, Host.Score);
+        Run("key Mouse0", "frames 2", "swipe 1 6 up", "frames 70");
+        Assert.True(Host.Score > 0);
+        Assert.Contains("OnDialogueEnd", heard);
+    }
+
     // A player who leaves level 1 during the swap line: the map shows no dialogue box, and the
     // line, shown once, does not come again.
     [Fact]
