@@ -94,6 +94,17 @@ public class LevelTests : GameTest
         Assert.Equal(Example.Scenes.Map, Scene);
     }
 
+    // The HUD's Exit is bound to its bInputEnabled: on the level-complete panel it asks nothing and takes no life.
+    [Fact]
+    public void ExitOnTheLevelCompletePanelLeavesTheLives()
+    {
+        Run("level level_1", "swipe 2 2 down", "frames 300");
+        int lives = Settings.lives.Value;
+        Run("press Exit", "press QuitConfirm", "press Continue", "frames 200");
+        Assert.Equal(lives, Settings.lives.Value);
+        Assert.Equal(Example.Scenes.Map, Scene);
+    }
+
     // The example's `level` opens a map level on the loaded save and refuses other names; a session
     // that ends inside a level closes the game, which costs a life in the save.
     [Fact]

@@ -166,7 +166,7 @@ public class LivesAndShopTests : ScreenTest
         Press("PlayLevel");
         Host.Frames(60);
         Host.Settle();
-        foreach (var c in new[] { "swipe 3 2 down", "press Exit", "press QuitConfirm", "press ReplayQuit", "frames 60" }) Host.Run(c);
+        foreach (var c in new[] { "swipe 4 3 down", "press Exit", "press QuitConfirm", "press ReplayQuit", "frames 60" }) Host.Run(c);
         Host.Settle();
         Assert.Equal("4", Text("NumLives"));
         Assert.StartsWith("29:", Text("TimeTillNextLife"));
