@@ -67,7 +67,9 @@ namespace Example
             }
             helperGO.SetActive(true);
 
-            foreach (var name in map ? new[] { "MapTutorial", "MapBoosterTutorial", "MapBonusUnlock", "MapCharacterUnlock", "MapChapterReward", "MapDailyReward", "MapRateUs" } : new[] { "LevelTutorial", "LevelBonusTutorial" })
+            foreach (var name in map ? new[] { "MapTutorial", "MapBoosterTutorial", "MapBonusUnlock", "MapCharacterUnlock",
+                "MapStarsUnlock", "MapFrogUnlock", "MapClusterBombUnlock", "MapJellyUnlock", "MapCharacterBoostUnlock", "MapRobotUnlock",
+                "MapHigherRaceUnlock", "MapDoggoUnlock", "MapChapterReward", "MapDailyReward", "MapRateUs" } : new[] { "LevelTutorial", "LevelBonusTutorial" })
             {
                 var tutorial = Resources.Load<TutorialNodeCanvas>("Tutorials/" + name);
                 tutorial.helperObject = helper;

@@ -25,8 +25,9 @@ public abstract class ScreenTest : GameTest
     protected static void Press(string name, int n = 1) { Host.Press(name, n); Host.Settle(); }
 
     // Plays the level of that map button (a click closes a tutorial line) and wins it with the
-    // level cheat, back on the map.
-    protected static void Win(string level)
+    // level cheat, back on the map (where its canvases start after a second, unless the player
+    // does not stay).
+    protected static void Win(string level, bool stay = true)
     {
         Press(level);
         Press("PlayLevel");
@@ -35,6 +36,7 @@ public abstract class ScreenTest : GameTest
         Press("Cheat_onWin3");
         Host.Frames(300);
         Press("Continue");
+        if (!stay) return;
         Host.Frames(200);
         Host.Settle();
     }
@@ -383,14 +385,14 @@ public class MapCanvasTests : ScreenTest
         Assert.Equal(new[] { coins - 300, 3 }, new[] { Settings.coins.Value, booster.amount.Value });
     }
 
-    // The bonus hint of level 3 also shows that the hint counts only once shown: level 1, played
-    // before, does not use it up.
+    // Level 3 opened at once after level 2 (no map canvas runs at top level 3). The bonus hint of
+    // level 3 also shows that the hint counts only once shown: level 1, played before, does not use it up.
     [Fact]
-    public void AtTopLevelThreeTheUfoIsUnlockedAndLevelThreeShowsItForUse()
+    public void FromTopLevelTwoTheUfoIsUnlockedAndLevelThreeShowsItForUse()
     {
         Play();
         Win("Level1");
-        Win("Level2");
+        Win("Level2", false);
         var ufo = Settings.bonusItems[0];
         Assert.Equal(3, ufo.amount.Value);
         Press("Level3");
@@ -409,6 +411,21 @@ public class MapCanvasTests : ScreenTest
         Host.Run("press SelectBonus");
         Host.Run("tap 5 5");
         Assert.Equal(new[] { 2, 20 }, new[] { ufo.amount.Value, VM_LevelHUD.Instance.moves.Value });
+    }
+
+    // Level 2 opened at once after level 1, before the map's canvases start: the booster they would
+    // have unlocked is unlocked on the next visit, with the UFO.
+    [Fact]
+    public void AnUnlockMissedByGoingOnAtOnceIsMadeOnALaterVisit()
+    {
+        Play();
+        Win("Level1", false);
+        var booster = Settings.boosterItems[0];
+        Assert.False(booster.bUnlocked.Value);
+        Win("Level2");
+        Assert.Equal(new[] { 3, 3 }, new[] { booster.amount.Value, Settings.bonusItems[0].amount.Value });
+        Assert.Equal("2", Text("LevelNum"));
+        Assert.Equal("You have a new booster! Tap it to take it into the level.", Dialogue.message.Value);
     }
 
     [Fact]
@@ -483,6 +500,24 @@ public class MapCanvasTests : ScreenTest
         Assert.False(Shown("RateUsPanel"));
     }
 
+    // Each level won from a new save, on to the last: each character is shown once unlocked.
+    [Fact]
+    public void WinningTheLevelsUnlocksEveryItemAndCharacterByTheLast()
+    {
+        Play();
+        SkipLevelTutorial();
+        for (int level = 1; level <= 20; level++)
+        {
+            if (level == 5) Press("NextChapter");
+            Run("press Level" + (level <= 4 ? level : level - 4), "press PlayLevel", "press Cheat_onWinAndQuit", "frames 90");
+            if (Shown("RewardHeroPanel")) Press("ContinueHero");
+        }
+        Assert.Equal(21, Settings.topLevel);
+        Assert.All(Settings.boosterItems, b => Assert.True(b.bUnlocked.Value));
+        Assert.All(Settings.bonusItems, b => Assert.True(b.bUnlocked.Value));
+        Assert.All(Settings.gameCharacters, c => Assert.True(c.bUnlocked));
+    }
+
     [Fact]
     public void ChapterRewardIsPaidOnceAtTopLevelTwentyOne()
     {
@@ -501,6 +536,8 @@ public class MapCanvasTests : ScreenTest
         int coins = Settings.coins.Value;
         Assert.False(Shown("RewardBoosterPanel"));
         Host.Frames(100);
+        // The characters due by this top level, skipped by the cheat, are shown first.
+        while (Shown("RewardHeroPanel")) Press("ContinueHero");
         Assert.Equal(21, Settings.topLevel);
         Assert.True(Shown("RewardBoosterPanel"));
         Assert.Equal("x 500", Text("coinsAmount"));
