@@ -114,13 +114,16 @@ public class TutorialTests : ScreenTest
         Assert.Contains("OnDialogueEnd", heard);
     }
 
-    // A player who leaves level 1 during the swap line: the map shows no dialogue box, and the
-    // line, shown once, does not come again.
+    // A player who leaves level 1 at the swap: Exit takes no click while the line holds input off;
+    // once it is read, the map shows no dialogue box, and the line, shown once, does not come again.
     [Fact]
-    public void LeavingDuringTheSwapLineHidesTheBoxAndTheLineCountsAsShown()
+    public void LeavingAtTheSwapLineHidesTheBoxAndTheLineCountsAsShown()
     {
         PlayLevelOne();
+        Press("Exit");
+        Host.Frames(60);
         Assert.True(Dialogue.dialogueGO.Value.activeSelf);
+        Run("key Mouse0", "frames 2");
         Press("Exit");
         Host.Frames(60);
         Host.Settle();
