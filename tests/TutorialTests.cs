@@ -136,4 +136,44 @@ public class TutorialTests : ScreenTest
         Assert.Empty(heard);
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
+
+    // Nodes joined as a canvas joins them: each output knob to the next node's input knob.
+    static T[] Chain<T>(params T[] nodes) where T : NodeBasedTutorial.BaseNode
+    {
+        foreach (var n in nodes)
+        {
+            n.knobIn = ScriptableObject.CreateInstance<NodeEditorFramework.ConnectionKnob>();
+            n.knobOut = ScriptableObject.CreateInstance<NodeEditorFramework.ConnectionKnob>();
+            n.knobIn.body = n.knobOut.body = n;
+        }
+        for (int i = 1; i < nodes.Length; i++)
+        {
+            nodes[i - 1].knobOut.connections.Add(nodes[i].knobIn);
+            nodes[i].knobIn.connections.Add(nodes[i - 1].knobOut);
+        }
+        return nodes;
+    }
+
+    // A canvas with no dialogue view: an auto-hiding line passes on to the next node; a failing
+    // condition after one that holds steps back past it to the event, which waits again.
+    [Fact]
+    public void NodesGoOnWithoutADialogueViewAndAFailingConditionStepsBackToTheEvent()
+    {
+        var canvas = ScriptableObject.CreateInstance<NodeBasedTutorial.TutorialNodeCanvas>();
+        var line = ScriptableObject.CreateInstance<NodeBasedTutorial.LocalizedDialogueNode>();
+        line.bAutoHide = true;
+        var wait = ScriptableObject.CreateInstance<NodeBasedTutorial.EventNode>();
+        wait.triggerEvent = "OnTestStep";
+        var holds = ScriptableObject.CreateInstance<NodeBasedTutorial.ConditionNode>();
+        holds.conditions = new List<NodeBasedTutorial.BooleanMethodInvoker>();
+        var fails = ScriptableObject.CreateInstance<NodeBasedTutorial.ConditionNode>();
+        fails.conditions = null;
+        Chain<NodeBasedTutorial.BaseNode>(line, wait, holds, fails);
+
+        line.Activate(canvas);
+        Assert.Equal(Color.yellow, wait.backgroundColor);
+        EventManager.TriggerEvent("OnTestStep");
+        Assert.Equal(Color.yellow, wait.backgroundColor);
+        Assert.Equal(Color.white, fails.backgroundColor);
+    }
 }

@@ -21,6 +21,9 @@ namespace NodeBasedTutorial
 		public string description;
 		// A null list makes the condition false; an empty list makes it true.
 		public List<BooleanMethodInvoker> conditions;
+		// Set when a failing condition after this one steps back into it: checked again it would go
+		// straight back there, so it steps back to its own inputs instead.
+		private bool bSteppingBack;
 		///////////////////////////////////////////////////////////////////////////////////////////////
 		////////// INITIALIZATION /////////////////////////////////////////////////////////////////////
 		///////////////////////////////////////////////////////////////////////////////////////////////
@@ -74,7 +77,7 @@ namespace NodeBasedTutorial
 			Deactivate();
 			bool condition = false;
 			
-			if (conditions != null)
+			if (conditions != null && !bSteppingBack)
 			{
 				condition = true;
 				for (int i = 0; i < conditions.Count; i++)
@@ -90,6 +93,7 @@ namespace NodeBasedTutorial
 					}
 				}
 			}
+			bSteppingBack = false;
 			
 			if (condition == true)
 			{
@@ -104,11 +108,16 @@ namespace NodeBasedTutorial
 			else
 			{
 				// On failure, every node wired into the input is activated again, so the graph
-				// steps back to its predecessors rather than stopping.
+				// steps back to its predecessors rather than stopping; a condition among them steps
+				// back in turn, on to the nodes that wait.
 				if (knobIn.connected())
 				{
 					for (int i = 0; i < knobIn.connections.Count; i++)
 					{
+						if (knobIn.connections[i].body is ConditionNode)
+						{
+							(knobIn.connections[i].body as ConditionNode).bSteppingBack = true;
+						}
 						(knobIn.connections[i].body as BaseNode).Activate(nodeCanvas);
 					}
 				}

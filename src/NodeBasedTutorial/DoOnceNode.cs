@@ -43,6 +43,8 @@ namespace NodeBasedTutorial
 		public override void Activate(TutorialNodeCanvas nodeCanvas)
 		{
 			base.Activate(nodeCanvas);
+			// Deactivated straight away: it passes activation on at once.
+			Deactivate();
 
 			if (Manager<TutorialsManager>.Instance.IsCompleted(guid) == false)
 			{

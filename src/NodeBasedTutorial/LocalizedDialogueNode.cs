@@ -110,9 +110,9 @@ namespace NodeBasedTutorial
 
 		private void ActivateNextNode(TutorialNodeCanvas nodeCanvas)
 		{
-			if (bAutoHide)
+			// As in Activate, a canvas with no dialogue view has no message to hide.
+			if (bAutoHide && nodeCanvas.dialogueVM != null)
 			{
-				// Uses nodeCanvas.dialogueVM without a null check, unlike Activate.
 				nodeCanvas.dialogueVM.HideMessage();
 			}
 			

@@ -65,6 +65,9 @@ namespace NodeBasedTutorial
 			sequence = DOTween.Sequence();
 			sequence.AppendInterval(time).OnComplete(() =>
 			{
+				// Deactivated before the outputs are activated, so an output leading back to this
+				// node keeps the sequence it starts.
+				Deactivate();
 				if (knobOut.connected())
 				{
 					for (int i = 0; i < knobOut.connections.Count; i++)
@@ -72,9 +75,6 @@ namespace NodeBasedTutorial
 						(knobOut.connections[i].body as BaseNode).Activate(nodeCanvas);
 					}
 				}
-				// Deactivate kills the sequence that is completing, so it is called after the
-				// outputs are activated.
-				Deactivate();
 			});
 			
 			
