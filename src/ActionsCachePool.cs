@@ -5,13 +5,12 @@ using UnityEngine;
 public class ActionsCachePool {
 
 	/// <summary>
-	/// Static, yet created again by every constructor call. Invoke and Clear throw until one
-	/// instance has been constructed.
+	/// Static and created once, so Invoke and Clear work before any instance exists and a new
+	/// instance keeps the caches.
 	/// </summary>
-	static Dictionary<UnityEngine.Object, ActionsCache> pool;
+	static readonly Dictionary<UnityEngine.Object, ActionsCache> pool = new Dictionary<UnityEngine.Object, ActionsCache>();
 	
 	public ActionsCachePool() {
-		pool = new Dictionary<UnityEngine.Object, ActionsCache>();
 	}
 	
 	public static void Invoke(UnityEngine.Object source, string actionName) {

@@ -21,6 +21,16 @@ public class GradientShaderController : MonoBehaviour
 		SetMaterialProperties();
 	}
 
+	private void Update()
+	{
+		SetMaterialProperties();
+	}
+
+	private void OnDestroy()
+	{
+		if (matRef != null) DestroyImmediate(matRef);
+	}
+
 	void SetMaterialProperties() {
 
 		// The material is created once per component and assigned to the Image. Later calls only

@@ -772,9 +772,9 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
 
     public void HandleRateUsDate()
     {
-        // Compares only the day of the month, so the prompt also fires a month later on the same
-        // date, and it does not fire if that day is missed.
-        bRateUsRequired = (DateTime.Now.Day == rateUsNextDate.Day && !bRateUsHasBeenShown);
+        // Due from the prompt's date on, so a player who misses that day is asked on the next
+        // visit.
+        bRateUsRequired = (DateTime.Now.Date >= rateUsNextDate.Date && !bRateUsHasBeenShown);
     }
 
     public void ShowRateUsMessage()

@@ -56,7 +56,7 @@ public class VM_BonusItem : ViewModel
 			data.bSelected.Value = false;
 
 			// Availability needs both a positive amount and an unlocked item; it is recalculated
-			// only when the amount changes.
+			// when either changes.
 			AddToDisposables(data.amount.Subscribe((int x) => {
 				amount.Value = x;
 				available.Value = x > 0 && data.bUnlocked.Value;
@@ -71,6 +71,7 @@ public class VM_BonusItem : ViewModel
 
 			AddToDisposables(data.bUnlocked.Subscribe((bool x) => {
 				unlocked.Value = x;
+				available.Value = data.amount.Value > 0 && x;
 			}));
 		}
 	}
@@ -247,14 +248,17 @@ public class VM_Character : ViewModel
 		UpdateCharacterStats();
 		Character.InvalidateStartValues();
 
-		AddToDisposables(Character.curScore.Subscribe((int x) => {
+		// Every character's score is followed, so the bar keeps up with the one set after a lock or
+		// unlock; each change shows the current character's score.
+		foreach (var character in GenericCollectionSigleton<MyGameSettings>.Instance.gameCharacters)
+			AddToDisposables(character.curScore.Subscribe((int x) => {
 
-			// The charge bar is clamped to 0..1, so a score above FullBarScore still shows a full
-			// bar.
-			scoreNormalized.Value = Mathf.Clamp((float)Character.curScore.Value / Character.FullBarScore, 0, 1);
+				// The charge bar is clamped to 0..1, so a score above FullBarScore still shows a full
+				// bar.
+				scoreNormalized.Value = Mathf.Clamp((float)Character.curScore.Value / Character.FullBarScore, 0, 1);
 
-			UpdateAvailability(bInputEnabled.Value);
-		}));
+				UpdateAvailability(bInputEnabled.Value);
+			}));
 
 		UpdateAvailability(bInputEnabled.Value);
 	}
@@ -704,7 +708,8 @@ public class VM_Dialogue : ViewModel
 		base.OnPresent();
 
 		// Every presentation creates a new helper object that drives the per-frame typing
-		// callback.
+		// callback; the one of the last presentation goes.
+		if (callbackHelper != null) Destroy(callbackHelper.gameObject);
 		GameObject go = new GameObject();
 		go.name = this + " CallbackHelper";
 

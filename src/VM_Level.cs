@@ -35,8 +35,8 @@ public class VM_Level : ViewModel
         base.OnEnable();
         if (onButton != null)
         {
-            // Unlike VM_Episode, no listeners are removed first, so each OnEnable adds another
-            // copy.
+            // Removed first, so enabling the asset again does not add a second copy.
+            onButton.RemoveListener(OnButtonListener);
             onButton.AddListener(OnButtonListener);
         }
     }

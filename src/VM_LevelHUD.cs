@@ -29,10 +29,11 @@ public class VM_LevelHUD : ViewModel
 
 	[SerializeField] static ReactiveProperty<ViewModel[]> _levelTargetVMs_cached = null;
 	/// <summary>
-	/// Built once per domain and shared by all instances, so OnPresent can index at most four
-	/// target slots; a level with more objectsToGather overruns this array.
+	/// Four target slots, or one per target of a level with more objectsToGather, shared by all
+	/// instances; built again when the level needs another number.
 	/// </summary>
-	ReactiveProperty<ViewModel[]> LevelTargetVMs_cached { get { return _levelTargetVMs_cached == null ? _levelTargetVMs_cached = BuildViewModelArray<VM_LevelTarget>(4) : _levelTargetVMs_cached; } }
+	ReactiveProperty<ViewModel[]> LevelTargetVMs_cached { get { return _levelTargetVMs_cached == null || _levelTargetVMs_cached.Value.Length != Mathf.Max(4, LevelTargetsCount) ? _levelTargetVMs_cached = BuildViewModelArray<VM_LevelTarget>(Mathf.Max(4, LevelTargetsCount)) : _levelTargetVMs_cached; } }
+	int LevelTargetsCount { get { LevelData levelData = Config.Instance.match3Data.levelDataManager.GetLevelData<LevelData>(); return levelData != null ? levelData.objectsToGather.Count : 0; } }
 	public ReactiveProperty<ViewModel[]> 		levelTargetVMs { get; private set; }
 	[HideInInspector] public GameObjectReactiveProperty		targetsGridObject;
 	[HideInInspector] public GameObjectReactiveProperty 	coinsGridObject;

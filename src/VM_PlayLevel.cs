@@ -18,8 +18,8 @@ public class VM_PlayLevel : ViewModel
     [SerializeField]
     VM_LevelTarget levelTargetVM_prefab;
     /// <summary>
-    /// Static, so one set of four target view models is shared by all instances and reused on every
-    /// presentation.
+    /// Static, so one set of target view models (four, or as many as the largest level presented)
+    /// is shared by all instances and reused on every presentation.
     /// </summary>
     static ReactiveProperty<ViewModel[]> _levelTargetVMs_cached;
     ReactiveProperty<ViewModel[]> LevelTargetVMs_cached { get { return _levelTargetVMs_cached ?? (_levelTargetVMs_cached = BuildViewModelArray<VM_LevelTarget>(levelTargetVM_prefab, 4)); } }
@@ -65,8 +65,9 @@ public class VM_PlayLevel : ViewModel
             levelNum.Value = VM_Level.current.globalNum.Value;
             //start Model
             List<ViewModel> list = new List<ViewModel>();
-            // Indexes the cached array of four, so a level with more than four objectsToGather
-            // goes out of range.
+            // A level with more objectsToGather than the cached array holds gets a larger one.
+            if (data.objectsToGather.Count > LevelTargetVMs_cached.Value.Length)
+                _levelTargetVMs_cached = BuildViewModelArray<VM_LevelTarget>(levelTargetVM_prefab, data.objectsToGather.Count);
             for (int i = 0; i < data.objectsToGather.Count; ++i)
             {
                 (LevelTargetVMs_cached.Value[i] as VM_LevelTarget).bIgnoreFieldAmountTracking = true;

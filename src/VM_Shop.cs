@@ -315,14 +315,13 @@ public class VM_Shop : LandeLor.ReactiveUI.ViewModel
 	public void ShowBoosterRewardGUI( BoosterItem boosterAward, int boosterAmount, BonusItem bonusAward, int bonusAmount, int coinsAmount )
     {
 		// If any reward icon is not bound yet, the scene is still loading, so filling the panel
-		// waits about five frames.
+		// waits about five frames, and again until the icons are bound.
 		if( bonuses.Value == null || stars.Value == null || charboosts.Value == null || 
 			ufos.Value == null || torpedos.Value == null )
 		{
 			Sequence sequence = DOTween.Sequence();
 			sequence.AppendInterval(Time.deltaTime * 5).OnComplete( ()=>{
-				ShowBoosters(boosterAward, boosterAmount, bonusAward, bonusAmount, coinsAmount);
-				soundType_itemAwarded.Play();
+				ShowBoosterRewardGUI(boosterAward, boosterAmount, bonusAward, bonusAmount, coinsAmount);
 			});
 		}
 		else
@@ -469,11 +468,10 @@ public class VM_Shop : LandeLor.ReactiveUI.ViewModel
 		else
 		{
 			// The panel has no view bound yet because the GUI scene is still loading; showing it
-			// waits about five frames and assumes binding is done by then.
+			// waits about five frames, and again until the panel is bound.
 			Sequence sequence = DOTween.Sequence();
 			sequence.AppendInterval(Time.deltaTime * 5).OnComplete( ()=>{
-				HidePanels();
-				panelGO.Value.SetActive(true);
+				ShowPanel( panelGO );
 			});
 		}
 	}

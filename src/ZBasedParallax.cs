@@ -98,7 +98,7 @@ public class ParallaxItem {
 
         // move items relative to z depth
         transformedResult = new Vector3 (
-            positionDifference.x - ( Origin.localPosition.x * ( transformed.z / zNearFarDist ) * zMovement ),
+            positionDifference.x - ( Origin.localPosition.x * ( zNearFarDist != 0 ? transformed.z / zNearFarDist : 0 ) * zMovement ),
             transformed.y,
             transformed.z
         );

@@ -13,6 +13,7 @@ using Xunit;
 public class ChoiceHolder : MonoBehaviour
 {
     public IntReactiveProperty choice = new IntReactiveProperty(1);
+    public void Next() { choice.Value++; }
 }
 
 public class HelperTests : GameTest
@@ -150,6 +151,14 @@ public class HelperTests : GameTest
             c.target.offsetMax = new Vector2(50, 50);
             c.padding = 10;
         });
+        var flat = Build<RectTransformConteiner>("FlatBox", c =>
+        {
+            ((RectTransform)c.transform).sizeDelta = new Vector2(400, 300);
+            c.target = new GameObject("Strip", typeof(RectTransform)).GetComponent<RectTransform>();
+            c.target.SetParent(c.transform, false);
+            c.target.offsetMin = new Vector2(-50, -10);
+            c.target.offsetMax = new Vector2(50, 10);
+        });
         var grid = Build<GridLayoutCellSizeSetter>("Grid", g => { g.GetComponent<RectTransform>().sizeDelta = new Vector2(400, 300); g.GetComponent<GridLayoutGroup>().cellSize = new Vector2(50, 100); g.cellSizeWidthPercent = 0.25f; });
         var scaled = Build<HeightToScale>("Scaled", h => { h.GetComponent<RectTransform>().sizeDelta = new Vector2(50, 200); h.heightToScaleY = 0.01f; });
         var beam = Build<ResizeWithPivots>("Beam", r => { r.originPivot = r.transform; r.targetPivot = new GameObject("Target").transform; r.targetPivot.position = new Vector3(0, 4, 0); r.spriteHeight = 2; });
@@ -157,6 +166,7 @@ public class HelperTests : GameTest
         Host.Frames(20);
 
         Assert.Equal(new Vector2(180, 180), fit.target.sizeDelta);
+        Assert.Equal(new Vector2(400, 80), flat.target.sizeDelta);
         Assert.Equal(new Vector2(100, 200), grid.GetComponent<GridLayoutGroup>().cellSize);
         Assert.Equal(new Vector3(2, 2, 0), scaled.transform.localScale);
         Assert.Equal(2f, beam.transform.localScale.y, 3);
@@ -168,6 +178,8 @@ public class HelperTests : GameTest
     {
         var hit = Build<GraphiclessButton>("Hit", b => { b.bOverrideRectTransform = true; b.customSize = new Vector2(120, 40); });
         var icon = Build<SetImagePivotToSpritePivot>("Icon", i => i.GetComponent<Image>().sprite = new Sprite { rect = new Rect(0, 0, 64, 64), pivot = new Vector2(16, 48) });
+        var blank = Build<SetImagePivotToSpritePivot>("Blank", i => { });
+        blank.GetComponent<Image>().sprite = new Sprite { rect = new Rect(0, 0, 64, 64), pivot = new Vector2(48, 16) };
         var frame = new GameObject("Frame", typeof(RectTransform)).GetComponent<RectTransform>();
         frame.sizeDelta = new Vector2(200, 100);
         var panel = Build<AnchorsSetter>("Panel", a =>
@@ -194,6 +206,7 @@ public class HelperTests : GameTest
 
         Assert.Equal(new Vector2(120, 40), ((RectTransform)hit.transform).sizeDelta);
         Assert.Equal(new Vector2(0.25f, 0.75f), ((RectTransform)icon.transform).pivot);
+        Assert.Equal(new Vector2(0.75f, 0.25f), ((RectTransform)blank.transform).pivot);
         var rect = (RectTransform)panel.transform;
         Assert.Equal((new Vector2(0.25f, 0.25f), new Vector2(0.75f, 0.75f), Vector2.zero, Vector2.zero), (rect.anchorMin, rect.anchorMax, rect.offsetMin, rect.offsetMax));
         var canvas = popup.GetComponent<Canvas>();
@@ -316,5 +329,17 @@ public class HelperTests : GameTest
         Assert.Equal(new Vector2(99999, 99999), hero.rectTransform.anchoredPosition);
         Host.Frames(2);
         Assert.Equal(new Vector2(0, -260), hero.rectTransform.anchoredPosition);
+    }
+
+    // The pool of action caches works before any instance is made, and a new instance keeps it.
+    [Fact]
+    public void ActionsCachePoolInvokesBeforeAndAfterAnInstanceIsMade()
+    {
+        var holder = new GameObject("Holder").AddComponent<ChoiceHolder>();
+        ActionsCachePool.Invoke(holder, "Next");
+        new ActionsCachePool();
+        ActionsCachePool.Invoke(holder, "Next");
+        ActionsCachePool.Clear();
+        Assert.Equal(3, holder.choice.Value);
     }
 }

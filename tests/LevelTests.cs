@@ -25,6 +25,36 @@ public class LevelTests : GameTest
         Assert.Contains("moves = 20", output.ToString() + Show());
     }
 
+    // A level file with a fifth target to gather: the map's level panel and the HUD show it, and the
+    // blue line that the swap makes counts toward it.
+    [Fact]
+    public void ALevelWithFiveTargetsShowsAndCountsThemAll()
+    {
+        var data = JsonUtility.FromJson<LevelData>(Resources.Load<TextAsset>("Data/Levels/level_1").text);
+        data.objectsToGather.Add(new GameTokenKeyValue("Token", "Blue", 2));
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(saveFolder, "Data", "Levels"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(saveFolder, "Data", "Levels", "level_1.json"), JsonUtility.ToJson(data));
+        Run("press Level1");
+        Assert.Equal(2, Resources.Load<VM_PlayLevel>("Data/ViewModel/VM_PlayLevel").levelTargetVMs.Value.Length);
+        Run("press PlayLevel", "frames 120", "swipe 1 6 up");
+        Assert.Equal(new[] { 3, 0 }, System.Array.ConvertAll(Hud.levelTargetVMs.Value, t => ((VM_LevelTarget)t).amount.Value));
+        Assert.Empty(Debug.errors);
+    }
+
+    // A character set in the level (a tutorial's unlock) fills the skill bar from its own score.
+    [Fact]
+    public void SkillBarFollowsTheCharacterSetInTheLevel()
+    {
+        var female = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_Female");
+        Run("level level_1");
+        var helper = Object.FindObjectOfType<TutorialsHelperObject>();
+        helper.characterVM = VM_Character.Instance;
+        Settings.forcedGameCharacter = female;
+        helper.UnlockCharacter();
+        female.curScore.Value = female.FullBarScore / 2;
+        Assert.Equal(0.5f, VM_Character.Instance.scoreNormalized.Value, 2);
+    }
+
     static string Show() { Host.Out = new System.IO.StringWriter(); Host.Run("show"); return Host.Out.ToString(); }
 
     [Fact]

@@ -211,6 +211,31 @@ public class LivesAndShopTests : ScreenTest
         Assert.False(Shown("CoinsShop"));
     }
 
+    // The shop scene binds its views later than five frames after it loads (its canvas held off):
+    // the coin shop and a reward wait until they are bound.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AShopPanelWaitsForTheShopSceneToBind(bool reward)
+    {
+        Play();
+        var build = typeof(Scenes).GetMethod("BuildShop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        GameObject canvas = null;
+        SceneManager.Register(Scenes.Shop, s => { build.Invoke(null, null); (canvas = GameObject.Find("ShopCanvas")).SetActive(false); });
+        try
+        {
+            if (reward) VM_Shop.Instance.ShowBoosterRewardGUI(Settings.boosterItems[1], 2, null, 0, 0);
+            else Press("CoinsButton");
+            Host.Frames(20);
+        }
+        finally { SceneManager.Register(Scenes.Shop, s => build.Invoke(null, null)); }
+        canvas.SetActive(true);
+        Host.Frames(10);
+        Assert.True(Shown(reward ? "RewardBoosterPanel" : "CoinsShop"));
+        if (reward) Assert.Equal((true, false, "x 2"), (Shown("stars"), Shown("bonuses"), Text("starsAmount")));
+        Assert.Empty(Debug.errors);
+    }
+
     [Fact]
     public void APaidCoinPackGivesItsCoins()
     {
@@ -499,6 +524,17 @@ public class MapCanvasTests : ScreenTest
         Settings.rateUsNextDate = DateTime.Now;
         Reopen();
         Assert.False(Shown("RateUsPanel"));
+    }
+
+    // A player who does not open the game on the prompt's day is asked on the next visit.
+    [Fact]
+    public void RateUsPromptComesOnTheNextVisitAfterItsDay()
+    {
+        Play();
+        Host.Frames(60);
+        Settings.rateUsNextDate = DateTime.Now.AddDays(-2);
+        Reopen();
+        Assert.True(Shown("RateUsPanel"));
     }
 
     // Each level won from a new save, on to the last: each character is shown once unlocked.

@@ -45,6 +45,24 @@ public class WidgetTests : GameTest
         Assert.Null(GameObject.Find("UI_SettingsPanel(Clone)"));
     }
 
+    // A panel whose quality slider still has the default range 0..1 shows the level and keeps it.
+    [Fact]
+    public void SettingsPanelKeepsAQualityLevelAboveItsSlidersDefaultRange()
+    {
+        Slider Slider(GameObject panel, string name) { return Build(name, s => s.AddComponent<Slider>(), panel).GetComponent<Slider>(); }
+        UISettingsPanel settings = null;
+        Build("Panel", go =>
+        {
+            settings = go.AddComponent<UISettingsPanel>();
+            settings.soundSlider = Slider(go, "Sound").gameObject;
+            settings.musicSlider = Slider(go, "Music").gameObject;
+            settings.qualitySlider = Slider(go, "Quality").gameObject;
+        });
+        Host.Frames(1);
+        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        Assert.Equal(2f, settings.qualitySlider.GetComponent<Slider>().value);
+    }
+
     [Fact]
     public void PauseButtonPausesTheLevelWithItsClickSoundAndResumeUnpauses()
     {

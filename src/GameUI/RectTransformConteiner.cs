@@ -49,9 +49,10 @@ namespace GameUI
 			target.offsetMax = Vector2.zero;
 			float scale;
 			
-			// For a 400x200 container, a 100x100 target and padding 10, the y spare room is
-			// smaller. The height fills to 180 and the width is scaled by aspect to 180.
-			if ( conteinerRect.size.x - targetRect.size.x > conteinerRect.size.y - targetRect.size.y)
+			// For a 400x200 container, a 100x100 target and padding 10, the padded container is
+			// wider in aspect than the target. The height fills to 180 and the width is scaled by
+			// aspect to 180.
+			if ( (conteinerRect.size.x - padding * 2f) / (conteinerRect.size.y - padding * 2f) > targetRect.size.x / targetRect.size.y)
 			{
 				scale = targetRect.size.x / targetRect.size.y;
 				target.sizeDelta = new Vector2(targetRect.size.x + ((conteinerRect.size.y - targetRect.size.y - padding * 2f)) * scale, conteinerRect.size.y - padding * 2f);

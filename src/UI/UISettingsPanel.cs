@@ -67,12 +67,13 @@ namespace UI
             qualityLevel = new IntReactiveProperty(QualitySettings.GetQualityLevel());
             if (qualitySlider != null)
             {
-                // Subscribing emits the current level at once, which moves the slider to it.
-                qualityLevel.Subscribe(x => QualityLevelReactiveListener(x));
-
                 qualitySlider.GetComponent<Slider>().wholeNumbers = true;
                 // The range matches the configured quality levels, e.g. six names give 0 to 5.
                 qualitySlider.GetComponent<Slider>().maxValue = QualitySettings.names.Length - 1;
+
+                // Subscribing emits the current level at once, which moves the slider to it; the
+                // range is set first, so the level is not clamped.
+                qualityLevel.Subscribe(x => QualityLevelReactiveListener(x));
                 qualitySlider.GetComponent<Slider>().OnValueChangedAsObservable().Subscribe(x => QualityLevelReactiveListener((int)x));
 
                 qualityLevel.Value = QualitySettings.GetQualityLevel();
