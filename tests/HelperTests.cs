@@ -331,7 +331,7 @@ public class HelperTests : GameTest
         Assert.Equal(new Vector2(0, -260), hero.rectTransform.anchoredPosition);
     }
 
-    // The pool of action caches works before any instance is made, and a new instance keeps it.
+    // The pool of action caches works before any instance is made, and after one is.
     [Fact]
     public void ActionsCachePoolInvokesBeforeAndAfterAnInstanceIsMade()
     {

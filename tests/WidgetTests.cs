@@ -49,14 +49,14 @@ public class WidgetTests : GameTest
     [Fact]
     public void SettingsPanelKeepsAQualityLevelAboveItsSlidersDefaultRange()
     {
-        Slider Slider(GameObject panel, string name) { return Build(name, s => s.AddComponent<Slider>(), panel).GetComponent<Slider>(); }
+        GameObject Slider(GameObject panel, string name) { return Build(name, s => s.AddComponent<Slider>(), panel); }
         UISettingsPanel settings = null;
         Build("Panel", go =>
         {
             settings = go.AddComponent<UISettingsPanel>();
-            settings.soundSlider = Slider(go, "Sound").gameObject;
-            settings.musicSlider = Slider(go, "Music").gameObject;
-            settings.qualitySlider = Slider(go, "Quality").gameObject;
+            settings.soundSlider = Slider(go, "Sound");
+            settings.musicSlider = Slider(go, "Music");
+            settings.qualitySlider = Slider(go, "Quality");
         });
         Host.Frames(1);
         Assert.Equal(2, QualitySettings.GetQualityLevel());
