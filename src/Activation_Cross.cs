@@ -32,8 +32,8 @@ public class Activation_Cross : Match3Framework.Activation
         curmin = Mathf.Max(0, cell.Row - radius);
         curmax = Mathf.Min(cell.Row + radius, field.ActiveRows - 1);
 
-        // Every column of each band row is collected, so a cell can appear twice when it also lies
-        // in the column band below; callers get duplicates at the crossings.
+        // Every column of each band row is collected; the column band below skips the cells
+        // already taken at the crossings.
         for (int c = 0; c < field.ActiveColumns; c++)
             for (int r = curmin; r <= curmax; r++)
             {
@@ -50,7 +50,7 @@ public class Activation_Cross : Match3Framework.Activation
             for (int c = curmin; c <= curmax; c++)
             {
                 var found = field.GetActiveCell(r, c);
-                if (found != cell)
+                if (found != cell && !setOfCells.Contains(found))
                     setOfCells.Add(found);
             }
 

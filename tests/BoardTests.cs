@@ -1,8 +1,11 @@
+using System.IO;
 using System.Linq;
 using Example;
 using LandeLor;
 using Match3Framework;
 using Match3Framework.Core;
+using Match3Framework.Processess;
+using Match3Framework.Systems;
 using UnityEngine;
 using Xunit;
 
@@ -169,5 +172,103 @@ public class BoardTests : GameTest
         Assert.Contains("token_appearance_2", seen);
         Run("level level_2", "swipe 9 3 down");
         Assert.Contains("bonus_activation_3", seen);
+    }
+    // The cross lists each cell where its row and column bands overlap once, so it is hit once.
+    [Fact]
+    public void CrossListsEachCellOnce()
+    {
+        Run("level level_2");
+        var cross = Resources.Load<Activation>("Data/Activations/Cross").GetProcess(Field.GetActiveCell(5, 5)).affectedCells;
+        Assert.Equal(cross.Distinct().Count(), cross.Count);
+    }
+
+    // Row, column and border look-ups at the field's first and last rows and columns stop at its edge.
+    [Fact]
+    public void SelectorsStopAtTheFieldsEdge()
+    {
+        Run("level level_2");
+        var first = Field.GetActiveCell(0, 0);
+        var last = Field.GetActiveCell(Field.ActiveRows - 1, Field.ActiveColumns - 1);
+        Assert.Equal(new[] { last }, Field.GetRow(last, 2));
+        Assert.Equal(new[] { last }, Field.GetColumn(last, 2));
+        Assert.Equal(new[] { first }, Field.GetRow(first, -2));
+        Assert.Equal(new[] { first }, Field.GetColumn(first, -2));
+        Assert.Null(Field.GetActiveCellInDirectionFromBorderCell(Field.GetBorderCell(Field.BorderRows - 1, 1), CellDirection.Top));
+        Assert.Null(Field.GetActiveCellInDirectionFromBorderCell(Field.GetBorderCell(1, Field.BorderColumns - 1), CellDirection.Right));
+    }
+
+    // The foreground elements left in a cell stay drawn above its token.
+    [Fact]
+    public void ForegroundStaysAboveTokenAfterARemoval()
+    {
+        Run("level level_2");
+        var cell = Field.GetActiveCell(5, 5);
+        var ice = Resources.Load<GameObject>("Prefabs/Elements/Ice");
+        var first = cell.InsertElementFromGameObject(GameObjectFactory.Instantiate(ice, false));
+        var second = cell.InsertElementFromGameObject(GameObjectFactory.Instantiate(ice, false));
+        cell.RemoveElement(first);
+        Assert.True(second.SortOrder > cell.pToken.SortOrder);
+    }
+    // A cross shape names the start and its four neighbours as its cells.
+    [Fact]
+    public void CrossShapeListsItsCells()
+    {
+        Run("level level_2");
+        var cross = ScriptableObject.CreateInstance<MatchShape_Cross>();
+        System.Func<int, int, System.Collections.Generic.List<ActiveCell>> at = (r, c) => new System.Collections.Generic.List<ActiveCell> { Field.GetActiveCell(r, c) };
+        Assert.True(cross.Check(Field.GetActiveCell(5, 5), at(5, 4), at(5, 6), at(6, 5), at(4, 5)));
+        Assert.Equal(5, cross.lastCheckShapeCells.Count);
+    }
+
+    // Paint spreads along a line's blast outward from a painted cell: level 3 with a line bonus in
+    // row 7, whose 7,7 is painted, fired from 7,6 paints 7,8 and 7,9.
+    [Fact]
+    public void PaintSpreadsAlongALineBlast()
+    {
+        SkipLevelTutorial();
+        var level = JsonUtility.FromJson<LevelData>(Resources.Load<TextAsset>("Data/Levels/level_3").text);
+        level.fieldData.activeCells.First(c => c.row == 7 && c.column == 5).activeElementData[1].prefab = "LineH";
+        Directory.CreateDirectory(Path.Combine(saveFolder, "Data", "Levels"));
+        File.WriteAllText(Path.Combine(saveFolder, "Data", "Levels", "level_3.json"), JsonUtility.ToJson(level));
+        Run("level level_3", "swipe 7 5 right");
+        Assert.Equal("pp", string.Concat(new[] { 8, 9 }.Select(c => Host.Cell(Field.GetActiveCell(7, c))[1])));
+    }
+
+    // A system cleared and given a field again takes components.
+    [Fact]
+    public void SystemTakesComponentsAfterClearAndInit()
+    {
+        Run("level level_2");
+        var system = FieldController.Instance.GetComponent<ProcessSystem>();
+        system.Clear();
+        system.Init(Field);
+        var process = new MatchShapeProcess();
+        system.RegisterActiveComponent(process);
+        Assert.True(system.IsBusy);
+        system.UnregisterActiveComponent(process);
+        Assert.False(system.IsBusy);
+    }
+
+    // A slime placed in the scene (no instance suffix on its name) spreads as a spawned one does.
+    [Fact]
+    public void SlimeWithoutCloneNameSpreads()
+    {
+        SkipLevelTutorial();
+        Run("level level_3");
+        Field.GetActiveCell(5, 5).pToken.Transform.name = "Slime";
+        int slime = Count('S');
+        Run("swipe 2 3 down");
+        Assert.Equal(slime + 1, Count('S'));
+        Assert.Empty(Debug.errors);
+    }
+
+    // A hint whose swap cell holds no token is not animated; another hint is looked for.
+    [Fact]
+    public void HintOnACellWithoutTokenIsSkipped()
+    {
+        Run("level level_2");
+        MatchableSystem.Instance.LockMoveHint(Field.GetActiveCell(1, 1), Field.GetActiveCell(0, 1));
+        Run("frames 240");
+        Assert.Empty(Debug.errors);
     }
 }

@@ -156,4 +156,22 @@ public class EditorTests : GameTest
         Run("tap 3 3 right");
         Assert.Equal(".", Cell(3, 3));
     }
+    // The framework's editor with a system on it, opened with no level file: the system takes the
+    // default board.
+    class FrameworkEditorWithSystem : Match3Framework.FieldEditorController
+    {
+        protected override void Awake() { gameObject.AddComponent<Match3Framework.Systems.MovableSystem>(); base.Awake(); }
+    }
+
+    [Fact]
+    public void FrameworkEditorWithoutLevelGivesItsSystemsTheDefaultBoard()
+    {
+        SceneManager.Register(EditorScene, s => Scenes.EditorScene<FrameworkEditorWithSystem>());
+        Run("level level_1");
+        Config.Instance.match3Data.levelDataManager.filename = string.Empty;
+        Run("key Escape");
+        Assert.Equal(EditorScene, SceneManager.GetActiveScene().path);
+        Assert.Equal("?", Cell(5, 5));
+        Assert.Empty(Debug.errors);
+    }
 }

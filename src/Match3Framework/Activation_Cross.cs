@@ -38,9 +38,7 @@ namespace Match3Framework
                     }
                 }
             }
-            // Cells where the two bands cross get added twice, so they receive damage twice in
-            // StartWithProcess. With radius 0 at an inner cell none are doubled, because the
-            // origin is left out.
+            // Cells where the two bands cross are already listed, so they are taken once.
             start = Mathf.Max(0, cell.Column - this.radius);
             end = Mathf.Min(cell.Column + this.radius, pField.ActiveColumns - 1);
             for (int k = 0; k < pField.ActiveRows; k++)
@@ -48,7 +46,7 @@ namespace Match3Framework
                 for (int l = start; l <= end; l++)
                 {
                     ActiveCell activeCell2 = pField.GetActiveCell(k, l);
-                    if (activeCell2 != cell)
+                    if (activeCell2 != cell && !list.Contains(activeCell2))
                     {
                         list.Add(activeCell2);
                     }

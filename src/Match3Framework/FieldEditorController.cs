@@ -32,12 +32,13 @@ namespace Match3Framework {
 		}
 		protected override void Start()
 		{
-			base.Start();
-			// An empty filename means no level is loaded, so the default board is built.
+			// An empty filename means no level is loaded, so the default board is built before
+			// the systems receive it.
 			if (Config.Instance.match3Data.levelDataManager.filename == string.Empty)
 			{
 				ClearField();
 			}
+			base.Start();
 
 			State = "Mode_Config"; //default state
 		}

@@ -86,6 +86,7 @@ namespace Match3Framework
             {
                 try
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
                     if (!System.IO.File.Exists(path))
                     {
                         var file = File.Create(path);

@@ -18,12 +18,17 @@ namespace Match3Framework
             if (startCell.pToken.ColorType == Config.Instance.match3Data.noColor)
                 return false;
 
-            // On success this list stays empty, so a cross reports no shape cells.
             lastCheckShapeCells = new List<ActiveCell>();
             
             if (matchesRight.Count >= 1 && matchesLeft.Count >= 1 && matchesTop.Count >= 1 &&
                 matchesBottom.Count >= 1)
             {
+                // The start and its four neighbours.
+                lastCheckShapeCells.Add(startCell);
+                lastCheckShapeCells.Add(matchesLeft[0]);
+                lastCheckShapeCells.Add(matchesRight[0]);
+                lastCheckShapeCells.Add(matchesTop[0]);
+                lastCheckShapeCells.Add(matchesBottom[0]);
                 return true;
             }
 

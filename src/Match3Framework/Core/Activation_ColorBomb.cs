@@ -54,9 +54,8 @@ namespace Match3Framework.Core
                 }
             });
 
-            // The comparer returns random answers, so link order is shuffled by chance and not
-            // evenly.
-            affectedCells.Sort((x,y)=> Random.value < 0.5f ? 0 : Random.value<0.5f ? -1 : 1);
+            // The link order is shuffled.
+            affectedCells.Shuffle();
             
             return affectedCells;
         }

@@ -190,7 +190,7 @@ namespace Match3Framework.Core
                         foregroundElements.Remove(element);
                         for (int i = 0; i < foregroundElements.Count; i++)
                         {
-                            foregroundElements[i].SortOrder = i;
+                            foregroundElements[i].SortOrder = i + 1;
                         }
                         break;
                                

@@ -365,13 +365,13 @@ namespace Match3Framework.Core {
 			if(direction == CellDirection.Top || direction == CellDirection.Bottom) {
 				// Top/Bottom only apply to even-row borders, which lie between two rows of cells;
 				// Top is the cell whose row index is half the border row, Bottom the one below it,
-				// null at row 0.
+				// null at row 0 (Top null on the topmost border row).
 				if(borderCell.Row % 2 == 0) {
 					int row			= (int)Mathf.Floor(borderCell.Row * 0.5f);
 					int columnIndex = (int)Mathf.Floor(borderCell.Column * 0.5f);
 
 					if(direction == CellDirection.Top) {
-						return this.cells[row, columnIndex];
+						return row == ActiveRows ? null : this.cells[row, columnIndex];
 					}
 					else {
 						return row == 0 ? null : this.cells[row - 1, columnIndex];
@@ -385,7 +385,7 @@ namespace Match3Framework.Core {
 					int rowIndex	= (int)Mathf.Floor(borderCell.Row * 0.5f);
 
 					if(direction == CellDirection.Right) {
-						return this.cells[rowIndex, column];
+						return column == ActiveColumns ? null : this.cells[rowIndex, column];
 					}
 					else {
 						return column == 0 ? null : this.cells[rowIndex, column - 1];
@@ -456,9 +456,8 @@ namespace Match3Framework.Core {
 			}
 		}
 		public void ForEveryActiveInnerCellInversed(Action<ActiveCell> action) {
-			// Walks rows from ActiveRows - 2 down to row 0, so it also visits the bottom boundary
-			// row, unlike the forward version.
-			for(int i = this.ActiveRows - 1 - 1; i >= 0; i--) {
+			// Walks rows from ActiveRows - 2 down to row 1, the forward version's rows in reverse.
+			for(int i = this.ActiveRows - 1 - 1; i >= 1; i--) {
 				for(int j = 1; j < this.ActiveColumns - 1; j++) {
 					action.Invoke(this.cells[i, j]);
 				}
@@ -512,7 +511,7 @@ namespace Match3Framework.Core {
 			// before it, both in ascending column order, with the cell itself placed first or last
 			// accordingly.
 			int from = Mathf.Clamp(cell.Column + (dir < 0 ? dir : 1), 0, ActiveColumns);
-			int to = Mathf.Clamp(cell.Column + (dir < 0 ? -1 : dir), 0, ActiveColumns);
+			int to = Mathf.Clamp(cell.Column + (dir < 0 ? -1 : dir), -1, ActiveColumns - 1);
 			for(int column = from; column <= to; column++) {
 				rs.Add(cells[row, column]);
 			}
@@ -538,7 +537,7 @@ namespace Match3Framework.Core {
 
 			int column = cell.Column;
 			int from = Mathf.Clamp(cell.Row + (dir < 0 ? dir : 1), 0, ActiveRows);
-			int to = Mathf.Clamp(cell.Row + (dir < 0 ? -1 : dir), 0, ActiveRows);
+			int to = Mathf.Clamp(cell.Row + (dir < 0 ? -1 : dir), -1, ActiveRows - 1);
 			for(int row = from; row <= to; row++) {
 				rs.Add(cells[row, column]);
 			}
@@ -577,15 +576,13 @@ namespace Match3Framework.Core {
 			int row = cell.Row;
 			int column = cell.Column;
 
-			// Uses > 0, so a neighbour in row 0 or column 0 is never returned, while the last row
-			// and column are.
-			if(row - 1 > 0) {
+			if(row - 1 >= 0) {
 				rs.Add(cells[row - 1, column]);
 			}
 			if(row + 1 < ActiveRows) {
 				rs.Add(cells[row + 1, column]);
 			}
-			if(column - 1 > 0) {
+			if(column - 1 >= 0) {
 				rs.Add(cells[row, column - 1]);
 			}
 			if(column + 1 < ActiveColumns) {

@@ -94,6 +94,7 @@ namespace Match3Framework.Processess
                 if (extraTimer <= 0)
                 {
                     Debug.Log("extra reset");
+                    originCell.pField.onElementDestroyed.RemoveListener(OnElementDestroyedListener);
                     matchShape.MergeFinish(this);
                 }
             }

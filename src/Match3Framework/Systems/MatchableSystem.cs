@@ -1067,9 +1067,10 @@ namespace Match3Framework.Systems
 		{
 			EndMoveHint();
 
-		    // The stored hint cell may have lost its token since it was chosen, for example after
-		    // a match. In that case a fresh hint is searched instead of animating.
-		    if (potentialMatchShape.originCell == null || potentialMatchShape.originCell.pToken == null)
+		    // The stored hint cells may have lost their tokens since they were chosen, for example
+		    // after a match. In that case a fresh hint is searched instead of animating.
+		    if (potentialMatchShape.originCell == null || potentialMatchShape.originCell.pToken == null ||
+		        potentialMatchShape.swapCell == null || potentialMatchShape.swapCell.pToken == null)
 		    {
                 CheckMovePossibility();
 		        return;

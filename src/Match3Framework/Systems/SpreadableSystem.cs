@@ -45,6 +45,7 @@ namespace Match3Framework.Systems
           {
             InsertElementObject( pair.Key, pair.Value );
           }
+          objectsToAdd = null;
 
           // The inserted elements start a turn that does not count, so they cannot trigger a
           // further spread.
@@ -148,9 +149,10 @@ namespace Match3Framework.Systems
                 if ( !neighbours[k].ContainsElementWithType( pair.Key ) )
                 {
                   // The prefab is found from the parent's name with Unity's "(Clone)" instance
-                  // suffix removed.
+                  // suffix removed, if it has one.
                   string goName = activeComponents[ j ].transform.parent.name;
-                  objectsToAdd.Add( Config.Instance.match3Data.GetElementPrefabByName( goName.Substring( 0, goName.IndexOf( "(Clone)" ) ) ), neighbours[k] );
+                  int cloneIndex = goName.IndexOf( "(Clone)" );
+                  objectsToAdd.Add( Config.Instance.match3Data.GetElementPrefabByName( cloneIndex < 0 ? goName : goName.Substring( 0, cloneIndex ) ), neighbours[k] );
                   bStopSpreading = true;
                   break;
                 }                

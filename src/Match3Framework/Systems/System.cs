@@ -17,7 +17,7 @@ namespace Match3Framework.Systems
 
     protected virtual void Awake()
     {
-      // Only Awake creates the list. Init does not, and Clear sets it to null.
+      // Awake creates the list, Clear sets it to null and Init makes it again after a Clear.
       activeComponents = new List<T>();
     }
 
@@ -43,6 +43,10 @@ namespace Match3Framework.Systems
     {
       this.field = field;
       IsBusy = false;
+      if (activeComponents == null)
+      {
+        activeComponents = new List<T>();
+      }
     }
 
     public virtual void RegisterActiveComponent(T component)
