@@ -209,6 +209,7 @@ public class BoardTests : GameTest
         cell.RemoveElement(first);
         Assert.True(second.SortOrder > cell.pToken.SortOrder);
     }
+
     // A cross shape names the start and its four neighbours as its cells.
     [Fact]
     public void CrossShapeListsItsCells()
@@ -220,8 +221,8 @@ public class BoardTests : GameTest
         Assert.Equal(5, cross.lastCheckShapeCells.Count);
     }
 
-    // Paint spreads along a line's blast outward from a painted cell: level 3 with a line bonus in
-    // row 7, whose 7,7 is painted, fired from 7,6 paints 7,8 and 7,9.
+    // Paint spreads along a line's blast outward from a painted cell: level 3 with a line bonus at
+    // 7,5, swiped beside the painted 7,7, paints 7,8 and 7,9 beyond it.
     [Fact]
     public void PaintSpreadsAlongALineBlast()
     {

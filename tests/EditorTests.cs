@@ -156,6 +156,7 @@ public class EditorTests : GameTest
         Run("tap 3 3 right");
         Assert.Equal(".", Cell(3, 3));
     }
+
     // The framework's editor with a system on it, opened with no level file: the system takes the
     // default board.
     class FrameworkEditorWithSystem : Match3Framework.FieldEditorController
