@@ -18,8 +18,7 @@ public class PoolingTests : GameTest
 
         var prefab = Resources.Load<GameObject>("FX/FX_Removal");
         var first = GameObjectFactory.Instantiate(prefab);
-        Assert.Equal("GameObjectFactory", first.transform.root.name);
-        first.transform.SetParent(null);
+        Assert.Null(first.transform.parent);
         Host.Frames(40);
         Assert.Equal("FX_Removal_POOL", first.transform.parent.name);
 
@@ -45,5 +44,20 @@ public class PoolingTests : GameTest
         Assert.True(copy == null);
         Assert.Equal("Plain_POOL", forced.transform.parent.name);
         Assert.Same(forced, GameObjectFactory.Instantiate(plain));
+    }
+
+    [Fact]
+    public void AReusedObjectLeavesThePoolAndIsActive()
+    {
+        Assert.NotNull(Manager<GameObjectFactory>.Instance);
+        var plain = new GameObject("Plain");
+        var forced = GameObjectFactory.Instantiate(plain, true);
+        forced.transform.localPosition = new Vector3(1, 2, 0);
+        forced.Destroy();
+        Assert.False(forced.activeInHierarchy);
+        Assert.Same(forced, GameObjectFactory.Instantiate(plain));
+        Assert.Null(forced.transform.parent);
+        Assert.True(forced.activeInHierarchy);
+        Assert.Equal(new Vector3(1, 2, 0), forced.transform.position);
     }
 }

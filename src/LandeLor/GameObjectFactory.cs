@@ -92,8 +92,9 @@ namespace LandeLor {
 		static GameObject GetNext(GameObject prefab, ObjectPool<GameObject> pool) {
 			GameObject res;
 			bool bPooled = pool.GetNext(out res);
-			// Only newly created objects are recorded; reused ones are already in the map.
-			if (!bPooled) { instancePoolDictionary.Add(res, pool); }
+			// Only newly created objects are recorded; reused ones are already in the map, and are
+			// taken out of their inactive pool container, keeping their local transform values.
+			if (!bPooled) { instancePoolDictionary.Add(res, pool); } else { res.transform.SetParent(null, false); }
 			return res;
 		}
 
