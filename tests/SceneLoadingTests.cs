@@ -66,4 +66,15 @@ public class SceneLoadingTests : GameTest
         Assert.Null(GameObject.Find("UI_Blackout(Clone)"));
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void AnEmptyScenePathIsDroppedAndTheNextLoadRuns()
+    {
+        Manager<SceneLoader>.Instance.LoadSceneAsync("");
+        Manager<SceneLoader>.Instance.LoadSceneAsync(Scenes.Map);
+        Host.Settle();
+        Host.Frames(60);
+        Assert.Equal(new[] { "Map" }, Loaded);
+        Assert.StartsWith(Manager<SceneLoader>.Instance + " Scene not found", Debug.errors[0]);
+    }
 }

@@ -180,11 +180,11 @@ namespace LandeLor
 
         void BeginTransition(SceneTransition transition)
         {
-            // An empty scene entry is never removed from the queue, so LoadNext picks the same
-            // entry again and retries it.
+            // An empty scene entry is dropped from the queue, and LoadNext goes on with the next.
             if (string.IsNullOrEmpty(loadingData.scene))
             {
                 Debug.LogError(this + " Scene not found: " + loadingData.scene);
+                loadOrder.RemoveAt(0);
                 LoadNext();
                 return;
             }
