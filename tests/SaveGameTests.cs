@@ -60,4 +60,18 @@ public class SaveGameTests : GameTest
         Assert.Equal(new[] { "save", "load" }, order);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void AnOperationWaitsUntilTheOneBeforeItCompletes()
+    {
+        var buffer = new SaveDataOperationBuffer();
+        System.Action<bool> finishSave = null;
+        bool saved = false, loaded = false;
+        buffer.AddOperation(new SaveDataOperation((done) => finishSave = done, (ok) => saved = ok));
+        buffer.AddOperation(new SaveDataOperation((done) => done(true), (ok) => loaded = ok));
+        Assert.False(loaded);
+        finishSave(true);
+        Assert.True(saved);
+        Assert.True(loaded);
+    }
 }

@@ -201,13 +201,16 @@ namespace LandeLor
         }
 
         /// <summary>
-        /// The buffer's continuation runs right after the operation starts, not when its callback
-        /// reports completion.
+        /// The buffer's continuation runs when the operation reports completion, after its
+        /// callback.
         /// </summary>
         public void Execute(Action callback)
         {
-            this.operation(this.callback);
-            callback();
+            this.operation((successful) =>
+            {
+                this.callback?.Invoke(successful);
+                callback();
+            });
         }
     }
 }
