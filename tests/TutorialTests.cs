@@ -136,4 +136,25 @@ public class TutorialTests : ScreenTest
         Assert.Empty(heard);
         Assert.False(Dialogue.dialogueGO.Value.activeSelf);
     }
+
+    // Callbacks of one priority, added while one waits or runs, run one at a time.
+    [Fact]
+    public void PriorityChainRunsOneCallbackAtATime()
+    {
+        var chain = new PriorityChainBuffer();
+        var ran = new List<string>();
+        chain.AddOperation(1, () => ran.Add("a"));
+        chain.AddOperation(1, () => ran.Add("b"));
+        Host.Frames(2);
+        Assert.Equal(new[] { "a" }, ran);
+        chain.ExecuteNext();
+        chain.AddOperation(1, () => ran.Add("c"));
+        Host.Frames(2);
+        Assert.Equal(new[] { "a", "b" }, ran);
+        chain.ExecuteNext();
+        chain.ExecuteNext();
+        chain.AddOperation(0, () => ran.Add("d"));
+        Host.Frames(2);
+        Assert.Equal(new[] { "a", "b", "c", "d" }, ran);
+    }
 }

@@ -137,6 +137,8 @@ namespace LandeLor
     public class PriorityChainBuffer
     {
         Dictionary<int, List<System.Action>> chain;
+        // Set from the chain's start until ExecuteNext finds nothing left to run.
+        bool bRunning;
 
         public PriorityChainBuffer()
         {
@@ -157,10 +159,11 @@ namespace LandeLor
 
             priorityQueue.Add(executionCallback);
 
-            // Starts automatically only when the chain goes from empty to one priority key, and
-            // then waits one frame's delta before running.
-            if (chain.Count == 1)
+            // Starts automatically only when no callback is pending or running, and then waits
+            // one frame's delta before running.
+            if (!bRunning)
             {
+                bRunning = true;
                 ExecuteNextDelayed();
             }
         }
@@ -192,8 +195,8 @@ namespace LandeLor
                 Debug.Log(this + " NextElement found, executing");
                 System.Action opElement = nextOperation[0];
                 nextOperation.RemoveAt(0);
-                // A priority's entry is removed once its list is empty, so a later add can restart
-                // the chain.
+                // A priority's entry is removed once its list is empty, so the chain stops when
+                // no entry is left.
                 if (chain[lowest].Count <= 0)
                 {
                     chain.Remove(lowest);
@@ -202,6 +205,7 @@ namespace LandeLor
             }
             else
             {
+                bRunning = false;
                 Debug.Log(this + " NextElement not found");
             }
 
