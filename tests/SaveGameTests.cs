@@ -62,6 +62,18 @@ public class SaveGameTests : GameTest
     }
 
     [Fact]
+    public void AFailedBinaryLoadClosesItsFile()
+    {
+        File.WriteAllText(Path.Combine(saveFolder, "binary"), "not a save");
+        var data = new SaveGameDataSerializable();
+        bool saved = false;
+        PersistentDataManager.Instance.LoadPersistentData<SaveGameDataSerializable>("binary", SaveFormat.BINARY, (d) => data = d, false);
+        Assert.Null(data);
+        PersistentDataManager.Instance.SavePersistentData(new SaveGameDataSerializable(), "binary", SaveFormat.JSON, (ok) => saved = ok, false);
+        Assert.True(saved);
+    }
+
+    [Fact]
     public void AnOperationWaitsUntilTheOneBeforeItCompletes()
     {
         var buffer = new SaveDataOperationBuffer();

@@ -100,9 +100,11 @@ namespace LandeLor {
 					case SaveFormat.BINARY: {
 							// OpenOrCreate does not truncate. A shorter binary payload leaves old
 							// trailing bytes, which deserialization ignores.
-							file = File.Open(path, FileMode.OpenOrCreate);
-							BinaryFormatter binFormatter = new BinaryFormatter();
-							binFormatter.Serialize(file, data); file.Close(); break;
+							using (file = File.Open(path, FileMode.OpenOrCreate)) {
+								BinaryFormatter binFormatter = new BinaryFormatter();
+								binFormatter.Serialize(file, data); file.Close();
+							}
+							break;
 						}
 
 					case SaveFormat.JSON: {
@@ -116,8 +118,8 @@ namespace LandeLor {
 						}
 				}
 				// Any exception reports false; the file may already be partly written.
-				callback(true);
-			} catch (Exception e) { callback(false); }
+			} catch (Exception e) { callback(false); return; }
+			callback(true);
 		}
 
 		void DeserializeLocal<T>(string id, SaveFormat saveFormat, Action<T> callback) where T : class, new() {
@@ -131,15 +133,16 @@ namespace LandeLor {
 
 				switch (saveFormat) {
 					case SaveFormat.BINARY: {
-							FileStream file = File.Open(path, FileMode.OpenOrCreate);
-							BinaryFormatter bf = new BinaryFormatter();
-							// The binder limits which types the stream may instantiate to those
-							// IsAllowed accepts.
-							bf.Binder = new SaveDataBinder(typeof(T).Assembly);
-							// A stream holding some other allowed type gives null through the as
-							// cast, and the callback gets null.
-							dataHolder = bf.Deserialize(file) as T;
-							file.Close();
+							using (FileStream file = File.Open(path, FileMode.OpenOrCreate)) {
+								BinaryFormatter bf = new BinaryFormatter();
+								// The binder limits which types the stream may instantiate to those
+								// IsAllowed accepts.
+								bf.Binder = new SaveDataBinder(typeof(T).Assembly);
+								// A stream holding some other allowed type gives null through the as
+								// cast, and the callback gets null.
+								dataHolder = bf.Deserialize(file) as T;
+								file.Close();
+							}
 							break;
 						}
 
@@ -153,8 +156,8 @@ namespace LandeLor {
 							break;
 						}
 				}
-				callback(dataHolder);
-			} catch (Exception e) { callback(null); }
+			} catch (Exception e) { callback(null); return; }
+			callback(dataHolder);
 		}
 
 		void ClearLocal(string id) {
