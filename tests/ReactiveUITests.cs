@@ -33,6 +33,7 @@ public class VM_Panel : ViewModel
     public UniRx.BoolReactiveProperty on = new UniRx.BoolReactiveProperty(true);
     public UniRx.StringReactiveProperty label = new UniRx.StringReactiveProperty("a");
     public UniRx.IntReactiveProperty count = new UniRx.IntReactiveProperty(2);
+    public UniRx.ReactiveProperty<ViewModel[]> items = new UniRx.ReactiveProperty<ViewModel[]>();
     public int presents;
 
     public override void OnPresent() { base.OnPresent(); presents++; }
@@ -87,5 +88,67 @@ public class ReactiveBindingTests : GameTest
         Assert.False(shown.activeSelf);
         Assert.Equal("b", vm.label.Value);
         Assert.Equal(9, vm.count.Value);
+    }
+
+    [Fact]
+    public void ValidationAloneSetsWhetherButtonsAndTogglesTakeClicks()
+    {
+        var vm = ScriptableObject.CreateInstance<VM_Panel>();
+        var panel = new GameObject("Panel");
+        panel.AddComponent<Canvas>();
+        panel.SetActive(false);
+        View<ReactiveButton>(panel, "Button").bValidationVar = "on";
+        View<ReactiveToggle>(panel, "Toggle").bValidationVar = "on";
+        View<ReactiveToggleEvent>(panel, "ToggleEvent").bValidationVar = "on";
+        panel.AddComponent<ContextProvider>().context = vm;
+        panel.SetActive(true);
+        Host.Frames(2);
+        vm.on.Value = false;
+        Assert.False(GameObject.Find("Button").GetComponent<Button>().interactable);
+        Assert.False(GameObject.Find("Toggle").GetComponent<Toggle>().interactable);
+        Assert.False(GameObject.Find("ToggleEvent").GetComponent<Toggle>().interactable);
+    }
+
+    [Fact]
+    public void ViewsShowEmptyNegativeAndUnboundValuesWithoutErrors()
+    {
+        var vm = ScriptableObject.CreateInstance<VM_Panel>();
+        vm.label.Value = null;
+        vm.count.Value = -1;
+        var panel = new GameObject("Panel");
+        panel.AddComponent<Canvas>();
+        panel.SetActive(false);
+        View<ReactiveTMP>(panel, "Name").stringValue = "label";
+        var shownState = new GameObject("Shown");
+        var rating = View<ReactiveStarRatingSimple>(panel, "Rating");
+        rating.rating = "count";
+        rating.ratingStates = new[] { new RatingState { objects = new[] { shownState } } };
+        var star = View<ReactiveRatingStar>(panel, "Star");
+        star.scoreValue = star.starScore = "count";
+        star.starActiveState = new GameObject("StarOn");
+        var list = View<ReactiveArray>(panel, "List");
+        list.dataArray = "items";
+        foreach (var n in new[] { "A", "B", "C" }) View<ContextProvider>(list.gameObject, n);
+        vm.items.Value = new ViewModel[] { ScriptableObject.CreateInstance<VM_Panel>() };
+        panel.AddComponent<ContextProvider>().context = vm;
+        panel.SetActive(true);
+        var unbound = new GameObject("Unbound");
+        unbound.SetActive(false);
+        unbound.AddComponent<ReactiveBoolEvent>().booleanValue = "on";
+        var unboundSetActive = unbound.AddComponent<ReactiveSetActive>();
+        unboundSetActive.booleanValue = "on";
+        unboundSetActive.objects = new[] { shownState };
+        var unboundToggler = unbound.AddComponent<ReactivePanelToggler>();
+        unboundToggler.panelIndexIntValue = "count";
+        unboundToggler.objects = new[] { shownState };
+        var unboundStar = unbound.AddComponent<ReactiveRatingStar>();
+        unboundStar.scoreValue = unboundStar.starScore = "count";
+        unbound.SetActive(true);
+        Host.Frames(2);
+        Assert.Empty(Debug.errors);
+        Assert.Null(GameObject.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.False(shownState.activeSelf);
+        Assert.True(star.starActiveState.activeSelf);
+        Assert.Equal("Element", list.transform.GetChild(0).name);
     }
 }

@@ -22,10 +22,9 @@ namespace LandeLor.ReactiveUI
             gridElement = Instantiate(transform.GetChild(0).gameObject);
             gridElement.SetActive(false);
 
-            for (int i = 0; i < transform.childCount; i++)
+            for (int i = transform.childCount - 1; i >= 0; i--)
             {
-                // DestroyImmediate lowers childCount at once, so this loop removes only every
-                // other child.
+                // DestroyImmediate lowers childCount at once, so the loop runs from the last child.
                 DestroyImmediate(transform.GetChild(i).gameObject);
             }
 

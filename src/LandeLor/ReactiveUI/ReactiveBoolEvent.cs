@@ -32,7 +32,7 @@ namespace LandeLor.ReactiveUI
         /// </summary>
         private void OnEnable()
         {
-            if (VarIsValid(booleanValue))
+            if (booleanValueProperty != null)
             {
                 UpdateData();
             }

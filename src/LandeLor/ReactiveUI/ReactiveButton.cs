@@ -22,9 +22,10 @@ namespace LandeLor.ReactiveUI
 
         protected override void Init()
         {
+            button = GetComponent<Button>();
+
             if (VarIsValid(onClick))
             {
-                button = GetComponent<Button>();
                 action = GetContextProperty(onClick) as Action;
 
                 AddToDisposables(button.OnClickAsObservable().Subscribe(x =>

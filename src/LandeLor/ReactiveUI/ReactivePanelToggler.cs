@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 
 namespace LandeLor.ReactiveUI
@@ -32,7 +30,7 @@ namespace LandeLor.ReactiveUI
 
 		void OnEnable()
 		{
-			if (VarIsValid(panelIndexIntValue))
+			if (panelIndexIntValueProperty != null)
 			{
 				UpdateData();
 			}

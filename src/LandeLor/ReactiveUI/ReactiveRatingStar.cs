@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 
 namespace LandeLor.ReactiveUI
@@ -47,6 +45,7 @@ namespace LandeLor.ReactiveUI
 
 			if(VarIsValid(scoreValue) && VarIsValid(starScore)){
 				scoreValueProperty = GetContextProperty(scoreValue) as ReactiveProperty<int>;
+				starScoreProperty = (ReactiveProperty<int>)GetContextProperty(starScore);
 
 				AddToDisposables(scoreValueProperty.Subscribe(x=>{
 					UpdateData();
@@ -59,7 +58,7 @@ namespace LandeLor.ReactiveUI
 
 		void OnEnable()
 		{
-			if (VarIsValid(scoreValue) && VarIsValid(starScore))
+			if (scoreValueProperty != null)
 			{
 				UpdateData();
 			}

@@ -37,9 +37,9 @@ namespace LandeLor.ReactiveUI
 
 		protected override void UpdateData()
 		{
-			// A rating at or beyond the array length, or a missing binding, hides every state
-			// instead of indexing past the end.
-			if (this.ratingStates != null && this.ratingProperty != null && this.ratingProperty.Value < this.ratingStates.Length)
+			// A rating below zero or at or beyond the array length, or a missing binding, hides
+			// every state instead of indexing past the end.
+			if (this.ratingStates != null && this.ratingProperty != null && this.ratingProperty.Value >= 0 && this.ratingProperty.Value < this.ratingStates.Length)
 			{
 				RatingState ratingState = this.ratingStates[this.ratingProperty.Value];
 				// A solo state is shown alone. Otherwise every non-solo state from 0 up to the

@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 using TMPro;
 using UnityEngine.UI;
@@ -35,7 +33,7 @@ namespace LandeLor.ReactiveUI
 
 		protected override void UpdateData()
 		{
-			textComponent.text = stringValueProperty.Value.ToString();
+			textComponent.text = stringValueProperty.Value;
 
 			base.UpdateData();
 		}

@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 using TMPro;
 using UnityEngine.UI;

@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 using UnityEngine.UI;
 
@@ -26,8 +24,9 @@ namespace LandeLor.ReactiveUI
 
 		protected override void Init()
 		{
+			toggle = GetComponent<Toggle>();
+
 			if(VarIsValid(onValueChanged) || VarIsValid(bToggleVar)){
-				toggle = GetComponent<Toggle>();
 				action = GetContextProperty(onValueChanged) as System.Action<string,bool>;
 				
 				bToggleVarProperty = GetContextProperty(bToggleVar) as ReactiveProperty<bool>;

@@ -1,11 +1,9 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-#endif
 
 using UnityEngine.UI;
 
@@ -24,8 +22,9 @@ namespace LandeLor.ReactiveUI
 
 		protected override void Init()
 		{
+			toggle = GetComponent<Toggle>();
+
 			if(VarIsValid(onValueChanged)){
-				toggle = GetComponent<Toggle>();
 				toggleEvent = GetContextProperty(onValueChanged) as ToggleEvent;
 
 				AddToDisposables(toggle.OnValueChangedAsObservable().Subscribe(x=>{

@@ -1,7 +1,5 @@
-#if !UNITY_5_3_OR_NEWER || EVENT_SYSTEM
 using UniRx;
 using System;
-#endif
 using System.Collections.Generic;
 using UnityEngine;
 
