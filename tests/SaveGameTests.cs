@@ -60,4 +60,30 @@ public class SaveGameTests : GameTest
         Assert.Equal(new[] { "save", "load" }, order);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void AFailedBinaryLoadClosesItsFile()
+    {
+        File.WriteAllText(Path.Combine(saveFolder, "binary"), "not a save");
+        var data = new SaveGameDataSerializable();
+        bool saved = false;
+        PersistentDataManager.Instance.LoadPersistentData<SaveGameDataSerializable>("binary", SaveFormat.BINARY, (d) => data = d, false);
+        Assert.Null(data);
+        PersistentDataManager.Instance.SavePersistentData(new SaveGameDataSerializable(), "binary", SaveFormat.JSON, (ok) => saved = ok, false);
+        Assert.True(saved);
+    }
+
+    [Fact]
+    public void AnOperationWaitsUntilTheOneBeforeItCompletes()
+    {
+        var buffer = new SaveDataOperationBuffer();
+        System.Action<bool> finishSave = null;
+        bool saved = false, loaded = false;
+        buffer.AddOperation(new SaveDataOperation((done) => finishSave = done, (ok) => saved = ok));
+        buffer.AddOperation(new SaveDataOperation((done) => done(true), (ok) => loaded = ok));
+        Assert.False(loaded);
+        finishSave(true);
+        Assert.True(saved);
+        Assert.True(loaded);
+    }
 }
