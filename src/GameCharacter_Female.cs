@@ -137,9 +137,9 @@ public class GameCharacter_Female : GameCharacter
                             
 
                             Sequence s = DOTween.Sequence();
-                            // The board swap waits only swapTimePerCell, not the distance based
-                            // time, so on longer swaps it happens before the tweens end.
-                            s.AppendInterval(swapTimePerCell).OnComplete(() => 
+                            // The board swap waits for the distance based time, so it happens
+                            // once the tweens end.
+                            s.AppendInterval(time).OnComplete(() => 
                             {
                                 IElement element0 = selection[0].pTopElement;
                                 IElement element1 = selection[1].pTopElement;

@@ -51,13 +51,15 @@ public class GameCharacter_HigherRace : GameCharacter
         {
             ActiveCell chosenActiveCell = null;
             List<ActiveCell> freeCells = GetFreeActiveCells();
-            // If no plain, idle token is left, busy and special token cells are allowed too.
-            if(freeCells.Count == 0) freeCells = GetFreeActiveCells(false);
+            // Cells that already got a bonus are left out; if no plain, idle token is left, busy
+            // and special token cells are allowed too, and with none at all no more bonuses drop.
+            freeCells.RemoveAll(checkedCells.Contains);
+            if(freeCells.Count == 0) freeCells = GetFreeActiveCells(false).FindAll(cell => !checkedCells.Contains(cell));
+            if(freeCells.Count == 0) break;
 
             freeCells.Shuffle();
             chosenActiveCell = freeCells[0];
-            // Reshuffles until an unused cell comes up; with fewer candidates than bonuses this
-            // loop never ends.
+            // Used cells were left out above, so the first candidate is always unused.
             while (checkedCells.Contains(chosenActiveCell))
             {
                 freeCells.Shuffle();
@@ -65,14 +67,14 @@ public class GameCharacter_HigherRace : GameCharacter
             }
             checkedCells.Add(chosenActiveCell);
             
-            // Only the last drop's flight time is kept; adding the total delay below covers the
-            // later starts.
-            yetToFinish = DropBonus(chosenActiveCell, delay, dropTime);
+            // The latest landing (start delay plus flight time) is kept, so a far early drop is
+            // waited for too.
+            yetToFinish = Mathf.Max(yetToFinish, delay + DropBonus(chosenActiveCell, delay, dropTime));
 
             delay += dropDelay;
         }
 
-        yetToFinish += delay;
+        yetToFinish += dropDelay;
 
         FieldController.Instance.EnableSystems();
         ActivationProcess fakeProcess = new ActivationProcess();

@@ -60,11 +60,14 @@ public class GameCharacter_Male : GameCharacter
 		{
 			ActiveCell chosenActiveCell = null;
 			List<ActiveCell> freeCells = FieldController.Instance.GetField().GetValidInnerActiveCells();
+			// Cells already hit or with a non-damageable top element are left out; with none left
+			// no more bombs drop.
+			freeCells.RemoveAll(cell => dropped.Contains(cell) || (cell.pTopElement != null && cell.pTopElement.IsDamageable == false));
+			if (freeCells.Count == 0) break;
 
 			freeCells.Shuffle();
 			chosenActiveCell = freeCells[0];
-			// Cells already hit or with a non-damageable top element are rerolled; if too few
-			// cells qualify this never ends.
+			// Those cells were left out above, so the first candidate always qualifies.
 			while (dropped.Contains(chosenActiveCell) || (chosenActiveCell.pTopElement != null && chosenActiveCell.pTopElement.IsDamageable == false))
 			{
 				freeCells.Shuffle();
@@ -72,14 +75,14 @@ public class GameCharacter_Male : GameCharacter
 			}
 			dropped.Add(chosenActiveCell);
 				
-			yetToFinish = DropBomb(chosenActiveCell, delay);
+			yetToFinish = Mathf.Max(yetToFinish, delay + DropBomb(chosenActiveCell, delay));
 
 			delay += dropDelay;
 		}
 
-		// Last flight time plus total stagger, e.g. 3 bombs at dropDelay 0.2 and a 0.5 flight
-		// gives 1.1 seconds.
-		yetToFinish += delay;
+		// The latest landing plus one more stagger, e.g. 3 bombs at dropDelay 0.2 whose flights
+		// all take 0.5 give 1.1 seconds.
+		yetToFinish += dropDelay;
 
 		Sequence seq2 = DOTween.Sequence();
         seq2.AppendInterval(yetToFinish).OnComplete(() => 

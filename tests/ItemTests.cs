@@ -126,6 +126,72 @@ public class ItemTests : GameTest
         Assert.Equal(kind == "Doggo" ? 20 : 19, VM_LevelHUD.Instance.moves.Value);
     }
 
+    // The skill of that kind pressed in the level with the bar full, the first goal out of reach, the
+    // character (where drops start) at the board's bottom left cell and the random draws seeded.
+    static GameCharacter StartSkill(string kind, string level, int seed, params string[] input)
+    {
+        Run("press PlayButton", "frames 60");
+        var character = Settings.gameCharacter = Resources.Load<GameCharacter>("Data/Characters/GameCharacter_" + kind);
+        SkipLevelTutorial();
+        Run("level " + level);
+        ((VM_LevelTarget)VM_LevelHUD.Instance.levelTargetVMs.Value[0]).amount.Value = 100;
+        character.Boost();
+        GameObject.Find("Character").transform.position = Field.ParentTransform.TransformPoint(Field.GetActiveCell(1, 1).LocalWorldPosition);
+        Random.InitState(seed);
+        Host.Press("CharacterSkill");
+        Run(input);
+        return character;
+    }
+
+    // Frames run until the skill is deactivated (scoring again).
+    static void UntilDeactivated(GameCharacter character)
+    {
+        for (int i = 0; i < 1200 && !character.IsScoring; i++) Host.Frames(1);
+        Assert.True(character.IsScoring);
+    }
+
+    // A far early drop is waited for as well as a near last one; longer flights (and for the
+    // HigherRace, a stagger longer than the HUD flight's random start delay) let the distance tell.
+    [Fact]
+    public void DropSkillsEndOnlyOnceTheFarthestDropHasLanded()
+    {
+        Resources.Load<GameCharacter_Male>("Data/Characters/GameCharacter_Male").dropTime = 10;
+        UntilDeactivated(StartSkill("Male", "level_1", 2));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("ClusterBomb"));
+        Restart();
+        var higherRace = Resources.Load<GameCharacter_HigherRace>("Data/Characters/GameCharacter_HigherRace");
+        higherRace.dropTime = 3;
+        higherRace.dropDelay = 0.2f;
+        StartSkill("HigherRace", "level_1", 2);
+        int bonuses = Count("LineH") + Count("Bomb");
+        UntilDeactivated(higherRace);
+        Assert.Equal(bonuses + higherRace.skill.amount[0], Count("LineH") + Count("Bomb"));
+    }
+
+    // With fewer plain tokens (level_2 holds bonuses) or damageable cells than drops, the skills
+    // use what is left and end.
+    [Fact]
+    public void DropSkillsEndWithFewerCellsThanDrops()
+    {
+        Resources.Load<GameCharacter_HigherRace>("Data/Characters/GameCharacter_HigherRace").skill.amount[0] = 100;
+        UntilDeactivated(StartSkill("HigherRace", "level_2", 1));
+        Assert.Equal(0, Count("Token"));
+        Restart();
+        Resources.Load<GameCharacter_Male>("Data/Characters/GameCharacter_Male").bombsPerSkillLevel[0] = 100;
+        UntilDeactivated(StartSkill("Male", "level_1", 1));
+    }
+
+    // A swap over more than one cell reaches the board once the pieces have moved.
+    [Fact]
+    public void FemaleSwapsOnTheBoardWhenThePiecesArrive()
+    {
+        var female = (GameCharacter_Female)StartSkill("Female", "level_1", 1, "tap 5 5");
+        float tapped = Time.time, swapped = -1;
+        Field.onTurnStarted.AddListener(() => { if (swapped < 0) swapped = Time.time; });
+        Run("tap 7 7");
+        Assert.True(swapped - tapped >= female.swapTimePerCell * System.MathF.Sqrt(8), (swapped - tapped).ToString());
+    }
+
     [Fact]
     public void RotateButtonsTurnTheBoardWithoutCostingAMove()
     {
