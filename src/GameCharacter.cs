@@ -64,7 +64,7 @@ public abstract class GameCharacter : ScriptableObject {
     public static string[] ObjectNames {
         get {
             if(_objectNames == null) {
-                _objectNames = new string[_objects.Count + 1];
+                _objectNames = new string[_objects.Count];
 
                 // minus for not select
                 _objectNames[0] = "-/-";
@@ -82,6 +82,7 @@ public abstract class GameCharacter : ScriptableObject {
 
     public static void ReloadStaticValues() {
         _objects = Resources.FindObjectsOfTypeAll<GameCharacter>().ToList();
+        _objectNames = null;
 
         // A null at index 0 stands for "no character", matching the names list.
         _objects.Insert(0, null);

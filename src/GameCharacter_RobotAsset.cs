@@ -28,8 +28,7 @@ public class SkeletonAnimationEmotionType : ScriptableObject
         {
             if(_objectNames == null)
             {
-                // Names are cached once and are not rebuilt by ReloadStaticValues, so they can
-                // fall out of step with Objects.
+                // Names are cached until ReloadStaticValues drops them with Objects.
                 _objectNames = new string[Objects.Count];
                 for(int i = 0 ; i < _objects.Count; i ++ )
                 {
@@ -44,6 +43,7 @@ public class SkeletonAnimationEmotionType : ScriptableObject
     {
         // Finds every loaded instance, including assets not in a scene, in no guaranteed order.
         _objects = Resources.FindObjectsOfTypeAll<SkeletonAnimationEmotionType>().ToList();
+        _objectNames = null;
     }
 
 }
@@ -72,7 +72,7 @@ public class SkeletonAnimationPackType : ScriptableObject
         {
             if(_objectNames == null)
             {
-                // Cached once; a later reload of Objects leaves these names unchanged.
+                // Cached until ReloadStaticValues drops them with Objects.
                 _objectNames = new string[Objects.Count];
                 for(int i = 0 ; i < _objects.Count; i ++ )
                 {
@@ -86,5 +86,6 @@ public class SkeletonAnimationPackType : ScriptableObject
     public static void ReloadStaticValues()
     {
         _objects = Resources.FindObjectsOfTypeAll<SkeletonAnimationPackType>().ToList();
+        _objectNames = null;
     }
 }
