@@ -82,8 +82,7 @@ namespace LandeLor {
 		}
 
 		void OnSceneCleanup() {
-			// Destroys rather than returns, so these objects leave their pools for good while
-			// instancePoolDictionary still maps them.
+			// The factory's own Destroy returns each object still out to its pool.
 			for (int i = activePoolObjects.Count - 1; i >= 0; i--) { Destroy(activePoolObjects[i]); }
 			activePoolObjects.Clear();
 			if (bClearPoolOnSceneChange) { Reset(); }
