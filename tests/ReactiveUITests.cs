@@ -48,13 +48,20 @@ public class ReactiveBindingTests : GameTest
         return go.AddComponent<T>();
     }
 
+    // A canvas panel, inactive until its views are set up and its context is given.
+    static GameObject Panel()
+    {
+        var panel = new GameObject("Panel");
+        panel.AddComponent<Canvas>();
+        panel.SetActive(false);
+        return panel;
+    }
+
     [Fact]
     public void ViewsShowTheirFieldsAndTwoWayControlsWriteBack()
     {
         var vm = ScriptableObject.CreateInstance<VM_Panel>();
-        var panel = new GameObject("Panel");
-        panel.AddComponent<Canvas>();
-        panel.SetActive(false);
+        var panel = Panel();
         View<ReactiveSlider>(panel, "Slider").normalizedValue = "volume";
         View<ReactiveToggle>(panel, "Toggle").bToggleVar = "on";
         View<ReactiveInputFieldString>(panel, "Name").stringValue = "label";
@@ -94,9 +101,7 @@ public class ReactiveBindingTests : GameTest
     public void ValidationAloneSetsWhetherButtonsAndTogglesTakeClicks()
     {
         var vm = ScriptableObject.CreateInstance<VM_Panel>();
-        var panel = new GameObject("Panel");
-        panel.AddComponent<Canvas>();
-        panel.SetActive(false);
+        var panel = Panel();
         View<ReactiveButton>(panel, "Button").bValidationVar = "on";
         View<ReactiveToggle>(panel, "Toggle").bValidationVar = "on";
         View<ReactiveToggleEvent>(panel, "ToggleEvent").bValidationVar = "on";
@@ -115,9 +120,7 @@ public class ReactiveBindingTests : GameTest
         var vm = ScriptableObject.CreateInstance<VM_Panel>();
         vm.label.Value = null;
         vm.count.Value = -1;
-        var panel = new GameObject("Panel");
-        panel.AddComponent<Canvas>();
-        panel.SetActive(false);
+        var panel = Panel();
         View<ReactiveTMP>(panel, "Name").stringValue = "label";
         var shownState = new GameObject("Shown");
         var rating = View<ReactiveStarRatingSimple>(panel, "Rating");
