@@ -8,7 +8,7 @@ namespace LandeLor.ReactiveUI
 	{
 		public string rating;
 
-		private UniRx.ReactiveProperty<int> ratingProperty;
+		private ReactiveProperty<int> ratingProperty;
 
 		
 		public RatingState[] ratingStates;
@@ -16,22 +16,22 @@ namespace LandeLor.ReactiveUI
 		
 		protected override void Init()
 		{
-			if (!this.VarIsValid(this.rating))
+			if (!VarIsValid(rating))
 			{
 				return;
 			}
-			this.ratingProperty = (UniRx.ReactiveProperty<int>)base.GetContextProperty(this.rating);
-			base.AddToDisposables(this.ratingProperty.Subscribe(delegate(int x)
+			ratingProperty = (ReactiveProperty<int>)GetContextProperty(rating);
+			AddToDisposables(ratingProperty.Subscribe(x =>
 			{
-				this.UpdateData();
+				UpdateData();
 			}));
 		}
 
 		private void OnEnable()
 		{
-			if (this.VarIsValid(this.rating))
+			if (VarIsValid(rating))
 			{
-				this.UpdateData();
+				UpdateData();
 			}
 		}
 
@@ -39,40 +39,40 @@ namespace LandeLor.ReactiveUI
 		{
 			// A rating below zero or at or beyond the array length, or a missing binding, hides
 			// every state instead of indexing past the end.
-			if (this.ratingStates != null && this.ratingProperty != null && this.ratingProperty.Value >= 0 && this.ratingProperty.Value < this.ratingStates.Length)
+			if (ratingStates != null && ratingProperty != null && ratingProperty.Value >= 0 && ratingProperty.Value < ratingStates.Length)
 			{
-				RatingState ratingState = this.ratingStates[this.ratingProperty.Value];
+				RatingState ratingState = ratingStates[ratingProperty.Value];
 				// A solo state is shown alone. Otherwise every non-solo state from 0 up to the
 				// rating is shown, so rating 2 shows states 0, 1 and 2.
 				if (ratingState.bSolo)
 				{
-					this.DisableAll();
-					this.SetStateState(ratingState, true);
+					DisableAll();
+					SetStateState(ratingState, true);
 				}
 				else
 				{
-					this.DisableAll();
-					for (int i = 0; i <= this.ratingProperty.Value; i++)
+					DisableAll();
+					for (int i = 0; i <= ratingProperty.Value; i++)
 					{
-						if (i < this.ratingStates.Length && !this.ratingStates[i].bSolo)
+						if (i < ratingStates.Length && !ratingStates[i].bSolo)
 						{
-							this.SetStateState(this.ratingStates[i], true);
+							SetStateState(ratingStates[i], true);
 						}
 					}
 				}
 			}
-			else if (this.ratingStates != null)
+			else if (ratingStates != null)
 			{
-				this.DisableAll();
+				DisableAll();
 			}
 			base.UpdateData();
 		}
 
 		private void DisableAll()
 		{
-			for (int i = 0; i < this.ratingStates.Length; i++)
+			for (int i = 0; i < ratingStates.Length; i++)
 			{
-				this.SetStateState(this.ratingStates[i], false);
+				SetStateState(ratingStates[i], false);
 			}
 		}
 
