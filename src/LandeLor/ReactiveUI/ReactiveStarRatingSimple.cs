@@ -47,7 +47,7 @@ namespace LandeLor.ReactiveUI
 				if (ratingState.bSolo)
 				{
 					DisableAll();
-					SetStateState(ratingState, true);
+					SetStateActive(ratingState, true);
 				}
 				else
 				{
@@ -56,7 +56,7 @@ namespace LandeLor.ReactiveUI
 					{
 						if (i < ratingStates.Length && !ratingStates[i].bSolo)
 						{
-							SetStateState(ratingStates[i], true);
+							SetStateActive(ratingStates[i], true);
 						}
 					}
 				}
@@ -72,11 +72,11 @@ namespace LandeLor.ReactiveUI
 		{
 			for (int i = 0; i < ratingStates.Length; i++)
 			{
-				SetStateState(ratingStates[i], false);
+				SetStateActive(ratingStates[i], false);
 			}
 		}
 
-		private void SetStateState(RatingState state, bool value)
+		private void SetStateActive(RatingState state, bool value)
 		{
 			for (int i = 0; i < state.objects.Length; i++)
 			{
