@@ -35,15 +35,15 @@ namespace LandeLor {
 		public static void ReloadLanguage() {
 			// Always reads from editorLanguageCode, not from the language LanguageManager
 			// currently has loaded.
-			TextAsset languageAssetJson = Resources.Load(SmartLocalization.LanguageRuntimeData.LanguageFilePath(Instance.editorLanguageCode)) as TextAsset;
+			TextAsset languageAsset = Resources.Load(SmartLocalization.LanguageRuntimeData.LanguageFilePath(Instance.editorLanguageCode)) as TextAsset;
 
-			if (languageAssetJson == null) {
+			if (languageAsset == null) {
 				Debug.LogError("Failed to load language: " + Instance.editorLanguageCode);
 				return;
 			}
 
 			languageDataHandler = new LanguageDataHandler();
-			languageDataHandler.Load(languageAssetJson.text);
+			languageDataHandler.Load(languageAsset.text);
 		}
 
 		

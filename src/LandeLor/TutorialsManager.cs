@@ -180,21 +180,21 @@ namespace LandeLor
         {
             Debug.Log(this + " ExecuteNext()");
             int lowest = int.MaxValue;
-            List<System.Action> nextOperation = null;
+            List<System.Action> priorityQueue = null;
             foreach (var item in chain)
             {
                 if (item.Key < lowest)
                 {
                     lowest = item.Key;
-                    nextOperation = item.Value;
+                    priorityQueue = item.Value;
                 }
             }
 
-            if (nextOperation != null)
+            if (priorityQueue != null)
             {
                 Debug.Log(this + " NextElement found, executing");
-                System.Action opElement = nextOperation[0];
-                nextOperation.RemoveAt(0);
+                System.Action opElement = priorityQueue[0];
+                priorityQueue.RemoveAt(0);
                 // A priority's entry is removed once its list is empty, so the chain stops when
                 // no entry is left.
                 if (chain[lowest].Count <= 0)

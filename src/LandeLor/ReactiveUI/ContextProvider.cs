@@ -98,8 +98,8 @@ namespace LandeLor.ReactiveUI
                 return null;
             }
 
-            var provider = t.GetComponent<Canvas>();
-            return provider ? provider : GetCanvasRecursive(t.parent);
+            var canvas = t.GetComponent<Canvas>();
+            return canvas ? canvas : GetCanvasRecursive(t.parent);
         }
     }
 }
