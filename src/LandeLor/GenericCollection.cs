@@ -13,7 +13,7 @@ namespace LandeLor
 		{
 			// Maps every public instance field name to its current value; later field changes are
 			// not reflected until Init runs again.
-			dictionary = GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).ToDictionary(prop => prop.Name, prop => prop.GetValue(this));
+			dictionary = GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).ToDictionary(field => field.Name, field => field.GetValue(this));
 		}
 		
 	}

@@ -11,7 +11,7 @@ namespace LandeLor.ReactiveUI
 	[RequireComponent(typeof(RectTransform))]
 	public class ReactiveRectTransform : ReactiveGUIElement
 	{
-		RectTransform component;
+		RectTransform rectTransformComponent;
 		
 		public string localScale;
 		Vector3ReactiveProperty localScaleProperty;
@@ -21,14 +21,14 @@ namespace LandeLor.ReactiveUI
 
 		protected override void Init()
 		{			
-			component = GetComponent<RectTransform>();
+			rectTransformComponent = GetComponent<RectTransform>();
 
 
 			if(VarIsValid(localScale)){
 				localScaleProperty = GetContextProperty(localScale) as Vector3ReactiveProperty;
 
 				AddToDisposables(localScaleProperty.Subscribe(x=>{
-					component.localScale = localScaleProperty.Value;
+					rectTransformComponent.localScale = localScaleProperty.Value;
 				}));
 			}
 
@@ -36,7 +36,7 @@ namespace LandeLor.ReactiveUI
 				pivotProperty = GetContextProperty(pivot) as Vector2ReactiveProperty;
 
 				AddToDisposables(pivotProperty.Subscribe(x=>{
-					component.pivot = pivotProperty.Value;
+					rectTransformComponent.pivot = pivotProperty.Value;
 				}));
 			}
 		}
