@@ -36,7 +36,7 @@ namespace LandeLor {
 			while (preloaded < preloads.Length) {
 				preloads[preloaded].Preload();
 				preloaded++;
-				progressCallback(((float)preloaded / (float)preloads.Length));
+				progressCallback((float)preloaded / preloads.Length);
 				yield return null;
 			}
 

@@ -84,7 +84,7 @@ namespace LandeLor.ReactiveUI
 				return;
 			}
 
-			float t = (float)starScoreProperty.Value / (float)maxScoreProperty.Value;
+			float t = (float)starScoreProperty.Value / maxScoreProperty.Value;
 			switch (positioningType)
 			{
 			case StarPositioningType.Linear:
