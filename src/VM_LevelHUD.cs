@@ -160,11 +160,11 @@ public class VM_LevelHUD : ViewModel
 	{
 		base.OnPresent ();
 
-		// "isWide" is true for ratios under 1.5, e.g. 1024x768 gives 1.33 and scales the HUD to
+		// "isNarrow" is true for ratios under 1.5, e.g. 1024x768 gives 1.33 and scales the HUD to
 		// 0.8 with a middle-left pivot.
-		var isWide = (float)Screen.width / (float)Screen.height < 1.5f;
-		screenRatioBasedScale.Value = Vector3.one * (isWide ? 0.8f : 1f);
-		screenRatioBasedPivot.Value = isWide ? new Vector2(0, 0.5f) : new Vector2(0, 1);
+		var isNarrow = (float)Screen.width / (float)Screen.height < 1.5f;
+		screenRatioBasedScale.Value = Vector3.one * (isNarrow ? 0.8f : 1f);
+		screenRatioBasedPivot.Value = isNarrow ? new Vector2(0, 0.5f) : new Vector2(0, 1);
 
 		EventManager.StartListening("OnInputEnabled",   OnInputEnabledListener, LandeLor.EventType.GlobalEvent);
 		EventManager.StartListening("OnInputDisabled",  OnInputDisabledListener, LandeLor.EventType.GlobalEvent);
