@@ -23,10 +23,10 @@ public class VM_Tests : ViewModel
 		testArrayElementVMs	= new List<VM_TestArrayElement>();
 		buttonEvent.AddListener((btn) =>
 		{
-			var go = CreateArrayElement();
-			testArrayElementVMs.Add(go);
-			Debug.Log("go: " + go.go );
-			go.go.Value.SetActive( Random.value < 0.5f ? false : true );
+			var element = CreateArrayElement();
+			testArrayElementVMs.Add(element);
+			Debug.Log("go: " + element.go );
+			element.go.Value.SetActive( Random.value < 0.5f ? false : true );
 		});
 		buttonEvent2.AddListener((btn) =>
 		{
@@ -53,10 +53,10 @@ public class VM_Tests : ViewModel
 
 	VM_TestArrayElement CreateArrayElement()
 	{
-		var go			= Instantiate( testArrayElementVM );
-		go.num.Value	= testArrayElementVMs.Count;
+		var element			= Instantiate( testArrayElementVM );
+		element.num.Value	= testArrayElementVMs.Count;
 		// A random grey in the brighter half, between 0.5 and 1.
-		go.color.Value	= Color.Lerp( Color.black, Color.white, Random.value * 0.5f + 0.5f );
-		return go;
+		element.color.Value	= Color.Lerp( Color.black, Color.white, Random.value * 0.5f + 0.5f );
+		return element;
 	}
 }
