@@ -28,11 +28,11 @@ public class VM_Episode : ViewModel
                 {
                     // Asset names must be "VM_Episode" followed by an integer, e.g. "VM_Episode12"
                     // sorts as 12; any other suffix makes int.Parse throw.
-                    int x2 = int.Parse(x.name.Substring("VM_Episode".Length));
-                    int y2 = int.Parse(y.name.Substring("VM_Episode".Length));
-                    if (x2 < y2)
+                    int xNum = int.Parse(x.name.Substring("VM_Episode".Length));
+                    int yNum = int.Parse(y.name.Substring("VM_Episode".Length));
+                    if (xNum < yNum)
                         return -1;
-                    else if (x2 > y2)
+                    else if (xNum > yNum)
                         return 1;
                     else
                         return 0;
@@ -44,11 +44,11 @@ public class VM_Episode : ViewModel
                 _list = Resources.LoadAll<VM_Episode>("Data/ViewModel/Episodes/").ToList();
                 _list.Sort((x, y) =>
                 {
-                    int x2 = int.Parse(x.name.Substring("VM_Episode".Length));
-                    int y2 = int.Parse(y.name.Substring("VM_Episode".Length));
-                    if (x2 < y2)
+                    int xNum = int.Parse(x.name.Substring("VM_Episode".Length));
+                    int yNum = int.Parse(y.name.Substring("VM_Episode".Length));
+                    if (xNum < yNum)
                         return -1;
-                    else if (x2 > y2)
+                    else if (xNum > yNum)
                         return 1;
                     else
                         return 0;
