@@ -85,15 +85,15 @@ public class VM_Episode : ViewModel
     /// Maps a 1-based global level number to its chapter. A number past the last level falls back
     /// to the last chapter; with an empty list this indexes -1 and throws.
     /// </summary>
-    public static VM_Episode GetEpisodeFromLevel(int num)
+    public static VM_Episode GetEpisodeFromLevel(int levelNum)
     {
         int i = 0;
         for (; i < List.Count; i++)
         {
             for (int j = 0; j < List[i].numLevels; j++)
             {
-                // GetActualLevelNum is 0-based, so adding 1 compares against the 1-based num.
-                if ((List[i].GetActualLevelNum(j) + 1) == num)
+                // GetActualLevelNum is 0-based, so adding 1 compares against the 1-based levelNum.
+                if ((List[i].GetActualLevelNum(j) + 1) == levelNum)
                 {
                     return List[i];
                 }
