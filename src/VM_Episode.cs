@@ -240,7 +240,7 @@ public class VM_Episode : ViewModel
     /// </summary>
     public VM_Level GetLevel(int localNum)
     {
-        if (localNum < this.levelVMs.Count && localNum < this.levelVMs.Count)
+        if (localNum < this.levelVMs.Count)
         {
             return levelVMs[localNum];
         }
