@@ -77,9 +77,9 @@ namespace GameUI
 		{
 			var conteiners = GetComponentsInParent<RectTransformConteiner>();
 
-			foreach (var VARIABLE in conteiners)
+			foreach (var conteiner in conteiners)
 			{
-				if (VARIABLE.gameObject != gameObject)
+				if (conteiner.gameObject != gameObject)
 				{
 					return false;
 				}
