@@ -91,8 +91,7 @@ public class VM_Level : ViewModel
 
     public LevelStats_SaveData Serialize()
     {
-        LevelStats_SaveData result = new LevelStats_SaveData(rating.Value, highscore.Value);
-        return result;
+        return new LevelStats_SaveData(rating.Value, highscore.Value);
     }
 
     public void Deserialize(LevelStats_SaveData saveData)

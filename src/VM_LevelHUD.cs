@@ -152,8 +152,7 @@ public class VM_LevelHUD : ViewModel
 
 	private float GetFullNormalizedValueUntil (int star)
 	{
-		float res = 0;
-		return res;
+		return 0;
 	}
 
 	public override void OnPresent ()
