@@ -535,7 +535,7 @@ public class VM_CharacterSelection : ViewModel
 		// curLevelNum counts upgrades in blocks of ten per displayed level: 23 gives level 3
 		// (floor(23/10)+1), percentage 30 and normalizedPercentage 0.3.
 		level.Value = (int)(Mathf.Floor(displayedCharacter.curLevelNum/10f) + 1);
-		percentage.Value = ((int)displayedCharacter.curLevelNum - (int)(Mathf.Floor(displayedCharacter.curLevelNum/10f) *10)) * 10;
+		percentage.Value = (displayedCharacter.curLevelNum - (int)(Mathf.Floor(displayedCharacter.curLevelNum/10f) *10)) * 10;
 		normalizedPercentage.Value = (displayedCharacter.curLevelNum - (int)(Mathf.Floor(displayedCharacter.curLevelNum/10f)*10))/10f;
 
 		// Thirty upgrades is the ceiling; at 30 the level reads 4 with 0% progress, so this flag
