@@ -28,11 +28,11 @@ public class VM_Episode : ViewModel
                 {
                     // Asset names must be "VM_Episode" followed by an integer, e.g. "VM_Episode12"
                     // sorts as 12; any other suffix makes int.Parse throw.
-                    int x2 = int.Parse(x.name.Substring("VM_Episode".Length));
-                    int y2 = int.Parse(y.name.Substring("VM_Episode".Length));
-                    if (x2 < y2)
+                    int xNum = int.Parse(x.name.Substring("VM_Episode".Length));
+                    int yNum = int.Parse(y.name.Substring("VM_Episode".Length));
+                    if (xNum < yNum)
                         return -1;
-                    else if (x2 > y2)
+                    else if (xNum > yNum)
                         return 1;
                     else
                         return 0;
@@ -44,11 +44,11 @@ public class VM_Episode : ViewModel
                 _list = Resources.LoadAll<VM_Episode>("Data/ViewModel/Episodes/").ToList();
                 _list.Sort((x, y) =>
                 {
-                    int x2 = int.Parse(x.name.Substring("VM_Episode".Length));
-                    int y2 = int.Parse(y.name.Substring("VM_Episode".Length));
-                    if (x2 < y2)
+                    int xNum = int.Parse(x.name.Substring("VM_Episode".Length));
+                    int yNum = int.Parse(y.name.Substring("VM_Episode".Length));
+                    if (xNum < yNum)
                         return -1;
-                    else if (x2 > y2)
+                    else if (xNum > yNum)
                         return 1;
                     else
                         return 0;
@@ -85,15 +85,15 @@ public class VM_Episode : ViewModel
     /// Maps a 1-based global level number to its chapter. A number past the last level falls back
     /// to the last chapter; with an empty list this indexes -1 and throws.
     /// </summary>
-    public static VM_Episode GetEpisodeFromLevel(int num)
+    public static VM_Episode GetEpisodeFromLevel(int levelNum)
     {
         int i = 0;
         for (; i < List.Count; i++)
         {
             for (int j = 0; j < List[i].numLevels; j++)
             {
-                // GetActualLevelNum is 0-based, so adding 1 compares against the 1-based num.
-                if ((List[i].GetActualLevelNum(j) + 1) == num)
+                // GetActualLevelNum is 0-based, so adding 1 compares against the 1-based levelNum.
+                if ((List[i].GetActualLevelNum(j) + 1) == levelNum)
                 {
                     return List[i];
                 }
@@ -240,7 +240,7 @@ public class VM_Episode : ViewModel
     /// </summary>
     public VM_Level GetLevel(int localNum)
     {
-        if (localNum < this.levelVMs.Count && localNum < this.levelVMs.Count)
+        if (localNum < this.levelVMs.Count)
         {
             return levelVMs[localNum];
         }
