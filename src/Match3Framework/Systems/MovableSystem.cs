@@ -188,9 +188,9 @@ namespace Match3Framework.Systems
 
     /// <summary>
     /// A straight fall needs only a free cell below. A diagonal slide needs a free, reachable
-    /// target with something to rest on under it: a blocked cell, an occupied border or an
-    /// immovable token. If nothing rests under the start cell, an idle empty cell under the target
-    /// also qualifies.
+    /// target that cannot be fed from straight above: the cell above it is blocked, walled off or
+    /// holds an immovable token. If the start cell is not fed from above, an idle empty cell above
+    /// the target also qualifies.
     /// </summary>
     bool AllowedToMoveInDirection( ActiveCell startCell, CellDirection direction )
     {
@@ -209,41 +209,40 @@ namespace Match3Framework.Systems
 
         if ( !field.IsMovementBlocked( startCell, destinationCell ) )
         {
-          // Row + 1 is the row below, so rows grow downward.
-          ActiveCell belowStartCell =  field.GetActiveCell( startCell.Row + 1, startCell.Column );
-          BorderCell borderCellStart = field.GetBorderCellBetween( startCell, belowStartCell );
-          bool bDestCellBlocked = belowStartCell.IsBlocked || borderCellStart.IsOccupied;
+          // Row + 1 is the row above (Top), the side tokens fall from.
+          ActiveCell aboveStartCell =  field.GetActiveCell( startCell.Row + 1, startCell.Column );
+          BorderCell borderCellStart = field.GetBorderCellBetween( startCell, aboveStartCell );
 
-          bool bCandidateForLanding = !borderCellStart.IsOccupied && !belowStartCell.IsBlocked && ( belowStartCell.pToken != null && !belowStartCell.IsBusy );
+          bool bCandidateForLanding = !borderCellStart.IsOccupied && !aboveStartCell.IsBlocked && ( aboveStartCell.pToken != null && !aboveStartCell.IsBusy );
       
-          ActiveCell belowDestinationCell = field.GetActiveCell( destinationCell.Row + 1, destinationCell.Column );
-          BorderCell borderCellDest = field.GetBorderCellBetween( destinationCell, belowDestinationCell );
+          ActiveCell aboveDestinationCell = field.GetActiveCell( destinationCell.Row + 1, destinationCell.Column );
+          BorderCell borderCellDest = field.GetBorderCellBetween( destinationCell, aboveDestinationCell );
 
           if ( bCandidateForLanding )
           {
-            if ( !belowStartCell.pTopElement.IsMovable )
+            if ( !aboveStartCell.pTopElement.IsMovable )
             {
-              if ( belowDestinationCell.IsBlocked || borderCellDest.IsOccupied || belowDestinationCell.pToken == null )
+              if ( aboveDestinationCell.IsBlocked || borderCellDest.IsOccupied || aboveDestinationCell.pToken == null )
               {
                 return true;
               }
             }
 
-            if ( belowDestinationCell.pToken != null && belowDestinationCell.pTopElement != null && !belowDestinationCell.pTopElement.IsMovable )
+            if ( aboveDestinationCell.pToken != null && aboveDestinationCell.pTopElement != null && !aboveDestinationCell.pTopElement.IsMovable )
             {
               return true;
             }
 
-            return belowDestinationCell.IsBlocked || borderCellDest.IsOccupied;
+            return aboveDestinationCell.IsBlocked || borderCellDest.IsOccupied;
           }
           else
           {
-            if ( belowDestinationCell.pToken != null && belowDestinationCell.pTopElement != null && !belowDestinationCell.pTopElement.IsMovable )
+            if ( aboveDestinationCell.pToken != null && aboveDestinationCell.pTopElement != null && !aboveDestinationCell.pTopElement.IsMovable )
             {
               return true;
             }                
 
-            return belowDestinationCell.IsBlocked || borderCellDest.IsOccupied || ( !belowDestinationCell.IsBusy && belowDestinationCell.pToken == null );            
+            return aboveDestinationCell.IsBlocked || borderCellDest.IsOccupied || ( !aboveDestinationCell.IsBusy && aboveDestinationCell.pToken == null );            
           }
         }
       }
