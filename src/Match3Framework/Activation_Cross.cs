@@ -45,10 +45,10 @@ namespace Match3Framework
             {
                 for (int l = start; l <= end; l++)
                 {
-                    ActiveCell activeCell2 = pField.GetActiveCell(k, l);
-                    if (activeCell2 != cell && !list.Contains(activeCell2))
+                    ActiveCell activeCell = pField.GetActiveCell(k, l);
+                    if (activeCell != cell && !list.Contains(activeCell))
                     {
-                        list.Add(activeCell2);
+                        list.Add(activeCell);
                     }
                 }
             }

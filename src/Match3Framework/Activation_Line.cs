@@ -39,10 +39,10 @@ namespace Match3Framework
             
             for (int j = 0; j < pField.ActiveRows; j++)
             {
-                ActiveCell activeCell2 = pField.GetActiveCell(j, cell.Column);
-                if (activeCell2 != cell)
+                ActiveCell activeCell = pField.GetActiveCell(j, cell.Column);
+                if (activeCell != cell)
                 {
-                    list.Add(activeCell2);
+                    list.Add(activeCell);
                 }
             }
             return list;

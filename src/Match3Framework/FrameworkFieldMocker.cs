@@ -51,18 +51,18 @@ namespace Match3Framework
             field.GetBorderCellInDirection(field.GetActiveCell(3, 3), CellDirection.Bottom).InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[0]));
             field.GetBorderCellInDirection(field.GetActiveCell(3, 3), CellDirection.Left).InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[0]));
             // The two border elements are paired both ways, so each refers to the other.
-            BorderCell borderCellInDirection = field.GetBorderCellInDirection(field.GetActiveCell(1, 1), CellDirection.Bottom);
-            borderCellInDirection.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[1]));
-            BorderCell cell2 = field.GetBorderCellInDirection(field.GetActiveCell(5, 9), CellDirection.Top);
-            cell2.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[2]));
-            borderCellInDirection.pConnectedBorderCell = cell2;
-            cell2.pConnectedBorderCell = borderCellInDirection;
-            BorderCell cell3 = field.GetBorderCellInDirection(field.GetActiveCell(1, 1), CellDirection.Left);
-            cell3.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[1]));
-            BorderCell cell4 = field.GetBorderCellInDirection(field.GetActiveCell(9, 9), CellDirection.Right);
-            cell4.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[2]));
-            cell3.pConnectedBorderCell = cell4;
-            cell4.pConnectedBorderCell = cell3;
+            BorderCell firstLinkStart = field.GetBorderCellInDirection(field.GetActiveCell(1, 1), CellDirection.Bottom);
+            firstLinkStart.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[1]));
+            BorderCell firstLinkEnd = field.GetBorderCellInDirection(field.GetActiveCell(5, 9), CellDirection.Top);
+            firstLinkEnd.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[2]));
+            firstLinkStart.pConnectedBorderCell = firstLinkEnd;
+            firstLinkEnd.pConnectedBorderCell = firstLinkStart;
+            BorderCell secondLinkStart = field.GetBorderCellInDirection(field.GetActiveCell(1, 1), CellDirection.Left);
+            secondLinkStart.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[1]));
+            BorderCell secondLinkEnd = field.GetBorderCellInDirection(field.GetActiveCell(9, 9), CellDirection.Right);
+            secondLinkEnd.InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[2]));
+            secondLinkStart.pConnectedBorderCell = secondLinkEnd;
+            secondLinkEnd.pConnectedBorderCell = secondLinkStart;
             field.GetBorderCellInDirection(field.GetActiveCell(1, 4), CellDirection.Bottom).InsertElementFromGameObject(UnityEngine.Object.Instantiate<GameObject>(Config.Instance.match3Data.borderPrefabs[4]));
         }
 

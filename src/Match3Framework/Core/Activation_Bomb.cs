@@ -64,13 +64,13 @@ namespace Match3Framework.Core
                         continue;
                     }
                     
-                    ActiveCell nap = field.GetActiveCell(i, j);
+                    ActiveCell activeCell = field.GetActiveCell(i, j);
 
                     // The origin is left out here; its own token is removed separately in
                     // StartWithProcess.
-                    if (nap != cell)
+                    if (activeCell != cell)
                     {
-                        affectedCells.Add(nap);
+                        affectedCells.Add(activeCell);
                     }
                 }
             }

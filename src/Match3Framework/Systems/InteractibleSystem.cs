@@ -149,7 +149,7 @@ namespace Match3Framework.Systems
             // The hit cell is taken from the current mouse position, not from screenPos; screenPos
             // is only used for the UI blocking check.
             Vector3 worldPoint = field.ParentTransform.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
-            var photocell = field.GetActiveCell(worldPoint);
+            var hitCell = field.GetActiveCell(worldPoint);
 
             // When UI on a blocking sorting layer covers the point, the hit is dropped unless the
             // cell is listed in cellsToIgnoreRaycast.
@@ -157,15 +157,15 @@ namespace Match3Framework.Systems
             {
                 for (int i = 0; i < cellsToIgnoreRaycast.Count; i++)
                 {
-                    if(photocell == cellsToIgnoreRaycast[i])
+                    if(hitCell == cellsToIgnoreRaycast[i])
                     {
-                        return photocell;
+                        return hitCell;
                     }
                 }
                 return null;
             }
 
-            return photocell;
+            return hitCell;
 
         }
         #endregion LOGIC
