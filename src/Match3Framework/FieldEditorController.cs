@@ -258,8 +258,8 @@ namespace Match3Framework {
 						if (cell.pConnectedBorderCell == null)
 						{
 
-							Connectable connectable = (c1.pBorderElement.Transform.GetComponentInChildren<Connectable>() as Connectable);
-							Connectable other = (cell.pBorderElement.Transform.GetComponentInChildren<Connectable>() as Connectable);
+							Connectable connectable = c1.pBorderElement.Transform.GetComponentInChildren<Connectable>();
+							Connectable other = cell.pBorderElement.Transform.GetComponentInChildren<Connectable>();
 
 							if (connectable.bConnectAbove != other.bConnectAbove)
 							{

@@ -19,7 +19,7 @@ namespace Match3Framework
             {
                 // Rows 6 and 7 are blocked at even columns and at columns above 4. The float floor
                 // test is only an evenness check, so column 3 stays open and 4 is blocked.
-                if (((cell.Row == 6) || (cell.Row == 7)) && (((((float) cell.Column) / 2f) == ((float) Mathf.FloorToInt(((float) cell.Column) / 2f))) || (cell.Column > 4)))
+                if (((cell.Row == 6) || (cell.Row == 7)) && (((cell.Column / 2f) == Mathf.FloorToInt(cell.Column / 2f)) || (cell.Column > 4)))
                 {
                     cell.IsBlocked = true;
                 }

@@ -121,7 +121,7 @@ namespace Match3Framework
         
         private bool IsCellValidForABonusInsertion(ActiveCell cell)
         {
-            return (cell.pToken == null || ((object)cell.pTopElement == (object)cell.pToken && cell.pToken.IsInteractible));
+            return (cell.pToken == null || (cell.pTopElement == cell.pToken && cell.pToken.IsInteractible));
         }
 
         /// <summary>

@@ -160,7 +160,7 @@ namespace Match3Framework.Core
                 if (targetCell.pToken.ElementType == Config.Instance.match3Data.tokenElementType) {
                     // A token covered by another element is only upscaled. A token on top is
                     // replaced by a bonus.
-                    if (targetCell.pTopElement != null && targetCell.pTopElement != (Element)targetCell.pToken)
+                    if (targetCell.pTopElement != null && targetCell.pTopElement != targetCell.pToken)
                     {
                         targetCell.pToken.Transform.DOScale(new Vector3(tokenUpscale, tokenUpscale), tokenActivationTime).SetDelay(delay + lineConnectionTime * activateTokenAt).SetEase(tokenUpscaleEase);
                     }

@@ -256,11 +256,11 @@ namespace Match3Framework.Systems
                                     {
                                         if(direction.x!=0)
                                         {
-                                            currentCell = (ActiveCell)field.GetActiveCellInDirection(currentCell, direction.x >0 ? CellDirection.Left : CellDirection.Right);
+                                            currentCell = field.GetActiveCellInDirection(currentCell, direction.x >0 ? CellDirection.Left : CellDirection.Right);
                                         }
                                         else
                                         {
-                                            currentCell = (ActiveCell)field.GetActiveCellInDirection(currentCell, direction.y > 0 ? CellDirection.Bottom : CellDirection.Top);
+                                            currentCell = field.GetActiveCellInDirection(currentCell, direction.y > 0 ? CellDirection.Bottom : CellDirection.Top);
                                         }
                                     }
                                 }
