@@ -89,8 +89,7 @@ namespace Match3Framework
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     if (!System.IO.File.Exists(path))
                     {
-                        var file = File.Create(path);
-                        file.Close();
+                        File.Create(path).Close();
                     }
 
                     File.WriteAllText(path, jsonData);

@@ -97,8 +97,7 @@ namespace Match3Framework
                 // process releases its cells.
                 process.Finish();
                 
-                var bonusPrefab = this.immediateBonusPrefab.Instantiate(false);
-                var bonusToken = process.startCell.InsertElementFromGameObject(bonusPrefab);
+                var bonusToken = process.startCell.InsertElementFromGameObject(this.immediateBonusPrefab.Instantiate(false));
                 bonusToken.ColorType = colorKind;
             }
         }
@@ -172,8 +171,7 @@ namespace Match3Framework
             targetCell.RemoveElement(token);
             token.Kill();
 
-            var bonusPrefab = this.immediateBonusPrefab.Instantiate(false);
-            targetCell.InsertElementFromGameObject(bonusPrefab);
+            targetCell.InsertElementFromGameObject(this.immediateBonusPrefab.Instantiate(false));
             targetCell.pToken.ColorType = color;
         }
     }

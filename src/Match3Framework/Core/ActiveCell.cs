@@ -233,7 +233,6 @@ namespace Match3Framework.Core
                 }
                 // Top element and count are updated before the callback, so a replacement inserted
                 // there sees the current state.
-                IElement oldTopElement = pTopElement;
                 UpdateTopElement();
 
                 UpdateElementCount();

@@ -288,8 +288,7 @@ namespace Match3Framework.Core {
 				}
 			}
 
-			BorderCell bc = GetBorderCellBetween(ac, nac);
-			return bc;
+			return GetBorderCellBetween(ac, nac);
 		}
 		public Cell GetAppropriateCell(Vector2 localPosition) {
 			ActiveCell ac = GetActiveCell(localPosition, false);

@@ -101,8 +101,7 @@ namespace Match3Framework.Systems
                 }
                 if (doHighlight)
                 {
-                    var gameObj = GameObjectFactory.Instantiate(highlightElementPrefab, false);
-                    cell.InsertElementFromGameObject(gameObj);
+                    cell.InsertElementFromGameObject(GameObjectFactory.Instantiate(highlightElementPrefab, false));
                 }
             }
         }

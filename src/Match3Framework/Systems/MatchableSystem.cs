@@ -858,15 +858,12 @@ namespace Match3Framework.Systems
             randomSwap.swapCell.pToken = temp2;
 
 
-            PotentialMatchShape potentialMatchShape = 
-				new PotentialMatchShape
+            return new PotentialMatchShape
 				{
 					realMatchShape = matchShape,
 					originCell = randomSwap.originCell,
 					swapCell = randomSwap.swapCell
 				};
-
-			return potentialMatchShape;
 		}
 
 
