@@ -9,7 +9,7 @@ namespace Match3Framework.Components
         {
             base.Awake();
 
-            // Marks the element shuffelable; base.Awake resets the flag, so it has to run first.
+            // Marks the element shuffelable; Element.Awake resets the flag, so it has to run first.
             pElement.IsShuffelable = true;
         }
     }

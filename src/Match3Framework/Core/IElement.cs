@@ -48,7 +48,7 @@ namespace Match3Framework.Core
         bool IsLastMovementVertical { get; set; }
 
         /// <summary>
-        /// Removes the element for good; OnRemoval reports it to listeners.
+        /// Removes the element for good.
         /// </summary>
         void Kill();
 

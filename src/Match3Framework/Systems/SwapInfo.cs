@@ -11,14 +11,14 @@ namespace Match3Framework.Systems
     public Vector3 endPos;
     public float relativeMagnitude;
 
-    public SwapInfo(ActiveElement element, Vector3 startPos, Vector3 endPos, float maxSqrtMagnitude)
+    public SwapInfo(ActiveElement element, Vector3 startPos, Vector3 endPos, float maxSqrMagnitude)
     {
       this.element = element;
       this.startPos = startPos;
       this.endPos = endPos;
       // Both points go to world space through the field's parent transform before squaring, then
-      // divide by maxSqrtMagnitude; e.g. a 2-unit move with 16 gives 4 / 16 = 0.25.
-      relativeMagnitude = ( element.pCell.pField.ParentTransform.TransformPoint(startPos) - element.pCell.pField.ParentTransform.TransformPoint(endPos) ).sqrMagnitude / maxSqrtMagnitude;
+      // divide by maxSqrMagnitude; e.g. a 2-unit move with 16 gives 4 / 16 = 0.25.
+      relativeMagnitude = ( element.pCell.pField.ParentTransform.TransformPoint(startPos) - element.pCell.pField.ParentTransform.TransformPoint(endPos) ).sqrMagnitude / maxSqrMagnitude;
     }
   }
 }
