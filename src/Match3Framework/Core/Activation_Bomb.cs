@@ -88,7 +88,7 @@ namespace Match3Framework.Core
             process.originCell.pToken.Transform.DOLocalMove(process.originCell.LocalWorldPosition, time * 0.25f).OnComplete(() => {
                 process.RemoveOriginToken(true);
                 process.originCell.IsBusy = false;
-            }); ;
+            });
             for (int i = 0; i < process.affectedCells.Count; i++)
             {
                 TweenToken(process.originCell, process.affectedCells[i]);

@@ -4,7 +4,6 @@ using Match3Framework;
 using Match3Framework.Processess;
 using LandeLor;
 using UnityEngine;
-using rnd = UnityEngine.Random;
 
 namespace Match3Framework.Core
 {
@@ -176,7 +175,7 @@ namespace Match3Framework.Core
                                 tok.Kill();
                                 targetCell.InsertElementFromGameObject(
                                     GameObjectFactory.Instantiate(
-                                        immediateBonusPrefabs[rnd.Range(0,immediateBonusPrefabs.Length)]));
+                                        immediateBonusPrefabs[Random.Range(0,immediateBonusPrefabs.Length)]));
                                 // The new bonus takes the origin's colour.
                                 targetCell.pToken.ColorType = colorType;
                             });

@@ -7,8 +7,6 @@ using UnityEngine.Events;
 
 namespace Match3Framework.Core {
 	public class M3Field {
-		private static System.Action<ActiveCell> cachedCellAction;
-
 		private ActiveCell[,] cells;
 		private BorderCell[,] borders;
 

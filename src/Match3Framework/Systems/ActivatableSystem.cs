@@ -11,7 +11,7 @@ namespace Match3Framework.Systems
     {
         public static ActivatableSystem Instance { get; private set; }
 
-        public override void Init(M3Field @field)
+        public override void Init(M3Field field)
         {
             base.Init(field);
 

@@ -14,7 +14,7 @@ namespace Match3Framework.Systems
 
         protected float timer;
         
-        public override void Init(M3Field @field)
+        public override void Init(M3Field field)
         {
             base.Init(field);
 
