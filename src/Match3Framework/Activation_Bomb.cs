@@ -21,13 +21,13 @@ namespace Match3Framework
         protected override List<ActiveCell> GetAffectedCells(ICell cell)
         {
             List<ActiveCell> list = new List<ActiveCell>();
-            M3Field pField = cell.pField;
+            M3Field field = cell.pField;
             // The lower bounds are inclusive and the upper bounds exclusive, so radius 1 at row 0
             // gives rows 0 and 1 only.
             int minRow = Mathf.Max(cell.Row - this.radius, 0);
             int minColumn = Mathf.Max(cell.Column - this.radius, 0);
-            int maxRow = Mathf.Min(cell.Row + this.radius + 1, pField.ActiveRows);
-            int maxColumn = Mathf.Min(cell.Column + this.radius + 1, pField.ActiveColumns);
+            int maxRow = Mathf.Min(cell.Row + this.radius + 1, field.ActiveRows);
+            int maxColumn = Mathf.Min(cell.Column + this.radius + 1, field.ActiveColumns);
             for (int i = minRow; i < maxRow; i++)
             {
                 for (int j = minColumn; j < maxColumn; j++)
@@ -52,7 +52,7 @@ namespace Match3Framework
                     {
                         continue;
                     }
-                    ActiveCell activeCell = pField.GetActiveCell(i, j);
+                    ActiveCell activeCell = field.GetActiveCell(i, j);
                     if (activeCell != cell)
                     {
                         list.Add(activeCell);

@@ -26,8 +26,8 @@ namespace Match3Framework
             {
                 cell.pTopElement.ColorType = Config.Instance.match3Data.GetRandomValidColorType();
             }
-            M3Field pField = cell.pField;
-            pField.ForEveryActiveInnerCell(delegate (ActiveCell x) {
+            M3Field field = cell.pField;
+            field.ForEveryActiveInnerCell(delegate (ActiveCell x) {
                 // Busy and blocked cells are skipped, so tokens already taken by another effect
                 // are left alone.
                 if (((x != cell) && !x.IsBusy) && ((x.pToken != null) && (x.pToken.ColorType == cell.pToken.ColorType)) && !x.IsBlocked)

@@ -21,17 +21,17 @@ namespace Match3Framework
         protected override List<ActiveCell> GetAffectedCells(ICell cell)
         {
             List<ActiveCell> list = new List<ActiveCell>();
-            M3Field pField = cell.pField;
+            M3Field field = cell.pField;
             // Here the bounds are inclusive on both ends, unlike in the bomb.
             int start = Mathf.Max(0, cell.Row - this.radius);
-            int end = Mathf.Min(cell.Row + this.radius, pField.ActiveRows - 1);
+            int end = Mathf.Min(cell.Row + this.radius, field.ActiveRows - 1);
             // The band of rows spans every column. GetActiveCell takes the row first, so (j, i)
             // means (row, column).
-            for (int i = 0; i < pField.ActiveColumns; i++)
+            for (int i = 0; i < field.ActiveColumns; i++)
             {
                 for (int j = start; j <= end; j++)
                 {
-                    ActiveCell activeCell = pField.GetActiveCell(j, i);
+                    ActiveCell activeCell = field.GetActiveCell(j, i);
                     if (activeCell != cell)
                     {
                         list.Add(activeCell);
@@ -40,12 +40,12 @@ namespace Match3Framework
             }
             // Cells where the two bands cross are already listed, so they are taken once.
             start = Mathf.Max(0, cell.Column - this.radius);
-            end = Mathf.Min(cell.Column + this.radius, pField.ActiveColumns - 1);
-            for (int k = 0; k < pField.ActiveRows; k++)
+            end = Mathf.Min(cell.Column + this.radius, field.ActiveColumns - 1);
+            for (int k = 0; k < field.ActiveRows; k++)
             {
                 for (int l = start; l <= end; l++)
                 {
-                    ActiveCell activeCell = pField.GetActiveCell(k, l);
+                    ActiveCell activeCell = field.GetActiveCell(k, l);
                     if (activeCell != cell && !list.Contains(activeCell))
                     {
                         list.Add(activeCell);

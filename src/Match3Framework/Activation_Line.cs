@@ -21,14 +21,14 @@ namespace Match3Framework
         protected override List<ActiveCell> GetAffectedCells(ICell cell)
         {
             List<ActiveCell> list = new List<ActiveCell>();
-            M3Field pField = cell.pField;
+            M3Field field = cell.pField;
             if (this.bHorizontal)
             {
                 // Every active column is taken, including boundary cells, with no check for busy
                 // or blocked cells.
-                for (int i = 0; i < pField.ActiveColumns; i++)
+                for (int i = 0; i < field.ActiveColumns; i++)
                 {
-                    ActiveCell activeCell = pField.GetActiveCell(cell.Row, i);
+                    ActiveCell activeCell = field.GetActiveCell(cell.Row, i);
                     if (activeCell != cell)
                     {
                         list.Add(activeCell);
@@ -37,9 +37,9 @@ namespace Match3Framework
                 return list;
             }
             
-            for (int j = 0; j < pField.ActiveRows; j++)
+            for (int j = 0; j < field.ActiveRows; j++)
             {
-                ActiveCell activeCell = pField.GetActiveCell(j, cell.Column);
+                ActiveCell activeCell = field.GetActiveCell(j, cell.Column);
                 if (activeCell != cell)
                 {
                     list.Add(activeCell);

@@ -99,9 +99,9 @@ namespace Match3Framework
         /// </summary>
         private void KillToken(M3Field field, int row, int column)
         {
-            Match3Framework.Core.IElement pToken = field.GetActiveCell(row, column).pToken;
-            field.GetActiveCell(row, column).RemoveElement(pToken, false, null);
-            pToken.Kill();
+            IElement token = field.GetActiveCell(row, column).pToken;
+            field.GetActiveCell(row, column).RemoveElement(token, false, null);
+            token.Kill();
         }
     }
 }
