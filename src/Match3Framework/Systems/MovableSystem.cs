@@ -31,8 +31,8 @@ namespace Match3Framework.Systems
       base.Init(field);
       Instance = this;
 
-      field.onActiveCellCleared.AddListener(new UnityAction<IActiveCell>(OnActiveCellClearedListener));
-      field.onElementMovementOver.AddListener(new UnityAction<IElement>(OnElementMovementOverListener));
+      field.onActiveCellCleared.AddListener(OnActiveCellClearedListener);
+      field.onElementMovementOver.AddListener(OnElementMovementOverListener);
       bAnyClearCells = false;
     }
 

@@ -47,8 +47,8 @@ namespace Match3Framework.Systems
     {
       base.Init(field);
       
-      EventManager.StartListening("OnRotateFieldLeft", new UnityEngine.Events.UnityAction(RotateLeft), LandeLor.EventType.SceneEvent, false);
-      EventManager.StartListening("OnRotateFieldRight", new UnityEngine.Events.UnityAction(RotateRight), LandeLor.EventType.SceneEvent, false);
+      EventManager.StartListening("OnRotateFieldLeft", RotateLeft, LandeLor.EventType.SceneEvent, false);
+      EventManager.StartListening("OnRotateFieldRight", RotateRight, LandeLor.EventType.SceneEvent, false);
     }
 
     void RotateLeft()

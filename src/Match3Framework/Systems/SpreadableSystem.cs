@@ -19,8 +19,8 @@ namespace Match3Framework.Systems
       base.Init(field);
       Instance = this;
 
-      field.onTurnStarted.AddListener(new UnityEngine.Events.UnityAction(OnTurnStartedListener));
-      field.onTurnFinished.AddListener(new UnityEngine.Events.UnityAction(OnTurnFinishedListener));
+      field.onTurnStarted.AddListener(OnTurnStartedListener);
+      field.onTurnFinished.AddListener(OnTurnFinishedListener);
       
       spreadableElementsAnyDestroyed = new Dictionary<ElementType, bool>();
       // Also registers Spreadables already in the scene at init.
