@@ -176,7 +176,7 @@ namespace Match3Framework
         }
     }
     
-    [CreateAssetMenuAttribute(menuName = "Match3Framework/Data/MatchPairs/MatchPair_ColorAndDestroy")]
+    [CreateAssetMenu(menuName = "Match3Framework/Data/MatchPairs/MatchPair_ColorAndDestroy")]
     public class MatchPair_ColorAndDestroy : MatchPair
     {
 
@@ -225,7 +225,7 @@ namespace Match3Framework
     }
 
     
-    [CreateAssetMenuAttribute(menuName = "Match3Framework/Data/MatchPairs/MatchPair_Destroy")]
+    [CreateAssetMenu(menuName = "Match3Framework/Data/MatchPairs/MatchPair_Destroy")]
     public class MatchPair_Destroy : MatchPair
     {
 
