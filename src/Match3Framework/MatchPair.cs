@@ -97,8 +97,7 @@ namespace Match3Framework
                 // process releases its cells.
                 process.Finish();
                 
-                var bonusPrefab = this.immediateBonusPrefab.Instantiate(false);
-                var bonusToken = process.startCell.InsertElementFromGameObject(bonusPrefab);
+                var bonusToken = process.startCell.InsertElementFromGameObject(this.immediateBonusPrefab.Instantiate(false));
                 bonusToken.ColorType = colorKind;
             }
         }
@@ -172,13 +171,12 @@ namespace Match3Framework
             targetCell.RemoveElement(token);
             token.Kill();
 
-            var bonusPrefab = this.immediateBonusPrefab.Instantiate(false);
-            targetCell.InsertElementFromGameObject(bonusPrefab);
+            targetCell.InsertElementFromGameObject(this.immediateBonusPrefab.Instantiate(false));
             targetCell.pToken.ColorType = color;
         }
     }
     
-    [CreateAssetMenuAttribute(menuName = "Match3Framework/Data/MatchPairs/MatchPair_ColorAndDestroy")]
+    [CreateAssetMenu(menuName = "Match3Framework/Data/MatchPairs/MatchPair_ColorAndDestroy")]
     public class MatchPair_ColorAndDestroy : MatchPair
     {
 
@@ -227,7 +225,7 @@ namespace Match3Framework
     }
 
     
-    [CreateAssetMenuAttribute(menuName = "Match3Framework/Data/MatchPairs/MatchPair_Destroy")]
+    [CreateAssetMenu(menuName = "Match3Framework/Data/MatchPairs/MatchPair_Destroy")]
     public class MatchPair_Destroy : MatchPair
     {
 

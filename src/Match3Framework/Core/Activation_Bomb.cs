@@ -64,13 +64,13 @@ namespace Match3Framework.Core
                         continue;
                     }
                     
-                    ActiveCell nap = field.GetActiveCell(i, j);
+                    ActiveCell activeCell = field.GetActiveCell(i, j);
 
                     // The origin is left out here; its own token is removed separately in
                     // StartWithProcess.
-                    if (nap != cell)
+                    if (activeCell != cell)
                     {
-                        affectedCells.Add(nap);
+                        affectedCells.Add(activeCell);
                     }
                 }
             }
@@ -88,7 +88,7 @@ namespace Match3Framework.Core
             process.originCell.pToken.Transform.DOLocalMove(process.originCell.LocalWorldPosition, time * 0.25f).OnComplete(() => {
                 process.RemoveOriginToken(true);
                 process.originCell.IsBusy = false;
-            }); ;
+            });
             for (int i = 0; i < process.affectedCells.Count; i++)
             {
                 TweenToken(process.originCell, process.affectedCells[i]);

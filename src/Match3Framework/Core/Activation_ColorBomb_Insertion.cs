@@ -4,7 +4,6 @@ using Match3Framework;
 using Match3Framework.Processess;
 using LandeLor;
 using UnityEngine;
-using rnd = UnityEngine.Random;
 
 namespace Match3Framework.Core
 {
@@ -160,7 +159,7 @@ namespace Match3Framework.Core
                 if (targetCell.pToken.ElementType == Config.Instance.match3Data.tokenElementType) {
                     // A token covered by another element is only upscaled. A token on top is
                     // replaced by a bonus.
-                    if (targetCell.pTopElement != null && targetCell.pTopElement != (Element)targetCell.pToken)
+                    if (targetCell.pTopElement != null && targetCell.pTopElement != targetCell.pToken)
                     {
                         targetCell.pToken.Transform.DOScale(new Vector3(tokenUpscale, tokenUpscale), tokenActivationTime).SetDelay(delay + lineConnectionTime * activateTokenAt).SetEase(tokenUpscaleEase);
                     }
@@ -176,7 +175,7 @@ namespace Match3Framework.Core
                                 tok.Kill();
                                 targetCell.InsertElementFromGameObject(
                                     GameObjectFactory.Instantiate(
-                                        immediateBonusPrefabs[rnd.Range(0,immediateBonusPrefabs.Length)]));
+                                        immediateBonusPrefabs[Random.Range(0,immediateBonusPrefabs.Length)]));
                                 // The new bonus takes the origin's colour.
                                 targetCell.pToken.ColorType = colorType;
                             });

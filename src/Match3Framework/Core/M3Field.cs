@@ -7,8 +7,6 @@ using UnityEngine.Events;
 
 namespace Match3Framework.Core {
 	public class M3Field {
-		private static System.Action<ActiveCell> cachedCellAction;
-
 		private ActiveCell[,] cells;
 		private BorderCell[,] borders;
 
@@ -288,8 +286,7 @@ namespace Match3Framework.Core {
 				}
 			}
 
-			BorderCell bc = GetBorderCellBetween(ac, nac);
-			return bc;
+			return GetBorderCellBetween(ac, nac);
 		}
 		public Cell GetAppropriateCell(Vector2 localPosition) {
 			ActiveCell ac = GetActiveCell(localPosition, false);
