@@ -13,40 +13,40 @@ public class ActionsCache
     private System.Type sourceClass;
     private System.Reflection.MethodInfo method;
 
-    Dictionary<string, System.Action> parentMethodInfos;
-    List<string> emptyMethodInfos;
+    Dictionary<string, System.Action> cachedActions;
+    List<string> missingMethodNames;
 
     public ActionsCache(Object source)
     {
         this.source = source;
         this.sourceClass = source.GetType();
-        parentMethodInfos = new Dictionary<string, System.Action>();
-        emptyMethodInfos = new List<string>();
+        cachedActions = new Dictionary<string, System.Action>();
+        missingMethodNames = new List<string>();
     }
 
     public void Invoke(string methodName)
     {
-        if (parentMethodInfos.ContainsKey(methodName))
+        if (cachedActions.ContainsKey(methodName))
         {
-            parentMethodInfos[methodName]();
+            cachedActions[methodName]();
         }
         else
         {
             // A name recorded as missing is skipped silently on every later call, with no error.
-            if(!emptyMethodInfos.Contains(methodName))
+            if(!missingMethodNames.Contains(methodName))
             {
                 method = sourceClass.GetMethod(methodName);
                 if (method != null)
                 {
                     // Binding to the instance fails if the method has parameters or a non-void
                     // return, because the delegate type is a parameterless Action.
-                    System.Action methodInfo = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), source, methodName);
-                    parentMethodInfos.Add(methodName, methodInfo);
-                    parentMethodInfos[methodName]();
+                    System.Action action = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), source, methodName);
+                    cachedActions.Add(methodName, action);
+                    cachedActions[methodName]();
                 }
                 else
                 {
-                    emptyMethodInfos.Add(methodName);
+                    missingMethodNames.Add(methodName);
                 }
             }
         }
