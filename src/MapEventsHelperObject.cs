@@ -362,10 +362,10 @@ public class MapEventsHelperObject : MonoBehaviour
         // The object must not already have a Canvas. The nested canvas overrides sorting at order
         // 99 on defaultGUISortingLayer. The GraphicRaycaster lets that separate canvas keep
         // receiving clicks.
-        Canvas tmp = (gameObject as GameObject).AddComponent<Canvas>();
-        tmp.overrideSorting = true;
-        tmp.sortingLayerID = defaultGUISortingLayer;
-        tmp.sortingOrder = 99;
+        Canvas canvas = (gameObject as GameObject).AddComponent<Canvas>();
+        canvas.overrideSorting = true;
+        canvas.sortingLayerID = defaultGUISortingLayer;
+        canvas.sortingOrder = 99;
         (gameObject as GameObject).AddComponent<GraphicRaycaster>();
     }
 
@@ -373,16 +373,16 @@ public class MapEventsHelperObject : MonoBehaviour
     {
         // The raycaster is removed before the Canvas, because GraphicRaycaster depends on a
         // Canvas.
-        GraphicRaycaster tmp1 = (gameObject as GameObject).GetComponent<GraphicRaycaster>();
-        if (tmp1 != null)
+        GraphicRaycaster graphicRaycaster = (gameObject as GameObject).GetComponent<GraphicRaycaster>();
+        if (graphicRaycaster != null)
         {
-            Destroy(tmp1);
+            Destroy(graphicRaycaster);
         }
 
-        Canvas tmp = (gameObject as GameObject).GetComponent<Canvas>();
-        if (tmp != null)
+        Canvas canvas = (gameObject as GameObject).GetComponent<Canvas>();
+        if (canvas != null)
         {
-            Destroy(tmp);
+            Destroy(canvas);
         }
     }
 
