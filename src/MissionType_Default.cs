@@ -337,10 +337,10 @@ public class MissionType_Default : MissionType
                 delay += cellAppearanceDelay;
             });
 
-            Sequence a = DOTween.Sequence();
+            Sequence targetsSequence = DOTween.Sequence();
             // The level targets are shown after the last cell has appeared, or after
             // fieldAppearanceTime if that is longer.
-            a.AppendInterval(Mathf.Max(delay, fieldAppearanceTime)).OnComplete(() =>
+            targetsSequence.AppendInterval(Mathf.Max(delay, fieldAppearanceTime)).OnComplete(() =>
             {
                 guiVM.menuStateAnimator.SetTriggerCached("OnLevelTargets");
             });
@@ -631,8 +631,8 @@ public class MissionType_Default : MissionType
                         Sequence bonusSequence = DOTween.Sequence();
                         bonusSequence.AppendInterval(curTweenDelay).OnComplete(() =>
                         {
-                            Sequence sopa = DOTween.Sequence();
-                            sopa.AppendInterval(bonusSpawnTweenTime).OnComplete(() =>
+                            Sequence insertSequence = DOTween.Sequence();
+                            insertSequence.AppendInterval(bonusSpawnTweenTime).OnComplete(() =>
                             {
                                 ReplaceWithBonus(targetCell, bonusGo);
                                 guiVM.moves.Value--;
