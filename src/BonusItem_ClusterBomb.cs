@@ -25,7 +25,7 @@ public class BonusItem_ClusterBomb : BonusItem
         bomb.transform.localPosition += Vector3.up * FieldController.Instance.GetField().WorldCellSize * 6f * ((cell.Row > 5) ? -1 : 1);
         bomb.transform.localPosition += Vector3.right * FieldController.Instance.GetField().WorldCellSize * 6f;
         bomb.transform.localPosition -= Vector3.right * FieldController.Instance.GetField().WorldCellSize *
-                                        (float)UnityEngine.Random.Range(0, 12);
+                                        UnityEngine.Random.Range(0, 12);
         Vector3 bombDirection = cell.LocalWorldPosition - bomb.transform.localPosition;
         bomb.transform.rotation = Quaternion.AngleAxis(Vector3.SignedAngle(Vector3.up , cell.pField.ParentTransform.TransformVector(bombDirection), Vector3.forward), Vector3.forward);
 
@@ -48,22 +48,22 @@ public class BonusItem_ClusterBomb : BonusItem
                 {
                     IElement elem = cell.pTopElement;
                     cell.RemoveElement(elem, true, null);
-                    Sequence segsurr = DOTween.Sequence()
+                    Sequence killSequence = DOTween.Sequence()
                         .AppendInterval(Time.deltaTime * 5)
                         .OnComplete(() => { elem.Kill(); });  
                 }                
                 IElement reinsert = ((cell.pToken != null)? cell.pToken : null);
                 
 
-                GameObject FX = LandeLor.GameObjectFactory.Instantiate(activationPrefab);
-                IElement newElement = cell.InsertElementFromGameObject(FX);
+                GameObject fx = LandeLor.GameObjectFactory.Instantiate(activationPrefab);
+                IElement newElement = cell.InsertElementFromGameObject(fx);
                 newElement.ColorType = randomNextColor;
                 
                 if (reinsert != null)
                 {
                     // The token is reinserted a few frames later, on top of the new activation
                     // element.
-                    Sequence reinsertsurr = DOTween.Sequence()
+                    Sequence reinsertSequence = DOTween.Sequence()
                         .AppendInterval(Time.deltaTime*5)
                         .OnComplete(() => { cell.InsertElement(reinsert); });
                 }
