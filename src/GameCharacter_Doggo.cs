@@ -168,11 +168,11 @@ public class GameCharacter_Doggo : GameCharacter {
 		var blackCanvasGroup = blackCanvas.GetComponent<CanvasGroup>();
 		blackCanvasGroup.alpha = 0;
 
-		Sequence generalSequaence = DOTween.Sequence();
+		Sequence fadeSequence = DOTween.Sequence();
 
 		// The fade lasts as long as the two board moves, 0.5 s out and 0.5 s back.
-		generalSequaence.Append(blackCanvasGroup.DOFade(1.0f, 0.5f).SetEase(Ease.InSine));
-		generalSequaence.Append(blackCanvasGroup.DOFade(0, 0.5f).SetEase(Ease.OutSine)).OnComplete(()=>{
+		fadeSequence.Append(blackCanvasGroup.DOFade(1.0f, 0.5f).SetEase(Ease.InSine));
+		fadeSequence.Append(blackCanvasGroup.DOFade(0, 0.5f).SetEase(Ease.OutSine)).OnComplete(()=>{
 			blackCanvas.Destroy();
 		});
 	}
