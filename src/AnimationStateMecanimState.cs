@@ -36,15 +36,15 @@ public class AnimationStateMecanimState : StateMachineBehaviour
         float speed = stateInfo.speed;
 
         // The Mecanim layer index is used as the Spine track index.
-        TrackEntry etrack = state.GetCurrent(layerIndex);
+        TrackEntry currentTrack = state.GetCurrent(layerIndex);
         bool transitioned = false;
-        if (etrack != null && fromTransitions.Count > 0) {
+        if (currentTrack != null && fromTransitions.Count > 0) {
             foreach(var info in fromTransitions)
             {
                 // The first entry whose from matches the current animation wins.
-                if (info.from.Animation == etrack.Animation) {
-                    TrackEntry tt = state.SetAnimation(layerIndex, info.transition.Animation, false);
-                    tt.TimeScale = speed;
+                if (info.from.Animation == currentTrack.Animation) {
+                    TrackEntry transitionTrack = state.SetAnimation(layerIndex, info.transition.Animation, false);
+                    transitionTrack.TimeScale = speed;
 
                     transitioned = true;
                     break;

@@ -18,11 +18,10 @@ public class SkeletonGraphicFitter : MonoBehaviour {
             if (mesh == null) return;
             if (mesh.vertexCount == 0) return;
             mesh.RecalculateBounds();
-            var meshBounds = mesh.bounds;
-            Vector3 e = meshBounds.size;
-            skeletonGraphic.rectTransform.anchoredPosition = new Vector2(0f, -1f * e.y * skeletonGraphic.rectTransform.localScale.y - offsetY);
+            Vector3 meshSize = mesh.bounds.size;
+            skeletonGraphic.rectTransform.anchoredPosition = new Vector2(0f, -1f * meshSize.y * skeletonGraphic.rectTransform.localScale.y - offsetY);
             // Retries on later frames until the mesh reports a nonzero height.
-            if (e.y != 0f) bNeedUpdate = false;
+            if (meshSize.y != 0f) bNeedUpdate = false;
         }
 
 
