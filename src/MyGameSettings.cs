@@ -167,8 +167,7 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
         }
         // Wraps the index modulo the array length, so with 4 characters, 5 gives 1. An empty
         // gameCharacters array divides by zero here.
-        int num2 = num - (int)Mathf.Floor(num / gameCharacters.Length) * gameCharacters.Length;
-        return gameCharacters[num2];
+        return gameCharacters[num - (int)Mathf.Floor(num / gameCharacters.Length) * gameCharacters.Length];
     }
     public GameCharacter GetGameCharacter(string name)
     {
