@@ -276,12 +276,12 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
 
         if (lastLifeTime < now)
         {
-            TimeSpan clampedTime = now.Subtract(lastLifeTime);
+            TimeSpan elapsedTime = now.Subtract(lastLifeTime);
             // Whole and fractional refill periods since lastLifeTime. With a refill time of 30 s
             // and 70 s elapsed, this is 2.333, so 2 lives are added and 10 s of progress carries
             // over.
-            float refillAmounts = (float)clampedTime.TotalSeconds / lifeRefillTime;
-            float refillAmounts_d = (float)(clampedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
+            float refillAmounts = (float)elapsedTime.TotalSeconds / lifeRefillTime;
+            float refillAmounts_d = (float)(elapsedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
 
             if (refillAmounts >= 1)
             {
@@ -323,11 +323,11 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
         // pending.
         if (lastLifeTime < DateTime.Now)
         {
-            TimeSpan clampedTime = DateTime.Now.Subtract(lastLifeTime);
+            TimeSpan elapsedTime = DateTime.Now.Subtract(lastLifeTime);
             // Same arithmetic as TestLivesWithTime: the whole periods give the lives to add, and
             // the fraction, in whole seconds, is kept by moving lastLifeTime back from now.
-            float refillAmounts = (float)clampedTime.TotalSeconds / lifeRefillTime;
-            float refillAmounts_d = (float)(clampedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
+            float refillAmounts = (float)elapsedTime.TotalSeconds / lifeRefillTime;
+            float refillAmounts_d = (float)(elapsedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
 
             if (refillAmounts >= 1)
             {
