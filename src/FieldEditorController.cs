@@ -745,16 +745,13 @@ public class FieldEditorController : FieldController
 	/// </summary>
 	private int EstimateScore(GameObject prefab, int amount)
 	{
-		int score = 0;
-		
 		int combos_3 = Mathf.FloorToInt(amount / 3f);
-		int combos_3_multiplayer = Config.Instance.match3Data.matchShapes[0].score;
+		int comboScore = Config.Instance.match3Data.matchShapes[0].score;
 
-        int _score = (combos_3 * combos_3_multiplayer);
+        int score = (combos_3 * comboScore);
 
-		_score += ((_score % 3) != 0 ? combos_3_multiplayer : 0);
+		score += ((score % 3) != 0 ? comboScore : 0);
 
-		score += _score;
 		return score;
 	}
 
