@@ -64,7 +64,7 @@ public class Activation_Cross : Match3Framework.Activation
 
         // Line processes must not remove the token of the cell they start on, because that cell
         // may be the cross origin or a neighbour still being blasted.
-        var newProcess = (ActivationProcess)activation.GetProcess(cell);
+        var newProcess = activation.GetProcess(cell);
         newProcess.bRemoveToken = false;
         newProcess.Start();
     }
@@ -90,7 +90,7 @@ public class Activation_Cross : Match3Framework.Activation
         fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Top));
         fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Left));
         fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Right));
-        originActiveCell.pField.onActivationProcess.Invoke(fakeProcessBottom as ActivationProcess);
+        originActiveCell.pField.onActivationProcess.Invoke(fakeProcessBottom);
         fakeProcessBottom = null;
 
         //Horizontal Line on Origin Cell

@@ -59,11 +59,10 @@ public class Activation_Line : Match3Framework.Activation
                   process.originCell.IsBusy = false;
               });
 
-        // affectedCells must be filled before this point; the cast assumes every entry is an
-        // ActiveCell.
+        // affectedCells must be filled before this point.
         foreach (var aCell in process.affectedCells)
         {
-            TweenToken(process.originCell, (ActiveCell)aCell);
+            TweenToken(process.originCell, aCell);
         }
         
         // Border cells are derived from the same affected cells, so borders only take damage along
