@@ -83,15 +83,15 @@ public class Activation_Cross : Match3Framework.Activation
         var originActiveCell = process.originCell as ActiveCell;
 
         //Inform systems that they should wait for process end
-        var fakeProcessBottom = new ActivationProcess();
-        fakeProcessBottom.originCell = originActiveCell;
-        fakeProcessBottom.affectedCells = new List<ActiveCell>();
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Bottom));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Top));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Left));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Right));
-        originActiveCell.pField.onActivationProcess.Invoke(fakeProcessBottom);
-        fakeProcessBottom = null;
+        var fakeProcess = new ActivationProcess();
+        fakeProcess.originCell = originActiveCell;
+        fakeProcess.affectedCells = new List<ActiveCell>();
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Bottom));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Top));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Left));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Right));
+        originActiveCell.pField.onActivationProcess.Invoke(fakeProcess);
+        fakeProcess = null;
 
         //Horizontal Line on Origin Cell
         StartActivation(activationLineH, originActiveCell);
