@@ -76,7 +76,7 @@ public class BoosterItem_Insertion : BoosterItem {
 
                         var go =  elementPrefabs[Random.Range(0, elementPrefabs.Length)].Instantiate();
 
-                        var insertedElement = (IElement)targetCell.InsertElementFromGameObject(go);
+                        var insertedElement = targetCell.InsertElementFromGameObject(go);
 
                         // Colourless special pieces keep no colour; coloured ones inherit the
                         // replaced token's colour.

@@ -56,7 +56,7 @@ public class GameCharacter_Female : GameCharacter
         base.Activate(spawnPosition);
 
         // Refund is floored, e.g. BarScore 250 at 15% gives 37.5, so 37 is added.
-        curScore.Value += (int)Mathf.Floor((float)(BarScore * skillUsageReturnPercent[SkillLevel]) / 100f);
+        curScore.Value += (int)Mathf.Floor(BarScore * skillUsageReturnPercent[SkillLevel] / 100f);
     }
 
     public override void Deactivate()

@@ -120,7 +120,7 @@ public class GameCharacter_HigherRace : GameCharacter
                     targetCell.RemoveElement(targetCell.pTopElement);
                     element.Kill();
                 }
-                IElement gameElement = targetCell.InsertElementFromGameObject(bonusGo);
+                targetCell.InsertElementFromGameObject(bonusGo);
             });
         });
 
