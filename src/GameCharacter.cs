@@ -171,7 +171,7 @@ public abstract class GameCharacter : ScriptableObject {
     public int UpgradePrice {
         get {
             // Price rises 10% per level: base 100 at level 3 gives floor(100 * 1.3) = 130.
-            return Mathf.FloorToInt(baseUpgradePrice * (1f + ((curLevelNum + 1 - 1) / 10f)));
+            return Mathf.FloorToInt(baseUpgradePrice * (1f + (curLevelNum / 10f)));
         }
     }
 

@@ -7,7 +7,7 @@ public class UIInjectMainCamera : MonoBehaviour {
 	{
         // Reassigned on each enable so the canvas follows whichever camera is main at that moment.
         GetComponent<Canvas>().worldCamera = Camera.main;
-		GetComponent<Canvas>().planeDistance =(1.0f);
+		GetComponent<Canvas>().planeDistance = 1.0f;
 	}
 	
     private void RegisterEvents()
