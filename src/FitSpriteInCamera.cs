@@ -31,7 +31,7 @@ public class FitSpriteInCamera : MonoBehaviour
 
         float worldScreenHeight = Camera.main.orthographicSize * 2;
         float worldScreenWidth = worldScreenHeight / Screen.height * Screen.width;
-        Vector2 scaleRation = Vector2.one;
+        Vector2 scaleRatio = Vector2.one;
 
         if (bPreserveAspect)
         {
@@ -43,24 +43,24 @@ public class FitSpriteInCamera : MonoBehaviour
             bool bHeightPreserve = spriteAspect <= screenAspect;
             if (bHeightPreserve)
             {
-                scaleRation.x = worldScreenWidth / width;
-                scaleRation.y = scaleRation.x / spriteAspect * (width / height);
+                scaleRatio.x = worldScreenWidth / width;
+                scaleRatio.y = scaleRatio.x / spriteAspect * (width / height);
             }
             else
             {
                 // A sprite relatively wider than the screen fills the height with a uniform scale,
                 // and the width overflows instead.
-                scaleRation.y = worldScreenHeight / height;
-                scaleRation.x = scaleRation.y * spriteAspect * (height / width);
+                scaleRatio.y = worldScreenHeight / height;
+                scaleRatio.x = scaleRatio.y * spriteAspect * (height / width);
             }
         }
         else
         {
-            scaleRation.x = worldScreenWidth / width;
-            scaleRation.y = worldScreenHeight / height;
+            scaleRatio.x = worldScreenWidth / width;
+            scaleRatio.y = worldScreenHeight / height;
         }
 
-        transform.localScale = scaleRation;
+        transform.localScale = scaleRatio;
         // A depth of 10 puts the converted screen centre 10 units in front of the camera.
         transform.position = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 10));
     }
