@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ttt : MonoBehaviour {
+public class ClickedColliderLogger : MonoBehaviour {
 
 // Use this for initialization
 	void Start () 
