@@ -121,21 +121,21 @@ public class GameCharacter_Male : GameCharacter
 				GameObjectFactory.Destroy(bomb);
 
 				ColorType chosenColorType = Config.Instance.match3Data.GetRandomValidColorType();
-				ActivationProcess multiplyProcess = new ActivationProcess();
-				multiplyProcess.originCell = cell;
-				multiplyProcess.affectedCells = new List<ActiveCell>();
+				ActivationProcess blastProcess = new ActivationProcess();
+				blastProcess.originCell = cell;
+				blastProcess.affectedCells = new List<ActiveCell>();
 				// Neighbors off the board come back null; DamageCell skips those.
-				multiplyProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Bottom));
-				multiplyProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Top));
-				multiplyProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Left));
-				multiplyProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Right));
-				cell.pField.onActivationProcess.Invoke(multiplyProcess);
-				DamageCell(multiplyProcess.originCell as ActiveCell);
-				for(int i = 0; i < multiplyProcess.affectedCells.Count; i++)
+				blastProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Bottom));
+				blastProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Top));
+				blastProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Left));
+				blastProcess.affectedCells.Add(cell.pField.GetActiveCellInDirection(cell, CellDirection.Right));
+				cell.pField.onActivationProcess.Invoke(blastProcess);
+				DamageCell(blastProcess.originCell as ActiveCell);
+				for(int i = 0; i < blastProcess.affectedCells.Count; i++)
 				{
-					DamageCell(multiplyProcess.affectedCells[i]);
+					DamageCell(blastProcess.affectedCells[i]);
 				}
-				multiplyProcess = null;
+				blastProcess = null;
 
 				GameObject fx = GameObjectFactory.Instantiate(bombExplosionFX, false);
 				fx.transform.SetParent(cell.pField.ParentTransform, false);
