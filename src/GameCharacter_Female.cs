@@ -136,10 +136,10 @@ public class GameCharacter_Female : GameCharacter
                             }
                             
 
-                            Sequence s = DOTween.Sequence();
+                            Sequence swapSequence = DOTween.Sequence();
                             // The board swap waits for the distance based time, so it happens
                             // once the tweens end.
-                            s.AppendInterval(time).OnComplete(() => 
+                            swapSequence.AppendInterval(time).OnComplete(() => 
                             {
                                 IElement element0 = selection[0].pTopElement;
                                 IElement element1 = selection[1].pTopElement;
