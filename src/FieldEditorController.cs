@@ -568,22 +568,22 @@ public class FieldEditorController : FieldController
         }
     }
 
-    private void ExchangeFilesYes(Button arg0)
+    private void ExchangeFilesYes(Button button)
     {
         ExchangeDataBetweenFiles(guiVM.filename1.Value, guiVM.filename2.Value);
     }
 
-    private void ExchangeFilesNo(Button arg0)
+    private void ExchangeFilesNo(Button button)
     {
         guiVM.exchangeFilesDialog.Value.SetActive(false);
     }
 
-    private void ClearButtonEventListener(Button arg0)
+    private void ClearButtonEventListener(Button button)
     {
         ClearLevel();
     }
 
-    private void BrowseButtonEventListener(Button arg0)
+    private void BrowseButtonEventListener(Button button)
     {
         guiVM.CompileFileSelection(Config.Instance.match3Data.levelDataManager.GetLevelFilenames(), FileSelectionButtonCallback);
     }
@@ -600,7 +600,7 @@ public class FieldEditorController : FieldController
         SaveLevel();
     }
 
-    private void PlayButtonEventListener(Button arg0)
+    private void PlayButtonEventListener(Button button)
     {
 		// At least one move and a positive amount for the first goal are needed before test play.
 		if (guiVM.maxMoves.Value<=0 ||
@@ -686,7 +686,7 @@ public class FieldEditorController : FieldController
 		guiVM.bOverwriteFileDialog.Value = false;
 	}
 
-	private void OverwriteExchangeFileYes(Button arg0)
+	private void OverwriteExchangeFileYes(Button button)
 	{
 		guiVM.bOverwriteFileDialog.Value = false;
 		Debug.Log("Exchanging files");
@@ -694,7 +694,7 @@ public class FieldEditorController : FieldController
 		ExchangeDataBetweenFiles(Config.Instance.match3Data.levelDataManager.filename, guiVM.filename.Value);
 	}
 
-	private void OverwriteExchangeFileNo(Button arg0)
+	private void OverwriteExchangeFileNo(Button button)
 	{
 		guiVM.bOverwriteFileDialog.Value = false;
 	}
@@ -708,7 +708,7 @@ public class FieldEditorController : FieldController
 		guiVM.filename.Value = string.Empty;
 	}
 
-	private void EstimateScoreButtonEventListener(Button arg0)
+	private void EstimateScoreButtonEventListener(Button button)
 	{
 		int score = 0;
 		if (guiVM.target1_elementType_selection.Value != null)
@@ -755,7 +755,7 @@ public class FieldEditorController : FieldController
 		return score;
 	}
 
-	private void FillEmptyCellsButtonEventListener(Button arg0)
+	private void FillEmptyCellsButtonEventListener(Button button)
 	{
 		field.ForEveryActiveInnerCell(cell =>
 		{
