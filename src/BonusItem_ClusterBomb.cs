@@ -52,7 +52,7 @@ public class BonusItem_ClusterBomb : BonusItem
                         .AppendInterval(Time.deltaTime * 5)
                         .OnComplete(() => { elem.Kill(); });  
                 }                
-                IElement reinsert = ((cell.pToken != null)? cell.pToken : null);
+                IElement reinsert = cell.pToken;
                 
 
                 GameObject fx = LandeLor.GameObjectFactory.Instantiate(activationPrefab);

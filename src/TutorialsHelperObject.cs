@@ -278,7 +278,7 @@ public class TutorialsHelperObject : MonoBehaviour {
         canvas.overrideSorting = true;
         canvas.sortingLayerID = defaultGUISortingLayer;
         canvas.sortingOrder = 99;
-        GraphicRaycaster graphicRaycaster = ( gameObject as GameObject ).AddComponent<GraphicRaycaster>();
+        ( gameObject as GameObject ).AddComponent<GraphicRaycaster>();
     }
     /// <summary>
     /// Reverses HighlightUIGameObject; missing components are skipped, and removal happens at the
