@@ -82,9 +82,9 @@ public class GameCharacter_HigherRace : GameCharacter
         FieldController.Instance.GetField().bTurnCounts = false;
         FieldController.Instance.GetField().onTurnStarted.Invoke();
 
-        Sequence seq2 = DOTween.Sequence();
+        Sequence finishSequence = DOTween.Sequence();
 
-        seq2.AppendInterval(yetToFinish).OnComplete(() =>
+        finishSequence.AppendInterval(yetToFinish).OnComplete(() =>
         {
             fakeProcess.Finish();
             Deactivate();
@@ -104,9 +104,9 @@ public class GameCharacter_HigherRace : GameCharacter
         // dropTime.
         float time = (worldDir.magnitude / (FieldController.Instance.GetField().WorldCellSize * 11f)) * dropTime;
 
-        Sequence seq2 = DOTween.Sequence();
+        Sequence dropSequence = DOTween.Sequence();
 
-        seq2.AppendInterval(delay).OnComplete(() => 
+        dropSequence.AppendInterval(delay).OnComplete(() => 
         {
             VM_LevelHUD.Instance.AddTargetTween(collectableTweenObjectPrefab, bonusGo.GetComponent<Element>().ElementType.GetGUISprite(targetCell.pToken.ColorType),
             FieldController.Instance.GetField().ParentTransform, spawnPosition, targetCell.pTopElement.Transform.position, time, dropEase, 

@@ -84,8 +84,8 @@ public class GameCharacter_Male : GameCharacter
 		// all take 0.5 give 1.1 seconds.
 		yetToFinish += dropDelay;
 
-		Sequence seq2 = DOTween.Sequence();
-        seq2.AppendInterval(yetToFinish).OnComplete(() => 
+		Sequence finishSequence = DOTween.Sequence();
+        finishSequence.AppendInterval(yetToFinish).OnComplete(() => 
 		{
 			fakeProcess.Finish();
 			FieldController.Instance.GetField().onTurnFinished.AddListener(Deactivate);
