@@ -290,9 +290,8 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
                 // The leftover is truncated to whole seconds, and lastLifeTime moves back from now
                 // by that much, so partial progress toward the next life is kept.
                 TimeSpan subtract = new TimeSpan((long)(refillAmounts_d * lifeRefillTime) * TimeSpan.TicksPerSecond);
-                DateTime subtractedTime = now.Subtract(subtract);
 
-                lastLifeTime = subtractedTime;
+                lastLifeTime = now.Subtract(subtract);
                 curLives = Mathf.Clamp(curLives + additionalLives, 0, livesMax);
                 // A full stock stops the timer; MaxValue means no refill is pending.
                 if (curLives == livesMax)
@@ -334,9 +333,8 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
                 int additionalLives = Mathf.FloorToInt(refillAmounts);
 
                 TimeSpan subtract = new TimeSpan((long)(refillAmounts_d * lifeRefillTime) * TimeSpan.TicksPerSecond);
-                DateTime subtractedTime = DateTime.Now.Subtract(subtract);
 
-                lastLifeTime = subtractedTime;
+                lastLifeTime = DateTime.Now.Subtract(subtract);
                 lives.Value = Mathf.Clamp(lives.Value + additionalLives, 0, livesMax);
                 if (lives.Value == livesMax)
                 {
