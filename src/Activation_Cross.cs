@@ -64,7 +64,7 @@ public class Activation_Cross : Match3Framework.Activation
 
         // Line processes must not remove the token of the cell they start on, because that cell
         // may be the cross origin or a neighbour still being blasted.
-        var newProcess = (ActivationProcess)activation.GetProcess(cell);
+        var newProcess = activation.GetProcess(cell);
         newProcess.bRemoveToken = false;
         newProcess.Start();
     }
@@ -83,15 +83,15 @@ public class Activation_Cross : Match3Framework.Activation
         var originActiveCell = process.originCell as ActiveCell;
 
         //Inform systems that they should wait for process end
-        var fakeProcessBottom = new ActivationProcess();
-        fakeProcessBottom.originCell = originActiveCell;
-        fakeProcessBottom.affectedCells = new List<ActiveCell>();
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Bottom));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Top));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Left));
-        fakeProcessBottom.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Right));
-        originActiveCell.pField.onActivationProcess.Invoke(fakeProcessBottom as ActivationProcess);
-        fakeProcessBottom = null;
+        var fakeProcess = new ActivationProcess();
+        fakeProcess.originCell = originActiveCell;
+        fakeProcess.affectedCells = new List<ActiveCell>();
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Bottom));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Top));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Left));
+        fakeProcess.affectedCells.Add(originActiveCell.pField.GetActiveCellInDirection(originActiveCell,CellDirection.Right));
+        originActiveCell.pField.onActivationProcess.Invoke(fakeProcess);
+        fakeProcess = null;
 
         //Horizontal Line on Origin Cell
         StartActivation(activationLineH, originActiveCell);

@@ -56,7 +56,7 @@ public class GameCharacter_Female : GameCharacter
         base.Activate(spawnPosition);
 
         // Refund is floored, e.g. BarScore 250 at 15% gives 37.5, so 37 is added.
-        curScore.Value += (int)Mathf.Floor((float)(BarScore * skillUsageReturnPercent[SkillLevel]) / 100f);
+        curScore.Value += (int)Mathf.Floor(BarScore * skillUsageReturnPercent[SkillLevel] / 100f);
     }
 
     public override void Deactivate()
@@ -136,10 +136,10 @@ public class GameCharacter_Female : GameCharacter
                             }
                             
 
-                            Sequence s = DOTween.Sequence();
+                            Sequence swapSequence = DOTween.Sequence();
                             // The board swap waits for the distance based time, so it happens
                             // once the tweens end.
-                            s.AppendInterval(time).OnComplete(() => 
+                            swapSequence.AppendInterval(time).OnComplete(() => 
                             {
                                 IElement element0 = selection[0].pTopElement;
                                 IElement element1 = selection[1].pTopElement;

@@ -167,8 +167,7 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
         }
         // Wraps the index modulo the array length, so with 4 characters, 5 gives 1. An empty
         // gameCharacters array divides by zero here.
-        int num2 = num - (int)Mathf.Floor(num / gameCharacters.Length) * gameCharacters.Length;
-        return gameCharacters[num2];
+        return gameCharacters[num - (int)Mathf.Floor(num / gameCharacters.Length) * gameCharacters.Length];
     }
     public GameCharacter GetGameCharacter(string name)
     {
@@ -277,12 +276,12 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
 
         if (lastLifeTime < now)
         {
-            TimeSpan clampedTime = now.Subtract(lastLifeTime);
+            TimeSpan elapsedTime = now.Subtract(lastLifeTime);
             // Whole and fractional refill periods since lastLifeTime. With a refill time of 30 s
             // and 70 s elapsed, this is 2.333, so 2 lives are added and 10 s of progress carries
             // over.
-            float refillAmounts = (float)clampedTime.TotalSeconds / lifeRefillTime;
-            float refillAmounts_d = (float)(clampedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
+            float refillAmounts = (float)elapsedTime.TotalSeconds / lifeRefillTime;
+            float refillAmounts_d = (float)(elapsedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
 
             if (refillAmounts >= 1)
             {
@@ -291,9 +290,8 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
                 // The leftover is truncated to whole seconds, and lastLifeTime moves back from now
                 // by that much, so partial progress toward the next life is kept.
                 TimeSpan subtract = new TimeSpan((long)(refillAmounts_d * lifeRefillTime) * TimeSpan.TicksPerSecond);
-                DateTime subtractedTime = now.Subtract(subtract);
 
-                lastLifeTime = subtractedTime;
+                lastLifeTime = now.Subtract(subtract);
                 curLives = Mathf.Clamp(curLives + additionalLives, 0, livesMax);
                 // A full stock stops the timer; MaxValue means no refill is pending.
                 if (curLives == livesMax)
@@ -324,20 +322,19 @@ public class MyGameSettings : GenericCollectionSigleton<MyGameSettings>
         // pending.
         if (lastLifeTime < DateTime.Now)
         {
-            TimeSpan clampedTime = DateTime.Now.Subtract(lastLifeTime);
+            TimeSpan elapsedTime = DateTime.Now.Subtract(lastLifeTime);
             // Same arithmetic as TestLivesWithTime: the whole periods give the lives to add, and
             // the fraction, in whole seconds, is kept by moving lastLifeTime back from now.
-            float refillAmounts = (float)clampedTime.TotalSeconds / lifeRefillTime;
-            float refillAmounts_d = (float)(clampedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
+            float refillAmounts = (float)elapsedTime.TotalSeconds / lifeRefillTime;
+            float refillAmounts_d = (float)(elapsedTime.TotalSeconds / lifeRefillTime) - Mathf.Floor(refillAmounts);
 
             if (refillAmounts >= 1)
             {
                 int additionalLives = Mathf.FloorToInt(refillAmounts);
 
                 TimeSpan subtract = new TimeSpan((long)(refillAmounts_d * lifeRefillTime) * TimeSpan.TicksPerSecond);
-                DateTime subtractedTime = DateTime.Now.Subtract(subtract);
 
-                lastLifeTime = subtractedTime;
+                lastLifeTime = DateTime.Now.Subtract(subtract);
                 lives.Value = Mathf.Clamp(lives.Value + additionalLives, 0, livesMax);
                 if (lives.Value == livesMax)
                 {
